@@ -1,0 +1,10 @@
+namespace VelmeLia.Interfaces
+{
+    public interface IHttpClient
+    {
+        /// <summary>
+        /// Synchronous despite the name; returns the response as T.
+        /// </summary>
+        T GetAync<T>(string path);
+    }
+}

@@ -1,0 +1,12 @@
+namespace VelmeLia.Views
+{
+    [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
+    public partial class AdicionarProdutoPage : Xamarin.Forms.ContentPage
+    {
+        public AdicionarProdutoPage()
+        {
+            // Builds the XAML layout; named controls stay null until this runs.
+            InitializeComponent();
+        }
+    }
+}

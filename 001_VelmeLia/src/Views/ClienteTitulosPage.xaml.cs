@@ -1,0 +1,15 @@
+namespace VelmeLia.Views
+{
+    using Xamarin.Forms;
+    using Xamarin.Forms.Xaml;
+
+    [XamlFilePath("Views\\ClienteTitulosPage.xaml")]
+    public partial class ClienteTitulosPage : ContentPage
+    {
+        public ClienteTitulosPage()
+        {
+            // Builds the page from its XAML; named elements stay null until this returns.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace VelmeLia.Views
+{
+    using Xamarin.Forms;
+    using Xamarin.Forms.Xaml;
+
+    [XamlFilePath("Views\\ConfiguracoesPage.xaml")]
+    public partial class ConfiguracoesPage : ContentPage
+    {
+        public ConfiguracoesPage()
+        {
+            // Builds the page from its XAML; nothing from the markup exists before this call.
+            InitializeComponent();
+        }
+    }
+}

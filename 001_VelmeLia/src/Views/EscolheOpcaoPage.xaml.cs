@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace VelmeLia.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class EscolheOpcaoPage : ContentPage
+    {
+        public EscolheOpcaoPage ()
+        {
+            // Loads the XAML; Prism autowiring supplies the Lista and EscolheCommand bindings.
+            InitializeComponent ();
+        }
+    }
+}

@@ -1,0 +1,71 @@
+using VelmeLia.Core.Interfaces;
+using System;
+using System.IO;
+using Xamarin.Essentials;
+
+namespace VelmeLia.Droid
+{
+    /// <summary>
+    /// All file names are relative to the personal folder, the app's internal files directory on
+    /// Android.
+    /// </summary>
+    public class FileManager : IFileManager
+    {
+        #region miembros IFileManager
+
+        public string PathPersonalFolder()
+        {
+            return System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+        }
+
+        public void SaveFile(string filename, byte[] data)
+        {
+            string internalFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+            string path = filename;
+            // Replaces any existing file of that name.
+            System.IO.File.WriteAllBytes(System.IO.Path.Combine(internalFolder, path), data);
+        }
+
+        public byte[] GetFile(string filename)
+        {
+            string internalFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+            string path = filename;
+            // Throws when the file is missing, so call IsFileExist first.
+            return System.IO.File.ReadAllBytes(System.IO.Path.Combine(internalFolder, path));
+        }
+
+        public void DeleteFile(string filename)
+        {
+            string internalFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+            string path = filename;
+            // File.Delete does nothing when the file does not exist.
+            System.IO.File.Delete(System.IO.Path.Combine(internalFolder, path));
+        }
+
+        public bool IsFileExist(string filename)
+        {
+            // A null or empty name counts as missing instead of reaching Path.Combine.
+            if (string.IsNullOrEmpty(filename))
+            {
+                return false;
+            }
+
+            string internalFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+            string path = filename;
+            return System.IO.File.Exists(System.IO.Path.Combine(internalFolder, path));
+        }
+
+        #endregion
+
+        public string ExternalFolder()
+        {
+            // Folder in shared external storage, created on the first call.
+            var path = Android.OS.Environment.ExternalStorageDirectory.ToString() + "/VelmeLia";
+
+            if (!Directory.Exists(path))
+                Directory.CreateDirectory(path);
+
+            return path;
+        }
+    }
+}

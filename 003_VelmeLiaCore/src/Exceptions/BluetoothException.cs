@@ -1,0 +1,12 @@
+namespace VelmeLia.Core.Exceptions
+{
+    /// <summary>
+    /// Inherits the same message rule as BaseException.
+    /// </summary>
+    public class BluetoothException : BaseException
+    {
+        public BluetoothException() { }
+
+        public BluetoothException(string message) : base(message) { }
+    }
+}

@@ -1,0 +1,12 @@
+using VelmeLia.Core.Models;
+using VelmeLia.Core.Reports;
+
+namespace VelmeLia.Core.Services
+{
+    public class PrintService
+    {
+        public PrintService()
+        {
+        }
+    }
+}
