@@ -25,7 +25,7 @@ namespace VelmeLia.Converters
                 // including null, shows the surcharge (Acrescimo).
                 if((string)parameter == "desconto")
                 {
-                    if(src.TipoDesconto == TipoValor.PORCENTAGEM)
+                    if(src.TipoDesconto == TipoValor.Porcentagem)
                     {
                         return src.Desconto.ToString() + "%";
                     }
@@ -36,7 +36,7 @@ namespace VelmeLia.Converters
                 }
                 else
                 {
-                    if (src.TipoAcrescimo == TipoValor.PORCENTAGEM)
+                    if (src.TipoAcrescimo == TipoValor.Porcentagem)
                     {
                         return src.Acrescimo.ToString() + "%";
                     }

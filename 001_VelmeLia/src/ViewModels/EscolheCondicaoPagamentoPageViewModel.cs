@@ -65,9 +65,9 @@ namespace VelmeLia.ViewModels
             _pedidosService.AdicionarPagamento((FormaPagamento)((ListViewExTappedParam)item).Item);
             if (!_mode)
             {
-                // Only a company with isTortaro goes through the store-type step; others go
+                // Only a company with isMindy goes through the store-type step; others go
                 // straight to the order summary.
-                if (AuthService.Empresa.isTortaro)
+                if (AuthService.Empresa.isMindy)
                 {
                     await NavigationService.NavigateAsync("EscolheEstabelecimentoPage");
                 }

@@ -16,7 +16,7 @@ using Xamarin.Forms;
 namespace VelmeLia.ViewModels
 {
     /// <summary>
-    /// Store-type step, used only for isTortaro companies: writes the chosen key and label to the
+    /// Store-type step, used only for isMindy companies: writes the chosen key and label to the
     /// order.
     /// </summary>
     public class EscolheEstabelecimentoPageViewModel : ViewModelBase

@@ -40,8 +40,8 @@ namespace VelmeLia.ViewModels
             if (parameters["item"] != null)
             {
                 Item = (Itens)parameters["item"];
-                IsValorDesconto = Item.TipoDesconto == TipoValor.Percentual;
-                IsValorAcrescimo = Item.TipoAcrescimo == TipoValor.Percentual;
+                IsValorDesconto = Item.TipoDesconto == TipoValor.Porcentagem;
+                IsValorAcrescimo = Item.TipoAcrescimo == TipoValor.Porcentagem;
             }
         }
 

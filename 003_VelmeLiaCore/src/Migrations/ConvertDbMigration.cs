@@ -1,5 +1,4 @@
 using LiteDB;
-using VelmeLia.Core.Migrations.Interfaces;
 using VelmeLia.Core.Models;
 using VelmeLia.Database;
 using System;

@@ -1,4 +1,3 @@
-using VelmeLia.Core.Migrations.Interfaces;
 using VelmeLia.Core.Models;
 using System;
 

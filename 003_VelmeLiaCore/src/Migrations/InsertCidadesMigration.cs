@@ -1,5 +1,4 @@
 using LiteDB;
-using VelmeLia.Core.Migrations.Interfaces;
 using VelmeLia.Database.Collections;
 using VelmeLia.Database.Utils;
 

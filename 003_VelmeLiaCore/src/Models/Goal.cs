@@ -7,7 +7,7 @@ namespace VelmeLia.Core.Models
     /// </summary>
     public class Goal
     {
-        [JsonProperty("iMes")]
+        [JsonProperty("iVendedor")]
         public int VendorId { get; set; }
 
         [JsonProperty("iMes")]

@@ -259,9 +259,8 @@ namespace VelmeLia.Core.Services
 
         protected override Task<List<Clientes>> GetDataLocal(bool isIncludeAll = true)
         {
-            // The task is returned unstarted, so it runs only when the caller starts it. Only
-            // active clients are included.
-            return new Task<List<Clientes>>(() =>
+            // Only active clients are included.
+            return Task.Run(() =>
             {
                 return List(c => c.IsAtivo).ToList();
             });
@@ -329,7 +328,7 @@ namespace VelmeLia.Core.Services
             item.IsClienteNovo = true;
 
             // The new local id is one above the current maximum id in the collection.
-            var maxId = Int32.Parse(_db.Max<int>(c => c.Id).ToString());
+            var maxId = _db.Count() == 0 ? 0 : _db.Max(c => c.Id);
 
             item.Id = maxId + 1;
             
@@ -708,7 +707,7 @@ namespace VelmeLia.Core.Services
 }
 namespace VelmeLia.Core.Services
 {
-    using Database.Exceptions;
+    using HttpRequestOptions = VelmeLia.Core.Models.HttpRequestOptions;
     using VelmeLia.Core.Interfaces;
     using System;
     using System.Net;

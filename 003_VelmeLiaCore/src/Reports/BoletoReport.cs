@@ -44,7 +44,7 @@ namespace VelmeLia.Core.Reports
         /// </summary>
         public double ConvertPercToValue(TipoValor type, double value, double total)
         {
-            if (type == TipoValor.Percentual)
+            if (type == TipoValor.Porcentagem)
                 value = value * total / 100;
             return value;
         }
@@ -69,11 +69,11 @@ namespace VelmeLia.Core.Reports
             {
                 if (tipo == "desc")
                 {
-                    return $"{pedido.Itens.Sum(item => (item.TipoDesconto == TipoValor.Percentual) ? (double)(item.Desconto * item.ValorTotal) / 100 : item.Desconto),7:F}";
+                    return $"{pedido.Itens.Sum(item => (item.TipoDesconto == TipoValor.Porcentagem) ? (double)(item.Desconto * item.ValorTotal) / 100 : item.Desconto),7:F}";
                 }
                 else
                 {
-                    return $"{pedido.Itens.Sum(item => (item.TipoAcrescimo == TipoValor.Percentual) ? (double)(item.Acrescimo * item.ValorTotal) / 100 : item.Acrescimo),7:F}";
+                    return $"{pedido.Itens.Sum(item => (item.TipoAcrescimo == TipoValor.Porcentagem) ? (double)(item.Acrescimo * item.ValorTotal) / 100 : item.Acrescimo),7:F}";
                 }
             }
         }

@@ -203,8 +203,8 @@ namespace VelmeLia.Core.Reports
             byteArray.Append(PrintLine(String.Format("Valor Total dos Produtos:                {0,7:F}", _notaFiscal.Total)));
             byteArray.Append(PrintLine(String.Format("Valor do PIS:                            {0,7:F}", _notaFiscal.Pis)));
             byteArray.Append(PrintLine(String.Format("Valor do COFINS:                         {0,7:F}", _notaFiscal.Confis)));
-            byteArray.Append(PrintLine(String.Format("Valor do ICMS:                           {0,7:F}", _notaFiscal.Confis)));
-            byteArray.Append(PrintLine(String.Format("Valor do ICMS ST:                        {0,7:F}", _notaFiscal.Confis)));
+            byteArray.Append(PrintLine(String.Format("Valor do ICMS:                           {0,7:F}", _notaFiscal.Icms)));
+            byteArray.Append(PrintLine(String.Format("Valor do ICMS ST:                        {0,7:F}", _notaFiscal.IcmsSt)));
 
             byteArray.Append(epson.SetStyles(PrintStyle.Bold));
             byteArray.Append(PrintLine(String.Format("VALOR TOTAL DA NOTA:                     {0,7:F}", _notaFiscal.TotalNf)));

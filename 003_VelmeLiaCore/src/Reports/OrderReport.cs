@@ -86,7 +86,7 @@ namespace VelmeLia.Core.Reports
         /// </summary>
         public double ConvertPercToValue(TipoValor type, double value, double total)
         {
-            return type == TipoValor.PORCENTAGEM ? (value * total) / 100 : value;
+            return type == TipoValor.Porcentagem ? (value * total) / 100 : value;
         }
 
         /// <summary>
@@ -94,7 +94,7 @@ namespace VelmeLia.Core.Reports
         /// the order total; otherwise the per-item amounts are summed and the value and type
         /// arguments are ignored.
         /// </summary>
-        public string CalcDescAcres(Pedidos pedido, string tipo = "acres", double value = 0, TipoValor tipoDesc = TipoValor.VALOR)
+        public string CalcDescAcres(Pedidos pedido, string tipo = "acres", double value = 0, TipoValor tipoDesc = TipoValor.Valor)
         {
             if (AuthService.Empresa.IsAcreDescGeral)
                 return ConvertPercToValue(tipoDesc, value, pedido.Total).ToString("n2");
@@ -104,11 +104,11 @@ namespace VelmeLia.Core.Reports
 
                 // Each item's percent applies to its own ValorTotal: 5 percent of 200.00 plus a
                 // flat 3.00 gives 13.00, right-aligned in 8 characters.
-                return $"{pedido.Itens.Sum(item => item.TipoDesconto == TipoValor.PORCENTAGEM ? ((item.Desconto * item.ValorTotal) / 100) : item.Desconto),8:F}";
+                return $"{pedido.Itens.Sum(item => item.TipoDesconto == TipoValor.Porcentagem ? ((item.Desconto * item.ValorTotal) / 100) : item.Desconto),8:F}";
             }
 
             // Any tipo other than "desc" sums surcharges.
-            return $"{pedido.Itens.Sum(item => item.TipoAcrescimo == TipoValor.PORCENTAGEM ? (item.Acrescimo * item.ValorTotal / 100) : item.Acrescimo),8:F}";
+            return $"{pedido.Itens.Sum(item => item.TipoAcrescimo == TipoValor.Porcentagem ? (item.Acrescimo * item.ValorTotal / 100) : item.Acrescimo),8:F}";
         }
 
         /// <summary>

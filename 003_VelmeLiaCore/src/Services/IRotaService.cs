@@ -1,4 +1,3 @@
-using VelmeLia.Core.Configuration;
 using VelmeLia.Core.Models.Databases;
 using System.Threading.Tasks;
 

@@ -1,6 +1,7 @@
 using VelmeLia.Core.Models;
 using VelmeLia.Database.Models;
 using VelmeLia.Database.Collections;
+using FormaPagamento = VelmeLia.Database.Collections.FormaPagamento;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -337,15 +338,15 @@ namespace VelmeLia.Core.Services
         }
 
         /// <summary>
-        /// Include with Itens[0] is the path form for loading the product of every item in the
+        /// Include with Itens.Select is the path form for loading the product of every item in the
         /// list, not just the first.
         /// </summary>
         public async Task<Pedidos> Get(int id)
         {
             return await Task.Run(() =>
                 _db.GetCollection<Pedidos>()
-                    .IncludeAll(-1)
-                    .Include(a => a.Itens[0].Produto)
+                    .IncludeAll()
+                    .Include(a => a.Itens.Select(i => i.Produto))
                     .FindById(id)
             );
         }
@@ -370,7 +371,7 @@ namespace VelmeLia.Core.Services
 
 
             var res = _db.GetCollection<Pedidos>()
-                .IncludeAll(-1)
+                .IncludeAll()
                 .Find(p => p.DataLancamento >= primeiroDiaDoMes && p.DataLancamento <= ultimoDiaDoMes, 0, int.MaxValue);
 
             return res;
@@ -380,8 +381,8 @@ namespace VelmeLia.Core.Services
         {
 
             return _db.GetCollection<Pedidos>()
-                .IncludeAll(-1)
-                .Include(a => a.Itens[0].Produto)
+                .IncludeAll()
+                .Include(a => a.Itens.Select(i => i.Produto))
                 .Find(predicate, 0, int.MaxValue)
                 .ToList();
         }
@@ -390,8 +391,8 @@ namespace VelmeLia.Core.Services
         {
             return await Task.Run(() =>
                 _db.GetCollection<Pedidos>()
-                    .IncludeAll(-1)
-                    .Include(a => a.Itens[0].Produto)
+                    .IncludeAll()
+                    .Include(a => a.Itens.Select(i => i.Produto))
                     .FindAll().ToList()
             );
         }
@@ -420,7 +421,7 @@ namespace VelmeLia.Core.Services
         {
             await Task.Run(() =>
             {
-                var pedidos = _db.GetCollection<Pedido>()
+                var pedidos = _db.GetCollection<Pedidos>()
                     .Find(p => p.Cliente.Id == idOld, 0, int.MaxValue).ToList();
 
                 pedidos.ForEach(p =>
@@ -428,7 +429,7 @@ namespace VelmeLia.Core.Services
                     p.Cliente.Id = idNew;
                 });
 
-                _db.GetCollection<Pedido>().Update(pedidos);
+                _db.GetCollection<Pedidos>().Update(pedidos);
             });
         }
         public List<int> ProdutoJaVendidoNoMes()
@@ -538,7 +539,7 @@ namespace VelmeLia.Core.Services
         {
             return await Task.Run(() =>
             {
-                var a = _db.GetCollection<Pedidos>().IncludeAll(-1)
+                var a = _db.GetCollection<Pedidos>().IncludeAll()
                     .Include(p => p.Cliente)
                     .Include(p => p.FormaPagamento);
 
@@ -596,7 +597,7 @@ namespace VelmeLia.Core.Services
         {
             return await Task.Run(() =>
             {
-                var a = _db.GetCollection<Pedidos>().IncludeAll(-1);
+                var a = _db.GetCollection<Pedidos>().IncludeAll();
 
 
                 IEnumerable<Pedidos> pedidos = new List<Pedidos>();

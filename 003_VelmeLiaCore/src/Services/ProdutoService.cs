@@ -28,7 +28,7 @@ namespace VelmeLia.Core.Services
             {
                 // Also loads each price's company reference so callers can read it without a
                 // second query.
-                return isIncludeAll ? _db.IncludeAll().Include(p => p.Precos[0].Empresa).FindAll().ToList()
+                return isIncludeAll ? _db.IncludeAll().Include(p => p.Precos.Select(pr => pr.Empresa)).FindAll().ToList()
                                     : _db.FindAll().ToList();
             });
         }

@@ -5,6 +5,7 @@ using VelmeLia.Core.Services.Interfaces;
 using LiteDB;
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
@@ -21,7 +22,7 @@ namespace VelmeLia.Core.Services
         private List<T> _dataInternal;
 
         protected LiteDatabase DatabaseService { get; private set; }
-        protected LiteCollection<T> _db => DatabaseService.GetCollection<T>();
+        protected ILiteCollection<T> _db => DatabaseService.GetCollection<T>();
         /// <summary>
         /// Every read hands out deep clones, so callers can edit the returned items without
         /// touching the cached list; reading it is null until something is loaded.
@@ -158,10 +159,8 @@ namespace VelmeLia.Core.Services
 
         public virtual T CreateOrUpdate(T item)
         {
-            if (!_db.Upsert(item))
-            {
-                throw new DataException("Não foi possível inserir ou atualizar esse registro");
-            }
+            // Upsert answers true for an insert and false for an update; both store the item.
+            _db.Upsert(item);
 
             return item;
         }
@@ -182,7 +181,7 @@ namespace VelmeLia.Core.Services
             {
                 DatabaseService.DropCollection(typeof(T).Name);
             }
-            else _db.Delete(predicate);
+            else _db.DeleteMany(predicate);
         }
 
         public virtual void Delete(int id)

@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
+using HttpRequestOptions = VelmeLia.Core.Models.HttpRequestOptions;
 using System.Threading.Tasks;
 
 namespace VelmeLia.Core.Services
@@ -57,8 +58,8 @@ namespace VelmeLia.Core.Services
             // Both branches load routes with their customers, so isIncludeAll makes no difference
             // here.
             return isIncludeAll ?
-                Task.Run(() => _db.IncludeAll().Include(v => v.Rotas[0].Cliente).FindAll().ToList()) :
-                Task.Run(() => _db.IncludeAll().Include(v => v.Rotas[0].Cliente).FindAll().ToList());
+                Task.Run(() => _db.IncludeAll().Include(v => v.Rotas.Select(r => r.Cliente)).FindAll().ToList()) :
+                Task.Run(() => _db.IncludeAll().Include(v => v.Rotas.Select(r => r.Cliente)).FindAll().ToList());
         }
     }
 }

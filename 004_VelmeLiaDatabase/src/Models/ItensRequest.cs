@@ -37,7 +37,7 @@ namespace VelmeLia.Database.Models
             var percDesconto = 0.0;
 
 
-            if (item.TipoAcrescimo == TipoValor.Percentual)
+            if (item.TipoAcrescimo == TipoValor.Porcentagem)
             {
                 // Percent surcharge: 5 on a total of 200 gives 210. Value mode adds the figure
                 // directly.
@@ -49,7 +49,7 @@ namespace VelmeLia.Database.Models
                 total = item.ValorTotal + item.Acrescimo;
             }
 
-            if (item.TipoDesconto == TipoValor.Percentual)
+            if (item.TipoDesconto == TipoValor.Porcentagem)
             {
                 // Despite its name this holds the discount amount: 10 percent of 200 gives 20.
                 percDesconto = (item.Desconto * item.ValorTotal) / 100;
@@ -67,7 +67,7 @@ namespace VelmeLia.Database.Models
             VlrUnitario = item.UnitarioPromo > 0 ? item.UnitarioPromo : item.ValorUnitario;
             // Percentage is sent only in percent mode, otherwise 0, while VlrDesconto always holds
             // the amount.
-            PercDesconto = item.TipoDesconto == TipoValor.Percentual ? item.Desconto : 0; // Envia percentual de desconto
+            PercDesconto = item.TipoDesconto == TipoValor.Porcentagem ? item.Desconto : 0; // Envia percentual de desconto
             VlrDesconto =  percDesconto;
             VlrLiquido = item.ValorLiquido;
             VlrTotal = total;

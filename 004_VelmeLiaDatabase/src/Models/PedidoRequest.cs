@@ -50,7 +50,7 @@ namespace VelmeLia.Database.Models
                 return 0;
             }
 
-            if (tipo == TipoValor.Percentual)
+            if (tipo == TipoValor.Porcentagem)
             {
                 return (valor * pedido.TotalBruto) / 100;
             }

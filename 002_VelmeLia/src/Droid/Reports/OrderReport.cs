@@ -52,7 +52,7 @@ namespace VelmeLia.Droid.Reports
         {
            // Percent is taken of total: 10 percent of 250 gives 25; any other type passes the
            // value through.
-           return  type == TipoValor.Percentual ? (value * total ) / 100 : value;
+           return  type == TipoValor.Porcentagem ? (value * total ) / 100 : value;
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace VelmeLia.Droid.Reports
             var valorConvertidoCampo1 = ConvertPercToValue(tipoDesc, value, pedido.Total);
             // Item Desconto/Acrescimo are always treated as percentages of the item's ValorTotal,
             // whatever the order-level type.
-            var valorConvertidoCampo2 = pedido.Itens.Sum(item => ConvertPercToValue(TipoValor.Percentual, (tipo == "desc" ? item.Desconto : item.Acrescimo), item.ValorTotal)); 
+            var valorConvertidoCampo2 = pedido.Itens.Sum(item => ConvertPercToValue(TipoValor.Porcentagem, (tipo == "desc" ? item.Desconto : item.Acrescimo), item.ValorTotal)); 
 
             // Right-aligned in 8 characters with two decimals, e.g. 25 shows as "   25.00".
             return $"{valorConvertidoCampo1 + valorConvertidoCampo2,8:F}";

@@ -111,7 +111,7 @@ namespace VelmeLia.Droid.Reports
 
             // These four fields are read with .Value, so for such companies each must be set on
             // the order or rendering throws.
-            if(AuthService.Empresa.isTortaro)
+            if(AuthService.Empresa.isMindy)
             {
                 customersDataTable.AddCell(AddCellData("Forma Pagamento", order.MeioPagamento.Value, 3));
                 customersDataTable.AddCell(AddCellData("Estabelecimento", order.Estabelecimento.Value, 3));
@@ -158,7 +158,7 @@ namespace VelmeLia.Droid.Reports
                 if(!hasntInterestOrDiscount)
                 {
                     // Anything other than Dinheiro is shown as a percentage instead of currency.
-                    if(item.TipoDesconto == VelmeLia.Database.Collections.TipoValor.Dinheiro)
+                    if(item.TipoDesconto == VelmeLia.Database.Collections.TipoValor.Valor)
                     {
                         productsTable.AddCell(AddRow($"{item.Desconto.ToString("c")}"));
                     }
@@ -167,7 +167,7 @@ namespace VelmeLia.Droid.Reports
                         productsTable.AddCell(AddRow($"{item.Desconto.ToString()}%"));
                     }
 
-                    if(item.TipoAcrescimo == VelmeLia.Database.Collections.TipoValor.Dinheiro)
+                    if(item.TipoAcrescimo == VelmeLia.Database.Collections.TipoValor.Valor)
                     {
                         productsTable.AddCell(AddRow($"{item.Acrescimo.ToString("c")}"));
                     }

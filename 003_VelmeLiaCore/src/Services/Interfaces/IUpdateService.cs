@@ -1,4 +1,3 @@
-using VelmeLia.Core.Configuration;
 using System.Threading.Tasks;
 
 namespace VelmeLia.Core.Services.Interfaces
