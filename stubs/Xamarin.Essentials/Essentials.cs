@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net.NetworkInformation;
 using System.Reflection;
 using System.Text.Json;
@@ -92,9 +93,12 @@ namespace Xamarin.Essentials
     public static class Connectivity
     {
         /// <summary>
-        /// Internet while the host has a network interface up, as a phone with signal.
+        /// Internet while the host has a network interface up (loopback included, where the
+        /// back-office stand-in answers), as a phone with signal.
         /// </summary>
-        public static NetworkAccess NetworkAccess => NetworkInterface.GetIsNetworkAvailable() ? NetworkAccess.Internet : NetworkAccess.None;
+        public static NetworkAccess NetworkAccess => NetworkInterface.GetAllNetworkInterfaces().Any(i => i.OperationalStatus == OperationalStatus.Up)
+            ? NetworkAccess.Internet
+            : NetworkAccess.None;
     }
 
     public static class VersionTracking

@@ -1,7 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
 using LiteDB;
+using Microsoft.AspNetCore.Builder;
+using VelmeLia.Core.Models;
+using VelmeLia.Server;
 using VelmeLia.Database.Collections;
 using Xunit;
 
@@ -20,6 +25,21 @@ namespace VelmeLia.Tests
             Directory.CreateDirectory(dir);
             Environment.SetEnvironmentVariable("VELMELIA_HOME", dir);
             return dir;
+        }
+
+        /// <summary>
+        /// Starts the back-office stand-in on a free loopback port and points the app's settings
+        /// (back office, CNPJ and CEP lookups) at it.
+        /// </summary>
+        public static async Task<WebApplication> StartBackOffice()
+        {
+            var app = BackOffice.Create("--urls", "http://127.0.0.1:0");
+            await app.StartAsync();
+            var url = app.Urls.First() + "/";
+            Config.WebServiceUrl = url;
+            Config.CnpjServiceUrl = url + "v1/cnpj/";
+            Config.CepServiceUrl = url + "api/1/cep";
+            return app;
         }
 
         public static LiteDatabase NewDatabase() => new LiteDatabase(Path.Combine(NewHome(), "IxtaroDb.db"));

@@ -18,8 +18,6 @@ namespace VelmeLia.Services
         private const string APP_KEY = "YOUR_APP_KEY";
         private const string APP_SECRET = "YOUR_APP_SECRET";
 
-        private const string WS_URL = "https://webmaniabr.com/api/1/cep";
-
         public ConsultaCepService(Core.Services.HttpService httpService)
         {
             _httpService = httpService;
@@ -31,7 +29,7 @@ namespace VelmeLia.Services
         /// </summary>
         public async Task<CepResult> Get(string cep)
         {
-            var urlWithAuthentication = $"{WS_URL}/{cep}/?app_key={APP_KEY}&app_secret={APP_SECRET}";
+            var urlWithAuthentication = $"{Config.CepServiceUrl}/{cep}/?app_key={APP_KEY}&app_secret={APP_SECRET}";
 
             // Other NetworkAccess values, such as constrained or local-only, count as offline
             // here.

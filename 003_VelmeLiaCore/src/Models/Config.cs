@@ -60,6 +60,24 @@ namespace VelmeLia.Core.Models
         }
 
         /// <summary>
+        /// Address of the CNPJ lookup; the CNPJ is appended to it.
+        /// </summary>
+        public static string CnpjServiceUrl
+        {
+            get => Preferences.Get("cnpj_service_url", "https://receitaws.com.br/v1/cnpj/");
+            set => Preferences.Set("cnpj_service_url", value);
+        }
+
+        /// <summary>
+        /// Address of the CEP lookup; "/{cep}/" and the app keys follow it.
+        /// </summary>
+        public static string CepServiceUrl
+        {
+            get => Preferences.Get("cep_service_url", "https://webmaniabr.com/api/1/cep");
+            set => Preferences.Set("cep_service_url", value);
+        }
+
+        /// <summary>
         /// The default DateTime (year 1 January 1) means "never synced". A query filtered on this
         /// date then covers all records.
         /// </summary>

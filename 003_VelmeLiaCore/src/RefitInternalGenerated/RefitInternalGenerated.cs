@@ -357,7 +357,7 @@ namespace VelmeLia.Core.Services
 
         public async Task<CnpjResult> ConsultaCNPJ(string cnpj)
         {
-            var url = $"https://receitaws.com.br/v1/cnpj/{cnpj}";
+            var url = $"{Config.CnpjServiceUrl}{cnpj}";
             // The tax ID lookup needs internet and throws NotInternetConnectionException without
             // it. The cnpj value goes into the URL as given.
             if (Connectivity.NetworkAccess == NetworkAccess.Internet)
@@ -498,7 +498,7 @@ namespace VelmeLia.Core.Services
                 BaseAddress = new Uri(url)
             };
 
-            var api = RestService.For<T>(client);
+            var api = RestService.For<T>(client, new RefitSettings(new NewtonsoftJsonContentSerializer()));
             return new CommunicationRequest<T>(api);
         }
         

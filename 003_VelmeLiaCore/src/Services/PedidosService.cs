@@ -742,7 +742,9 @@ namespace VelmeLia.Core.Services
                 pedido.Itens = item.Itens.Select(i => new Itens()
                 {
                     Id = i.Item,
-                    Produto = new Produtos
+                    // The stored product is taken, so the stock update below works on its prices
+                    // and does not overwrite it with an empty one.
+                    Produto = _db.GetCollection<Produtos>().FindById(i.Codigo) ?? new Produtos
                     {
                         Id = i.Codigo
                     },
@@ -827,7 +829,9 @@ namespace VelmeLia.Core.Services
                 pedidos.Itens = pedido.Itens.Select(i => new Itens()
                 {
                     Id = i.Item,
-                    Produto = new Produtos
+                    // The stored product is taken, so the stock update below works on its prices
+                    // and does not overwrite it with an empty one.
+                    Produto = _db.GetCollection<Produtos>().FindById(i.Codigo) ?? new Produtos
                     {
                         Id = i.Codigo
                     },

@@ -49,8 +49,8 @@ namespace VelmeLia.Core.Services
         {
             // An idCliente or idPagamento of zero or less skips that filter entirely.
             return List(p => p.Filiais.Contains(AuthService.Empresa.Id)
-                && (idCliente > 0 ? (p.Clientes.Count == 0 || p.Clientes.Contains(idCliente)) : true) // 0 Busca para todos os Cliente, usado na Dashboard.
-                && (idPagamento > 0 ? (p.FormasPagamentos.Count == 0 || p.FormasPagamentos.Contains(idPagamento)) : true));
+                && (idCliente <= 0 || p.Clientes.Count == 0 || p.Clientes.Contains(idCliente)) // 0 Busca para todos os Cliente, usado na Dashboard.
+                && (idPagamento <= 0 || p.FormasPagamentos.Count == 0 || p.FormasPagamentos.Contains(idPagamento)));
         }
     }
 }
