@@ -101,6 +101,23 @@ namespace Xamarin.Essentials
             : NetworkAccess.None;
     }
 
+    public static class MainThread
+    {
+        public static bool IsMainThread => Android.OS.Looper.MyLooper() == Android.OS.Looper.MainLooper;
+
+        public static void BeginInvokeOnMainThread(Action action)
+        {
+            if (IsMainThread)
+            {
+                action();
+            }
+            else
+            {
+                new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(action);
+            }
+        }
+    }
+
     public static class VersionTracking
     {
         private static Version AppVersion => (Assembly.GetEntryAssembly() ?? typeof(VersionTracking).Assembly).GetName().Version;

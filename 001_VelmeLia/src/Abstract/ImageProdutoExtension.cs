@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using VelmeLia.Database.Models;
-using VelmeLia.Utils.FileManagerUtil;
+using static VelmeLia.Utils.FileManagerUtil;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

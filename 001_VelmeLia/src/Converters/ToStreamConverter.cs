@@ -2,7 +2,7 @@ using FFImageLoading.Forms;
 using System;
 using System.Globalization;
 using Xamarin.Forms;
-using VelmeLia.Utils.FileManagerUtil;
+using static VelmeLia.Utils.FileManagerUtil;
 using System.IO;
 
 namespace VelmeLia.Converters

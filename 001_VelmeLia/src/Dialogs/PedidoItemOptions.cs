@@ -5,7 +5,7 @@ using VelmeLia.Core.Helpers;
 using VelmeLia.Core.Models;
 using VelmeLia.Core.Services;
 using VelmeLia.Database.Collections;
-using VelmeLia.Utils.FileManagerUtil;
+using static VelmeLia.Utils.FileManagerUtil;
 using VelmeLia.Views;
 using System;
 using System.IO;

@@ -22,7 +22,7 @@ namespace VelmeLia.Services
         /// </summary>
         protected override DateTime LastSync { get => Config.LastSyncProduto;  set => Config.LastSyncProduto = value;}
 
-        public ProdutosService(LiteDatabase db, HttpService httpService, EmpresaService empresaService) : base(db, httpService)
+        public ProdutosService(LiteDatabase db, Core.Services.HttpService httpService, EmpresaService empresaService) : base(db, httpService)
         {
             _empresaService = empresaService;
         }
@@ -34,7 +34,7 @@ namespace VelmeLia.Services
                 if (!isIncludeAll)
                     return _db.FindAll().ToList();
                 else
-                    return _db.IncludeAll().Include(p => p.Precos[0].Empresa).FindAll().ToList();
+                    return _db.IncludeAll().Include(p => p.Precos.Select(pr => pr.Empresa)).FindAll().ToList();
             });
            
         }

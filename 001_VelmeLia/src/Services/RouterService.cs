@@ -15,10 +15,10 @@ namespace VelmeLia.Services
     public class RouterService : IRouterService
     {
         INavigationService _navigationService;
-        PedidosService _pedidosService;
+        Core.Services.PedidosService _pedidosService;
 
         public RouterService(INavigationService navigationService,
-            PedidosService pedidosService)
+            Core.Services.PedidosService pedidosService)
         {
             _navigationService = navigationService;
             _pedidosService = pedidosService;

@@ -3,6 +3,9 @@ using System;
 using System.IO;
 using Xamarin.Essentials;
 
+// Also served through DependencyService, where FileManagerUtil and Settings look it up.
+[assembly: Xamarin.Forms.Dependency(typeof(VelmeLia.Droid.FileManager))]
+
 namespace VelmeLia.Droid
 {
     /// <summary>

@@ -28,7 +28,6 @@ using VelmeLia.Core.Reports;
 using VelmeLia.Core.Interfaces;
 using Plugin.InputKit;
 using System.Diagnostics;
-using PrismAppBase;
 using System.Linq;
 using VelmeLia.Renders;
 using Android.Bluetooth;
@@ -61,6 +60,7 @@ namespace VelmeLia.Droid
 
             // Essentials needs the activity before any of its calls or permission requests.
             Xamarin.Essentials.Platform.Init(this, bundle);
+            CrossCurrentActivity.Current.Init(this, bundle);
 
             // Runtime permissions start at API 23. Both requests use code 0, and their results
             // arrive in OnRequestPermissionsResult.

@@ -12,7 +12,7 @@ using VelmeLia.Core.Services;
 using VelmeLia.Database.Collections;
 using VelmeLia.Interfaces;
 using Xamarin.Essentials;
-using Color = iTextSharp.text.Color;
+using Color = iTextSharp.text.BaseColor;
 using Environment = Android.OS.Environment;
 using Font = iTextSharp.text.Font;
 using Image = iTextSharp.text.Image;
@@ -112,8 +112,8 @@ namespace VelmeLia.Droid.Reports
             // zeroed so they don't double the outer grid lines.
             var tableRight = new PdfPTable(1);
 
-            tableRight.DefaultCell.BorderColorRight = Color.WHITE;
-            tableRight.DefaultCell.BorderColorLeft = Color.WHITE;
+            tableRight.DefaultCell.BorderColorRight = Color.White;
+            tableRight.DefaultCell.BorderColorLeft = Color.White;
             tableRight.DefaultCell.Padding = 0F;
             var col1 = AddCellData("", "(-) Desc. Abatimento", 0, 13);
             col1.BorderWidth = 0;
@@ -192,7 +192,7 @@ namespace VelmeLia.Droid.Reports
             string outputFile = path + $"{new Random().Next().ToString()}.pdf";
             var reader = new PdfReader(path);
             var page1 = reader.GetPageN(1);
-            page1.Put(PdfName.ROTATE, new PdfNumber(90));
+            page1.Put(PdfName.Rotate, new PdfNumber(90));
 
             var fs = new FileStream(outputFile, FileMode.Create, FileAccess.Write, FileShare.None);
             PdfStamper stamper = new PdfStamper(reader, fs);
@@ -317,7 +317,7 @@ namespace VelmeLia.Droid.Reports
             barcode.X = 2;
             barcode.BarHeight = 60;
 
-            var barcodeImage = new PdfPCell(barcode.CreateImageWithBarcode(writer.DirectContent, Color.BLACK, Color.GRAY));
+            var barcodeImage = new PdfPCell(barcode.CreateImageWithBarcode(writer.DirectContent, Color.Black, Color.Gray));
             
             if (colSpan > 0)
             {

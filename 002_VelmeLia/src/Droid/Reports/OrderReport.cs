@@ -19,7 +19,7 @@ namespace VelmeLia.Droid.Reports
     /// <summary>
     /// Builds the order quote PDF at a fixed 440-point width for thermal printers.
     /// </summary>
-    public class OrderReport : IReportGeneration
+    public class OrderReport
     {
         /// <summary>
         /// Combines with the storage root; an absolute filename makes Path.Combine return it
@@ -81,7 +81,7 @@ namespace VelmeLia.Droid.Reports
 
             var chunk = new Chunk(text, font);
             // Fill plus a 0.1-point stroke thickens glyphs so they print darker on thermal paper.
-            chunk.SetTextRenderMode(PdfContentByte.TEXT_RENDER_MODE_FILL_STROKE, 0.1f, Color.DARK_GRAY);
+            chunk.SetTextRenderMode(PdfContentByte.TEXT_RENDER_MODE_FILL_STROKE, 0.1f, BaseColor.DarkGray);
             var format = new Paragraph(chunk);
 
             return format;
@@ -113,8 +113,8 @@ namespace VelmeLia.Droid.Reports
             var chunkLeft = new Chunk(textLeft);
             var chunkRight = new Chunk(textRight);
 
-            chunkLeft.SetTextRenderMode(PdfContentByte.TEXT_RENDER_MODE_FILL_STROKE, 0.1f, Color.DARK_GRAY);
-            chunkRight.SetTextRenderMode(PdfContentByte.TEXT_RENDER_MODE_FILL_STROKE, 0.1f, Color.BLACK);
+            chunkLeft.SetTextRenderMode(PdfContentByte.TEXT_RENDER_MODE_FILL_STROKE, 0.1f, BaseColor.DarkGray);
+            chunkRight.SetTextRenderMode(PdfContentByte.TEXT_RENDER_MODE_FILL_STROKE, 0.1f, BaseColor.Black);
 
             p.Add(chunkLeft);
             p.Add(glue);
@@ -155,13 +155,13 @@ namespace VelmeLia.Droid.Reports
 
             var titleFormat = new Paragraph($"Orçamento", font);
             titleFormat.SpacingAfter = 9f;
-            titleFormat.Alignment = Paragraph.ALIGN_CENTER;
+            titleFormat.Alignment = Element.ALIGN_CENTER;
             columnText.AddElement(AddElementCell(titleFormat));
 
 
             // Order id is zero padded to seven digits, e.g. 42 becomes 0000042.
             var titleOrderNumber = new Paragraph("Nº pedido: " + order.Id.ToString().PadLeft(7, '0'), font);
-            titleOrderNumber.Alignment = Paragraph.ALIGN_CENTER;
+            titleOrderNumber.Alignment = Element.ALIGN_CENTER;
             titleOrderNumber.SpacingAfter = 9f;
             columnText.AddElement(AddElementCell(titleOrderNumber));
 
@@ -172,7 +172,7 @@ namespace VelmeLia.Droid.Reports
 
             // "hh" is the 12-hour clock with no AM/PM marker.
             var titleCreationDate = new Paragraph("Pedido criado em: " + order.DataLancamento.ToString("dd/MM/yyyy hh:mm"), fontCenter);
-            titleCreationDate.Alignment = Paragraph.ALIGN_CENTER;
+            titleCreationDate.Alignment = Element.ALIGN_CENTER;
             titleCreationDate.SpacingAfter = 9f;
             columnText.AddElement(AddElementCell(titleCreationDate));
 
@@ -191,7 +191,7 @@ namespace VelmeLia.Droid.Reports
             columnText.AddElement(AddElementCell(TextWriter("\n")));
 
             // One separator instance is reused; element order here sets printed order.
-            var separator = new LineSeparator(2f, 98f, Color.BLACK, Element.ALIGN_LEFT, 1);
+            var separator = new LineSeparator(2f, 98f, BaseColor.Black, Element.ALIGN_LEFT, 1);
             columnText.AddElement(AddElementCell(separator));
             columnText.AddElement(AddElementCell(TextWriter("\n")));
 
@@ -280,14 +280,14 @@ namespace VelmeLia.Droid.Reports
             columnText.AddElement(AddElementCell(TextWriter("\n")));
             columnText.AddElement(AddElementCell(TextWriter("\n")));
 
-            columnText.AddElement(AddElementCell(new LineSeparator(2f, 70, Color.BLACK, Element.ALIGN_CENTER, 1)));
+            columnText.AddElement(AddElementCell(new LineSeparator(2f, 70, BaseColor.Black, Element.ALIGN_CENTER, 1)));
             var signatureTitle = new Paragraph("Assinatura", fontCenter);
-            signatureTitle.Alignment = Paragraph.ALIGN_CENTER;
+            signatureTitle.Alignment = Element.ALIGN_CENTER;
             columnText.AddElement(AddElementCell(signatureTitle));
             columnText.AddElement(AddElementCell(TextWriter("\n")));
 
             var titleFooter = new Paragraph("Emitido por VelmeLia\nwww.fornecedor.example", fontCenter);
-            titleFooter.Alignment = Paragraph.ALIGN_CENTER;
+            titleFooter.Alignment = Element.ALIGN_CENTER;
             columnText.AddElement(AddElementCell(titleFooter));
 
             columnText.AddElement(AddElementCell(TextWriter("\n")));
@@ -391,7 +391,7 @@ namespace VelmeLia.Droid.Reports
                 font.SetStyle(Font.BOLD);
 
             var chunk = new Chunk(text, font);
-            chunk.SetTextRenderMode(PdfContentByte.TEXT_RENDER_MODE_FILL_STROKE, 0.1f, Color.DARK_GRAY);
+            chunk.SetTextRenderMode(PdfContentByte.TEXT_RENDER_MODE_FILL_STROKE, 0.1f, BaseColor.DarkGray);
             cell.AddElement(chunk);       
 
             cell.Border = 0;

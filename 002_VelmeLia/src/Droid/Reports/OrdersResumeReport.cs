@@ -16,7 +16,7 @@ using VelmeLia.Core.Services;
 using VelmeLia.Database.Collections;
 using VelmeLia.Interfaces;
 using Xamarin.Essentials;
-using Color = iTextSharp.text.Color;
+using Color = iTextSharp.text.BaseColor;
 using Environment = Android.OS.Environment;
 using Font = iTextSharp.text.Font;
 using Image = iTextSharp.text.Image;
@@ -91,7 +91,7 @@ namespace VelmeLia.Droid.Reports
                 f.SetStyle(Font.BOLD);
             }
             var c = new Chunk(text, f);
-            c.SetTextRenderMode(PdfContentByte.TEXT_RENDER_MODE_FILL_STROKE, 0.10f, Color.DARK_GRAY);
+            c.SetTextRenderMode(PdfContentByte.TEXT_RENDER_MODE_FILL_STROKE, 0.10f, Color.DarkGray);
             return new Paragraph(c);
 
         }
@@ -119,8 +119,8 @@ namespace VelmeLia.Droid.Reports
             p1.Alignment = Element.ALIGN_RIGHT;
             var t1 = new Chunk(textLeft);
             var t2 = new Chunk(textRight);
-            t1.SetTextRenderMode(PdfContentByte.TEXT_RENDER_MODE_FILL_STROKE, 0.10f, Color.DARK_GRAY);
-            t2.SetTextRenderMode(PdfContentByte.TEXT_RENDER_MODE_FILL_STROKE, 0.10f, Color.BLACK);
+            t1.SetTextRenderMode(PdfContentByte.TEXT_RENDER_MODE_FILL_STROKE, 0.10f, Color.DarkGray);
+            t2.SetTextRenderMode(PdfContentByte.TEXT_RENDER_MODE_FILL_STROKE, 0.10f, Color.Black);
             p.Add(t1);
             p.Add(c1);
             p.Add(t2);
@@ -173,7 +173,7 @@ namespace VelmeLia.Droid.Reports
             p2.SpacingAfter = 9;
             ct.AddElement(AddElementCell(p2));
 
-            LineSeparator l = new LineSeparator(2, 98, Color.BLACK, Element.ALIGN_LEFT, 1);
+            LineSeparator l = new LineSeparator(2, 98, Color.Black, Element.ALIGN_LEFT, 1);
             ct.AddElement(AddElementCell(l));
 
             //spaces
@@ -331,7 +331,7 @@ namespace VelmeLia.Droid.Reports
                 f.SetStyle(Font.BOLD);
             }
             var c = new Chunk(text, f);
-            c.SetTextRenderMode(PdfContentByte.TEXT_RENDER_MODE_FILL_STROKE, 0.10f, Color.DARK_GRAY);
+            c.SetTextRenderMode(PdfContentByte.TEXT_RENDER_MODE_FILL_STROKE, 0.10f, Color.DarkGray);
 
             cell.AddElement(c);
             cell.Border = Rectangle.NO_BORDER;

@@ -1,0 +1,74 @@
+using System.IO;
+using Acr.UserDialogs;
+using LiteDB;
+using Prism;
+using Prism.DryIoc;
+using Prism.Ioc;
+using VelmeLia.Core.Services;
+using VelmeLia.Core.Services.Interfaces;
+using VelmeLia.Interfaces;
+using VelmeLia.Services;
+using VelmeLia.Views;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using PedidosService = VelmeLia.Core.Services.PedidosService;
+using HttpService = VelmeLia.Core.Services.HttpService;
+
+namespace VelmeLia
+{
+    /// <summary>
+    /// The Prism application: opens the local database, registers the services and pages, and
+    /// starts on the Welcome page.
+    /// </summary>
+    public partial class App : PrismApplication
+    {
+        public App(IPlatformInitializer initializer) : base(initializer)
+        {
+        }
+
+        protected override async void OnInitialized()
+        {
+            InitializeComponent();
+
+            await NavigationService.NavigateAsync("/NavigationPage/WelcomePage");
+        }
+
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            // The file Settings backs up and restores.
+            containerRegistry.RegisterInstance(new LiteDatabase(Path.Combine(FileSystem.AppDataDirectory, "IxtaroDb.db")));
+            containerRegistry.RegisterInstance(UserDialogs.Instance);
+
+            containerRegistry.RegisterSingleton<HttpService>();
+            containerRegistry.RegisterSingleton<ICommunicationServices, CommunicationServices>();
+            containerRegistry.RegisterSingleton<IDataService, DataService>();
+            containerRegistry.RegisterSingleton<IUpdateService, UpdaterService>();
+            containerRegistry.RegisterSingleton<IPromocaoService, PromocaoService>();
+            containerRegistry.RegisterSingleton<IRotaService, RotaService>();
+            containerRegistry.Register<IRouterService, RouterService>();
+
+            // The services keep the current order and their cached lists, so every page shares
+            // one of each.
+            containerRegistry.RegisterSingleton<PedidosService>();
+            containerRegistry.RegisterSingleton<VendedoresService>();
+            containerRegistry.RegisterSingleton<EmpresaService>();
+            containerRegistry.RegisterSingleton<ClientesService>();
+            containerRegistry.RegisterSingleton<CidadesServices>();
+            containerRegistry.RegisterSingleton<FormasPagamentoService>();
+            containerRegistry.RegisterSingleton<BancoService>();
+            containerRegistry.RegisterSingleton<GoalService>();
+            containerRegistry.RegisterSingleton<AlertService>();
+            containerRegistry.RegisterSingleton<LoginService>();
+            containerRegistry.RegisterSingleton<MigrationService>();
+            containerRegistry.RegisterSingleton<ProdutosService>();
+            containerRegistry.RegisterSingleton<NovoPedidoService>();
+            containerRegistry.RegisterSingleton<ErrorService>();
+            containerRegistry.RegisterSingleton<PrinterService>();
+            containerRegistry.Register<PesquisaService>();
+
+            containerRegistry.RegisterForNavigation<NavigationPage>();
+            containerRegistry.RegisterForNavigation<WelcomePage>();
+            containerRegistry.RegisterForNavigation<SettingsPage>();
+        }
+    }
+}
