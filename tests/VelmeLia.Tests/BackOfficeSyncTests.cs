@@ -71,11 +71,15 @@ namespace VelmeLia.Tests
         }
 
         [Fact]
-        public async Task Sync_loads_terms_banks_promotions_clients_goal_and_routes()
+        public async Task Sync_loads_products_orders_terms_banks_promotions_clients_goal_and_routes()
         {
             await Login();
-            var updater = new UpdaterService();
             var pedidos = new PedidosService(_db, _http);
+            var produtos = new VelmeLia.Services.ProdutosService(_db, _http, new EmpresaService(_http, _db, null));
+            Assert.NotEmpty(await produtos.UpdateDataLocal());
+            Assert.Contains(await produtos.Get(true), p => p.Id == 1001 && p.Precos.Any(pr => pr.Empresa.Nome != null));
+            Assert.DoesNotContain(await produtos.Get(), p => p.Id == 1007);
+            var updater = new UpdaterService();
             var clientes = new ClientesService(_db, pedidos, _http, _communication);
             var promocoes = new PromocaoService(_db, _communication);
 
@@ -83,6 +87,9 @@ namespace VelmeLia.Tests
             Assert.Equal(2, (await new BancoService(_db, _http).UpdateDataLocal()).Count);
             await updater.Run(promocoes);
             await updater.Run(clientes);
+            Assert.True(await pedidos.SyncPedidos());
+            Assert.Single(pedidos.Get(p => p.SystemId == 5001));
+            Assert.Empty(pedidos.Get(p => p.SystemId == 5002));
             var goals = new GoalService(_db, _communication);
             await goals.CachedData();
 
@@ -154,13 +161,15 @@ namespace VelmeLia.Tests
         }
 
         [Fact]
-        public async Task Cnpj_lookup_answers_from_the_configured_address()
+        public async Task Cnpj_and_cep_lookups_answer_from_the_configured_addresses()
         {
             var clientes = new ClientesService(_db, new PedidosService(_db, _http), _http, _communication);
 
             var cnpj = await clientes.ConsultaCNPJ("77889900000166");
+            var cep = await new VelmeLia.Services.ConsultaCepService(_http).Get("01310100");
 
             Assert.StartsWith("COMERCIAL NOVA ERA", cnpj.Nome);
+            Assert.Equal("SP", cep.Uf);
         }
     }
 }

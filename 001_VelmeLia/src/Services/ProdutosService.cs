@@ -129,7 +129,7 @@ namespace VelmeLia.Services
             {
                 // Only products with a positive sale price for the current company are returned; a
                 // product with no matching price is hidden.
-                return collection.Find(p => p.Precos.Exists(pr => pr.Empresa.Id == AuthService.Empresa.Id && pr.PrecoVenda > 0)).ToList();
+                return collection.FindAll().Where(p => p.Precos.Exists(pr => pr.Empresa.Id == AuthService.Empresa.Id && pr.PrecoVenda > 0)).ToList();
             });
         }
     }
