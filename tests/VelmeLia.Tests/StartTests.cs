@@ -17,6 +17,8 @@ namespace VelmeLia.Tests
             {
                 Assert.IsType<WelcomePageViewModel>(page.BindingContext);
                 Assert.NotNull(((Xamarin.Forms.Image)page.FindByName("img")).Source);
+                // The platform's file manager reaches the code that looks it up in DependencyService.
+                Assert.NotNull(VelmeLia.Utils.FileManagerUtil.FileManager);
             }
         }
     }
