@@ -298,8 +298,7 @@ namespace Prism.Logging
 namespace Prism.AppModel
 {
     /// <summary>
-    /// Implemented by a page or view model that wants to hear when the app sleeps and resumes;
-    /// PrismApplication calls it on the page on screen.
+    /// Implemented by a page or view model that wants to hear when the app sleeps and resumes.
     /// </summary>
     public interface IApplicationLifecycleAware
     {

@@ -1,8 +1,5 @@
 // Stand-in for Prism.DryIoc.Forms (Prism.DryIoc.PrismApplication): not the real library.
 using System.Collections.Generic;
-using System.Linq;
-using Prism.AppModel;
-using Prism.Common;
 using Prism.Ioc;
 using Prism.Navigation;
 using Xamarin.Forms;
@@ -43,33 +40,5 @@ namespace Prism.DryIoc
         protected abstract void RegisterTypes(IContainerRegistry containerRegistry);
 
         protected abstract void OnInitialized();
-
-        protected override void OnSleep()
-        {
-            base.OnSleep();
-            foreach (var page in ShownPages())
-            {
-                PageUtilities.InvokeViewAndViewModelAction<IApplicationLifecycleAware>(page, aware => aware.OnSleep());
-            }
-        }
-
-        protected override void OnResume()
-        {
-            base.OnResume();
-            foreach (var page in ShownPages())
-            {
-                PageUtilities.InvokeViewAndViewModelAction<IApplicationLifecycleAware>(page, aware => aware.OnResume());
-            }
-        }
-
-        List<Page> ShownPages()
-        {
-            var main = MainPage;
-            if (main == null)
-            {
-                return new List<Page>();
-            }
-            return PageUtilities.ShownPages(main.Navigation.ModalStack.LastOrDefault() ?? main);
-        }
     }
 }
