@@ -69,6 +69,14 @@ namespace VelmeLia
             containerRegistry.RegisterForNavigation<NavigationPage>();
             containerRegistry.RegisterForNavigation<WelcomePage>();
             containerRegistry.RegisterForNavigation<SettingsPage>();
+            containerRegistry.RegisterForNavigation<LoginPage>();
+            containerRegistry.RegisterForNavigation<MainPage>();
+            containerRegistry.RegisterForNavigation<MenuPage>();
+            containerRegistry.RegisterForNavigation<PedidosPage>();
+            containerRegistry.RegisterForNavigation<PromocaoPage>();
+            containerRegistry.RegisterForNavigation<PromocaoDetailsPage>();
+            containerRegistry.RegisterForNavigation<SincronizacaoPage>();
+            containerRegistry.RegisterForNavigation<ConfigurarVendasPage>();
         }
     }
 }

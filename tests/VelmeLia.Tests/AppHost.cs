@@ -53,6 +53,58 @@ namespace VelmeLia.Tests
             return shown.Task.WaitAsync(TimeSpan.FromSeconds(30));
         }
 
+        /// <summary>
+        /// Runs the action on the main loop, as a touch would, and waits for it to return.
+        /// </summary>
+        public static Task<T> OnLoop<T>(Func<T> action)
+        {
+            var done = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
+            new Handler(Looper.MainLooper).Post(() =>
+            {
+                try
+                {
+                    done.SetResult(action());
+                }
+                catch (Exception e)
+                {
+                    done.SetException(e);
+                }
+            });
+            return done.Task;
+        }
+
+        public static Task OnLoop(Action action) => OnLoop(() =>
+        {
+            action();
+            return true;
+        });
+
+        /// <summary>
+        /// Runs the action on the main loop and waits until the page of type TPage is on screen.
+        /// </summary>
+        public static async Task<TPage> Show<TPage>(Action action) where TPage : Page
+        {
+            var shown = WaitFor<TPage>();
+            await OnLoop(action);
+            return await shown;
+        }
+
+        /// <summary>
+        /// Waits, up to 30 s, until the condition (checked on the main loop) holds.
+        /// </summary>
+        public static async Task Until(Func<bool> condition)
+        {
+            var limit = DateTime.UtcNow.AddSeconds(30);
+            while (!await OnLoop(condition))
+            {
+                if (DateTime.UtcNow > limit)
+                {
+                    throw new TimeoutException("The condition did not hold within 30 s");
+                }
+                await Task.Delay(50);
+            }
+        }
+
         public void Dispose()
         {
             Looper.MainLooper.Quit();

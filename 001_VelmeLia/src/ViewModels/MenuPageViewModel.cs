@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using Prism;
 using Prism.Commands;
 using Prism.Navigation;
 using Prism.Navigation.TabbedPages;

@@ -6,7 +6,7 @@ using Prism;
 using Prism.Commands;
 using Prism.Mvvm;
 using Prism.Navigation;
-using VelmeLia.Core.Common;
+using PedidosService = VelmeLia.Core.Services.PedidosService;
 using VelmeLia.Core.Services;
 using VelmeLia.Database.Collections;
 using VelmeLia.Interfaces;

@@ -89,8 +89,13 @@ namespace VelmeLia.ViewModels
         }
 
 
+        /// <summary>
+        /// The tab shows the active promotions each time it comes on screen.
+        /// </summary>
         private void OnLoadPage()
         {
+            Promocoes = _promocaoService.PromocoesAtivas(_clienteFilter, _formaPagamentoFilter).OrderBy(p => p.IsAtivo).ToList();
+            IsLoading = false;
         }
     }
 }

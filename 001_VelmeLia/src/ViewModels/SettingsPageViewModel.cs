@@ -69,7 +69,7 @@ namespace VelmeLia.ViewModels
         /// </summary>
         private async void LimparVendedores() {
             _dialogs.ShowLoading("Limpando cache dos vendedores...");
-            _liteDatabase.DropCollection("Vendedores");
+            _liteDatabase.DropCollection("Vendedor");
             Config.LastSyncVendedor = default;
             _dialogs.HideLoading();
 

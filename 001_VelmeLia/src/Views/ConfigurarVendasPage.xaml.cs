@@ -3,7 +3,6 @@ namespace VelmeLia.Views
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
-    [XamlFilePath("Views\\ConfigurarVendasPage.xaml")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ConfigurarVendasPage : ContentPage
     {
