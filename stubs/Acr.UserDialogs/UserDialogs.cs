@@ -61,6 +61,12 @@ namespace Acr.UserDialogs
             Activity = activity ?? throw new ArgumentNullException(nameof(activity));
         }
 
+        /// <summary>
+        /// Whether a loading indicator (ShowLoading or Loading) is on screen; a test or a run waits
+        /// for it to close before the next touch, as a user would.
+        /// </summary>
+        public static bool IsLoadingShowing => LoadingIndicator.Showing > 0;
+
         public static IUserDialogs Instance
         {
             get
@@ -196,6 +202,8 @@ namespace Acr.UserDialogs
     /// </summary>
     sealed class LoadingIndicator : IProgressDialog
     {
+        static int _showingCount;
+
         readonly object _sync = new object();
         bool _showing;
 
@@ -203,6 +211,11 @@ namespace Acr.UserDialogs
         {
             Title = title;
         }
+
+        /// <summary>
+        /// How many indicators are showing.
+        /// </summary>
+        public static int Showing => Volatile.Read(ref _showingCount);
 
         public string Title { get; set; }
 
@@ -226,6 +239,7 @@ namespace Acr.UserDialogs
                     return;
                 }
                 _showing = true;
+                Interlocked.Increment(ref _showingCount);
             }
             Console.WriteLine("[loading] " + (Title ?? string.Empty));
         }
@@ -239,6 +253,7 @@ namespace Acr.UserDialogs
                     return;
                 }
                 _showing = false;
+                Interlocked.Decrement(ref _showingCount);
             }
             Console.WriteLine("[loading done] " + (Title ?? string.Empty));
         }

@@ -18,6 +18,7 @@ namespace Android.OS
         readonly object _sync = new object();
         readonly List<(long Due, Action Action)> _queue = new List<(long Due, Action Action)>();
         bool _quitting;
+        bool _running;
 
         Looper()
         {
@@ -76,6 +77,22 @@ namespace Android.OS
             }
         }
 
+        /// <summary>
+        /// True while no message runs and none is queued, delayed ones included (Android's
+        /// MessageQueue.isIdle counts only those due). Safe from any thread: a test or a run asks it
+        /// to know when the app has settled.
+        /// </summary>
+        public bool IsIdle
+        {
+            get
+            {
+                lock (_sync)
+                {
+                    return !_running && _queue.Count == 0;
+                }
+            }
+        }
+
         internal bool HasQuit
         {
             get
@@ -128,6 +145,7 @@ namespace Android.OS
         {
             lock (_sync)
             {
+                _running = false;
                 while (true)
                 {
                     if (_quitting)
@@ -141,6 +159,7 @@ namespace Android.OS
                         {
                             var action = _queue[0].Action;
                             _queue.RemoveAt(0);
+                            _running = true;
                             return action;
                         }
                         Monitor.Wait(_sync, (int)Math.Min(wait, int.MaxValue));
