@@ -332,7 +332,10 @@ namespace Launcher
             {
                 return;
             }
-            var picker = screen.Descendants().Where(n => n.Element is Picker && Named(n, title)).Select(n => (Picker)n.Element).FirstOrDefault();
+            // A picker without a title or name is found by the label just before it.
+            var nodes = screen.Descendants().ToList();
+            var picker = nodes.Where((n, i) => n.Element is Picker && (Named(n, title) || (i > 0 && nodes[i - 1].Kind == "label" && nodes[i - 1].ShowsItself(title))))
+                .Select(n => (Picker)n.Element).FirstOrDefault();
             int index = picker == null ? -1 : picker.Items.ToList().FindIndex(i => Screen.Same(i, choice));
             if (picker == null)
             {

@@ -112,6 +112,7 @@ namespace Prism.Navigation
                 {
                     popped = navigationPage.CurrentPage;
                     var left = PageUtilities.ShownPages(popped);
+                    PageUtilities.MarkServicePop(popped);
                     await navigationPage.PopAsync(true);
                     PageUtilities.OnNavigatedFrom(left, navigationParameters);
                     PageUtilities.DestroyPage(popped);

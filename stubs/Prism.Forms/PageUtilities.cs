@@ -17,6 +17,8 @@ namespace Prism.Common
     public static class PageUtilities
     {
         static readonly ConditionalWeakTable<TabbedPage, TabState> _tabs = new ConditionalWeakTable<TabbedPage, TabState>();
+        static readonly ConditionalWeakTable<NavigationPage, object> _watched = new ConditionalWeakTable<NavigationPage, object>();
+        static readonly ConditionalWeakTable<Page, object> _servicePops = new ConditionalWeakTable<Page, object>();
 
         sealed class TabState
         {
@@ -188,7 +190,36 @@ namespace Prism.Common
                 {
                     ConfigurePage(child);
                 }
+                if (!_watched.TryGetValue(navigationPage, out _))
+                {
+                    _watched.Add(navigationPage, new object());
+                    navigationPage.Popped += OnPopped;
+                }
             }
+        }
+
+        /// <summary>
+        /// A page the navigation service pops itself; any other pop is the device's Back key.
+        /// </summary>
+        internal static void MarkServicePop(Page page)
+        {
+            _servicePops.AddOrUpdate(page, new object());
+        }
+
+        /// <summary>
+        /// The Back key popped a page: it gets OnNavigatedFrom and is destroyed, and the page shown
+        /// again gets OnNavigatedTo, both with NavigationMode.Back.
+        /// </summary>
+        static void OnPopped(object sender, NavigationEventArgs e)
+        {
+            if (_servicePops.Remove(e.Page))
+            {
+                return;
+            }
+            var parameters = NavigationParameters.CopyOf(null, NavigationMode.Back);
+            OnNavigatedFrom(ShownPages(e.Page), parameters);
+            DestroyPage(e.Page);
+            OnNavigatedTo(ShownPages(((NavigationPage)sender).CurrentPage), parameters);
         }
 
         /// <summary>
