@@ -9,8 +9,8 @@ using Xamarin.Essentials;
 namespace VelmeLia.Droid
 {
     /// <summary>
-    /// All file names are relative to the personal folder, the app's internal files directory on
-    /// Android.
+    /// All file names are relative to the app's internal files directory (on Android also the
+    /// personal folder; off a phone .NET gives no personal folder, so the app data folder is named).
     /// </summary>
     public class FileManager : IFileManager
     {
@@ -18,12 +18,12 @@ namespace VelmeLia.Droid
 
         public string PathPersonalFolder()
         {
-            return System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+            return FileSystem.AppDataDirectory;
         }
 
         public void SaveFile(string filename, byte[] data)
         {
-            string internalFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+            string internalFolder = FileSystem.AppDataDirectory;
             string path = filename;
             // Replaces any existing file of that name.
             System.IO.File.WriteAllBytes(System.IO.Path.Combine(internalFolder, path), data);
@@ -31,7 +31,7 @@ namespace VelmeLia.Droid
 
         public byte[] GetFile(string filename)
         {
-            string internalFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+            string internalFolder = FileSystem.AppDataDirectory;
             string path = filename;
             // Throws when the file is missing, so call IsFileExist first.
             return System.IO.File.ReadAllBytes(System.IO.Path.Combine(internalFolder, path));
@@ -39,7 +39,7 @@ namespace VelmeLia.Droid
 
         public void DeleteFile(string filename)
         {
-            string internalFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+            string internalFolder = FileSystem.AppDataDirectory;
             string path = filename;
             // File.Delete does nothing when the file does not exist.
             System.IO.File.Delete(System.IO.Path.Combine(internalFolder, path));
@@ -53,7 +53,7 @@ namespace VelmeLia.Droid
                 return false;
             }
 
-            string internalFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+            string internalFolder = FileSystem.AppDataDirectory;
             string path = filename;
             return System.IO.File.Exists(System.IO.Path.Combine(internalFolder, path));
         }
