@@ -65,6 +65,7 @@ namespace VelmeLia
             containerRegistry.RegisterSingleton<ErrorService>();
             containerRegistry.RegisterSingleton<PrinterService>();
             containerRegistry.Register<PesquisaService>();
+            containerRegistry.Register<ConsultaCepService>();
 
             containerRegistry.RegisterForNavigation<NavigationPage>();
             containerRegistry.RegisterForNavigation<WelcomePage>();
@@ -77,6 +78,12 @@ namespace VelmeLia
             containerRegistry.RegisterForNavigation<PromocaoDetailsPage>();
             containerRegistry.RegisterForNavigation<SincronizacaoPage>();
             containerRegistry.RegisterForNavigation<ConfigurarVendasPage>();
+            containerRegistry.RegisterForNavigation<PesquisarPage>();
+            containerRegistry.RegisterForNavigation<ConsultaClientePage>();
+            containerRegistry.RegisterForNavigation<VisualizarClientePage>();
+            containerRegistry.RegisterForNavigation<CadastroClientePage>();
+            containerRegistry.RegisterForNavigation<ClienteTitulosPage>();
+            containerRegistry.RegisterForNavigation<ConsultaUtimosPedidosPage>();
         }
     }
 }

@@ -3,7 +3,6 @@ namespace VelmeLia.Views
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
-    [XamlFilePath("Views\\ClienteTitulosPage.xaml")]
     public partial class ClienteTitulosPage : ContentPage
     {
         public ClienteTitulosPage()

@@ -14,6 +14,12 @@ namespace VelmeLia.Core.Models
         public string Status { get; set; }
 
         /// <summary>
+        /// Sent with status "ERROR" only, telling why the CNPJ was not found.
+        /// </summary>
+        [JsonProperty("message")]
+        public string Message { get; set; }
+
+        /// <summary>
         /// Nullable so a missing or null timestamp deserializes without error.
         /// </summary>
         [JsonProperty("ultima_atualizacao")]
