@@ -84,6 +84,8 @@ namespace VelmeLia
             containerRegistry.RegisterForNavigation<CadastroClientePage>();
             containerRegistry.RegisterForNavigation<ClienteTitulosPage>();
             containerRegistry.RegisterForNavigation<ConsultaUtimosPedidosPage>();
+            containerRegistry.RegisterForNavigation<ConsultaProdutosPage>();
+            containerRegistry.RegisterForNavigation<VisualizarProdutoPage>();
         }
     }
 }
