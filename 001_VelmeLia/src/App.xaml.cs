@@ -86,6 +86,8 @@ namespace VelmeLia
             containerRegistry.RegisterForNavigation<ConsultaUtimosPedidosPage>();
             containerRegistry.RegisterForNavigation<ConsultaProdutosPage>();
             containerRegistry.RegisterForNavigation<VisualizarProdutoPage>();
+            containerRegistry.RegisterForNavigation<RotaPage>();
+            containerRegistry.RegisterForNavigation<ImportarPedidoPage>();
         }
     }
 }
