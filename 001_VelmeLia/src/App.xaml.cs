@@ -8,7 +8,9 @@ using VelmeLia.Core.Services;
 using VelmeLia.Core.Services.Interfaces;
 using VelmeLia.Interfaces;
 using VelmeLia.Services;
+using VelmeLia.ViewModels;
 using VelmeLia.Views;
+using VelmeLia.Views.Comanda;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using PedidosService = VelmeLia.Core.Services.PedidosService;
@@ -87,6 +89,9 @@ namespace VelmeLia
             containerRegistry.RegisterForNavigation<ConsultaProdutosPage>();
             containerRegistry.RegisterForNavigation<VisualizarProdutoPage>();
             containerRegistry.RegisterForNavigation<RotaPage>();
+            containerRegistry.RegisterForNavigation<DashboardPage>();
+            // The page sits in Views.Comanda, its view model beside the others.
+            containerRegistry.RegisterForNavigation<ComandaPage, ComandaPageViewModel>();
             containerRegistry.RegisterForNavigation<ImportarPedidoPage>();
         }
     }

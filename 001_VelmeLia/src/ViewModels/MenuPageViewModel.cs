@@ -205,6 +205,18 @@ namespace VelmeLia.ViewModels
                     SyncFormaPag = _alertService.IsSincFormaPag();
                     SyncPedidos = _alertService.IsSincPedidos();
                     SyncClientesNovos = _alertService.IsSincClientesNovos();
+
+                    // The month's goal is fetched when online; offline the stored one is shown.
+                    try
+                    {
+                        await _goalService.CachedData();
+                    }
+                    catch (Exception)
+                    {
+                    }
+                    Goal = _goalService.GetGoal()?.GoalValue ?? 0;
+                    Total = TotalMensal.Valor;
+                    Progress = Goal > 0 ? (float)(Total / Goal) : 0;
                 }
             });
         }

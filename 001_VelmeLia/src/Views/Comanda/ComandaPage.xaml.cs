@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace VelmeLia.Views.Comanda
 {
-    [XamlFilePath("Views\\Comanda\\ComandaPage.xaml")]
     public partial class ComandaPage : ContentPage
     {
         public ComandaPage()

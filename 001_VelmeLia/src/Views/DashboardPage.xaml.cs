@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace VelmeLia.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class DashboardPage : ContentPage
+    {
+        public DashboardPage()
+        {
+            InitializeComponent();
+        }
+    }
+}
