@@ -12,6 +12,7 @@ using VelmeLia.ViewModels;
 using VelmeLia.Views;
 using VelmeLia.Views.Comanda;
 using Xamarin.Essentials;
+using SQLite;
 using Xamarin.Forms;
 using PedidosService = VelmeLia.Core.Services.PedidosService;
 using HttpService = VelmeLia.Core.Services.HttpService;
@@ -40,6 +41,8 @@ namespace VelmeLia
             // The file Settings backs up and restores.
             containerRegistry.RegisterInstance(new LiteDatabase(Path.Combine(FileSystem.AppDataDirectory, "IxtaroDb.db")));
             containerRegistry.RegisterInstance(UserDialogs.Instance);
+            // The SQLite-era order store the order-group page reads.
+            containerRegistry.RegisterInstance(new SQLiteAsyncConnection(Path.Combine(FileSystem.AppDataDirectory, "IxtaroDb.db3")));
 
             containerRegistry.RegisterSingleton<HttpService>();
             containerRegistry.RegisterSingleton<ICommunicationServices, CommunicationServices>();
@@ -93,6 +96,14 @@ namespace VelmeLia
             // The page sits in Views.Comanda, its view model beside the others.
             containerRegistry.RegisterForNavigation<ComandaPage, ComandaPageViewModel>();
             containerRegistry.RegisterForNavigation<ImportarPedidoPage>();
+            containerRegistry.RegisterForNavigation<ProdutoImageZoomPage>();
+            containerRegistry.RegisterForNavigation<ApontamentosPage>();
+            containerRegistry.RegisterForNavigation<FechamentoQrCodePage>();
+            containerRegistry.RegisterForNavigation<ConfiguracoesPage>();
+            containerRegistry.RegisterForNavigation<TestePage>();
+            containerRegistry.RegisterForNavigation<InfoProdutoItemPage>();
+            containerRegistry.RegisterForNavigation<AdicionarProdutoInfoPage>();
+            containerRegistry.RegisterForNavigation<PedidosGrupoPage>();
         }
     }
 }

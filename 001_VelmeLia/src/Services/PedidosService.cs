@@ -10,6 +10,7 @@ using VelmeLia.Core.Services;
 using VelmeLia.Database.Models;
 using VelmeLia.Models;
 using SQLite;
+using PedidoRequest = VelmeLia.Models.PedidoRequest;
 
 namespace VelmeLia.Services
 {

@@ -1,7 +1,6 @@
 using System.Windows.Input;
 using Prism.Navigation;
 using VelmeLia.Database.Collections;
-using VelmeLia.ViewModels.ConvertConditions;
 using Xamarin.Forms;
 
 namespace VelmeLia.ViewModels
@@ -49,6 +48,7 @@ namespace VelmeLia.ViewModels
         {
             var navParams = new NavigationParameters();
             navParams.Add("image", imageUrl);
+            await NavigationService.NavigateAsync("ProdutoImageZoomPage", navParams);
         }
     }
 }

@@ -15,6 +15,7 @@ using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using ICacheable = VelmeLia.Core.Services.Interfaces.ICacheable;
+using PedidosService = VelmeLia.Core.Services.PedidosService;
 
 namespace VelmeLia.ViewModels
 {

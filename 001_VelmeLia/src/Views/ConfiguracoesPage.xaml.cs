@@ -3,7 +3,6 @@ namespace VelmeLia.Views
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
-    [XamlFilePath("Views\\ConfiguracoesPage.xaml")]
     public partial class ConfiguracoesPage : ContentPage
     {
         public ConfiguracoesPage()

@@ -9,6 +9,14 @@ namespace VelmeLia.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProdutoImageZoomPage : PopupPage
     {
+        /// <summary>
+        /// Opened by name through Prism, the image comes to the view model as "image".
+        /// </summary>
+        public ProdutoImageZoomPage()
+        {
+            InitializeComponent();
+        }
+
         public ProdutoImageZoomPage(ImageSource image)
         {
             // InitializeComponent creates imageZoom from the XAML, so the image can only be
