@@ -8,8 +8,11 @@ using VelmeLia.Core.Services;
 using VelmeLia.Core.Services.Interfaces;
 using VelmeLia.Interfaces;
 using VelmeLia.Services;
+using VelmeLia.ViewModels;
 using VelmeLia.Views;
+using VelmeLia.Views.Comanda;
 using Xamarin.Essentials;
+using SQLite;
 using Xamarin.Forms;
 using PedidosService = VelmeLia.Core.Services.PedidosService;
 using HttpService = VelmeLia.Core.Services.HttpService;
@@ -38,6 +41,8 @@ namespace VelmeLia
             // The file Settings backs up and restores.
             containerRegistry.RegisterInstance(new LiteDatabase(Path.Combine(FileSystem.AppDataDirectory, "IxtaroDb.db")));
             containerRegistry.RegisterInstance(UserDialogs.Instance);
+            // The SQLite-era order store the order-group page reads.
+            containerRegistry.RegisterInstance(new SQLiteAsyncConnection(Path.Combine(FileSystem.AppDataDirectory, "IxtaroDb.db3")));
 
             containerRegistry.RegisterSingleton<HttpService>();
             containerRegistry.RegisterSingleton<ICommunicationServices, CommunicationServices>();
@@ -65,6 +70,7 @@ namespace VelmeLia
             containerRegistry.RegisterSingleton<ErrorService>();
             containerRegistry.RegisterSingleton<PrinterService>();
             containerRegistry.Register<PesquisaService>();
+            containerRegistry.Register<ConsultaCepService>();
 
             containerRegistry.RegisterForNavigation<NavigationPage>();
             containerRegistry.RegisterForNavigation<WelcomePage>();
@@ -77,6 +83,27 @@ namespace VelmeLia
             containerRegistry.RegisterForNavigation<PromocaoDetailsPage>();
             containerRegistry.RegisterForNavigation<SincronizacaoPage>();
             containerRegistry.RegisterForNavigation<ConfigurarVendasPage>();
+            containerRegistry.RegisterForNavigation<PesquisarPage>();
+            containerRegistry.RegisterForNavigation<ConsultaClientePage>();
+            containerRegistry.RegisterForNavigation<VisualizarClientePage>();
+            containerRegistry.RegisterForNavigation<CadastroClientePage>();
+            containerRegistry.RegisterForNavigation<ClienteTitulosPage>();
+            containerRegistry.RegisterForNavigation<ConsultaUtimosPedidosPage>();
+            containerRegistry.RegisterForNavigation<ConsultaProdutosPage>();
+            containerRegistry.RegisterForNavigation<VisualizarProdutoPage>();
+            containerRegistry.RegisterForNavigation<RotaPage>();
+            containerRegistry.RegisterForNavigation<DashboardPage>();
+            // The page sits in Views.Comanda, its view model beside the others.
+            containerRegistry.RegisterForNavigation<ComandaPage, ComandaPageViewModel>();
+            containerRegistry.RegisterForNavigation<ImportarPedidoPage>();
+            containerRegistry.RegisterForNavigation<ProdutoImageZoomPage>();
+            containerRegistry.RegisterForNavigation<ApontamentosPage>();
+            containerRegistry.RegisterForNavigation<FechamentoQrCodePage>();
+            containerRegistry.RegisterForNavigation<ConfiguracoesPage>();
+            containerRegistry.RegisterForNavigation<TestePage>();
+            containerRegistry.RegisterForNavigation<InfoProdutoItemPage>();
+            containerRegistry.RegisterForNavigation<AdicionarProdutoInfoPage>();
+            containerRegistry.RegisterForNavigation<PedidosGrupoPage>();
         }
     }
 }
