@@ -126,6 +126,8 @@ namespace VelmeLia.Tests
         public async Task Home_logs_out_to_the_Welcome_page_and_Back_asks_before_leaving()
         {
             var menu = await Entrar(await AbrirLogin());
+            // The menu's load (totals, alerts, goal) reads the session: it ends first, as at a user's pace.
+            await AppHost.Until(() => Menu(menu).Goal > 0);
 
             _welcome = await AppHost.Show<WelcomePage>(() => Menu(menu).SairCommand.Execute(null));
             Assert.Null(AuthService.Usuario);
