@@ -44,6 +44,14 @@ namespace VelmeLia.ViewModels
             get { return Config.WebServiceUrl; }
             set { Config.WebServiceUrl = value; }
         }
+
+        /// <summary>
+        /// The Bluetooth address of the thermal printer that the prints are sent to.
+        /// </summary>
+        public string BtPrinterAddress {
+            get { return Config.BtPrinterAddress; }
+            set { Config.BtPrinterAddress = value; }
+        }
         #endregion
 
         #region METODOS
