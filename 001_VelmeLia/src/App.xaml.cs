@@ -77,6 +77,9 @@ namespace VelmeLia
             containerRegistry.RegisterForNavigation<PromocaoDetailsPage>();
             containerRegistry.RegisterForNavigation<SincronizacaoPage>();
             containerRegistry.RegisterForNavigation<ConfigurarVendasPage>();
+            containerRegistry.RegisterForNavigation<ConsultasPedidoPage>();
+            containerRegistry.RegisterForNavigation<FiltrosConsultaPage>();
+            containerRegistry.RegisterForNavigation<ProdutoImageZoomPage>();
         }
     }
 }

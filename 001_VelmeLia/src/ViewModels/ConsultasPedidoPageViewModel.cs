@@ -327,6 +327,7 @@ namespace VelmeLia.ViewModels
             {
                 return new OrderResumePaymentMethod()
                 {
+                    Name = p.Key,
                     Value = p.Sum(a => a.ValorTotal)
                 };
             }).ToList();

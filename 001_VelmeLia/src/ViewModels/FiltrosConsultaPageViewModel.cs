@@ -5,13 +5,11 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Acr.UserDialogs;
 using Prism.Navigation;
-using VelmeLia.Core.Infrastructure.Extensions;
 using VelmeLia.Core.Models;
 using VelmeLia.Core.Services;
 using VelmeLia.Database.Collections;
 using VelmeLia.Helpers;
 using VelmeLia.Models;
-using VelmeLia.Models.ConditionProduct;
 using VelmeLia.Services;
 using Xamarin.Forms;
 

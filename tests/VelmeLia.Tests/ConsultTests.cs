@@ -1,0 +1,145 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Android.App;
+using LiteDB;
+using Microsoft.AspNetCore.Builder;
+using Rg.Plugins.Popup.Services;
+using VelmeLia.Core.Models;
+using VelmeLia.Database.Collections;
+using VelmeLia.Dialogs;
+using VelmeLia.Models;
+using VelmeLia.Renders;
+using VelmeLia.ViewModels;
+using VelmeLia.Views;
+using Xamarin.Forms;
+using Xunit;
+
+namespace VelmeLia.Tests
+{
+    /// <summary>
+    /// Consulting the seller's orders, printing their summary, viewing one, its NF-e and boleto on
+    /// the thermal printer and sharing its PDF, through the app against the back-office stand-in.
+    /// </summary>
+    public class ConsultTests : IAsyncLifetime
+    {
+        private string _home;
+        private WebApplication _server;
+        private AppHost _host;
+        private WelcomePage _welcome;
+        private readonly StringWriter _saida = new StringWriter();
+        private TextWriter _console;
+
+        public async Task InitializeAsync()
+        {
+            _home = TestHome.NewHome();
+            _server = await TestHome.StartBackOffice();
+            _console = Console.Out;
+            Console.SetOut(TextWriter.Synchronized(_saida));
+            (_host, _welcome) = await AppHost.Start<WelcomePage>();
+        }
+
+        public async Task DisposeAsync()
+        {
+            _host.Dispose();
+            Console.SetOut(_console);
+            await _server.DisposeAsync();
+        }
+
+        private static T Resolve<T>() => HomeTests.Resolve<T>();
+
+        private Task Dialogo(string texto) => AppHost.Until(() => _saida.ToString().Contains(texto));
+
+        private string Impressora => Path.Combine(_home, "printer.bin");
+
+        /// <summary>
+        /// Sets the printer in Settings, logs in as carlos (company 1) and syncs clients, products,
+        /// terms, banks and the seller's orders from the Sync page; ends on the menu.
+        /// </summary>
+        private async Task<MenuPageViewModel> Entrar(string impressora = "00:11:22:33:44:55")
+        {
+            await AppHost.Until(() => Resolve<LiteDatabase>().GetCollection<Empresas>().Count() == 2);
+            var welcome = (WelcomePageViewModel)_welcome.BindingContext;
+            var ajustes = await AppHost.Show<SettingsPage>(() => welcome.AbrirConfiguracoesCommand.Execute(null));
+            ((SettingsPageViewModel)ajustes.BindingContext).BtPrinterAddress = impressora;
+            await AppHost.Show<WelcomePage>(() => ajustes.Navigation.PopAsync());
+            var login = (LoginPageViewModel)(await AppHost.Show<LoginPage>(() => welcome.AbrirLoginCommand.Execute(null))).BindingContext;
+            await AppHost.Until(() => login.EmpresaSelecionada?.Id == 1);
+            login.Login = "carlos";
+            login.Senha = "1234";
+            var menu = await AppHost.Show<MenuPage>(() => login.MakeLoginCommand.Execute());
+            var menuVm = (MenuPageViewModel)menu.BindingContext;
+
+            var pagina = await AppHost.Show<SincronizacaoPage>(() => menuVm.SincronizacoesCommand.Execute(null));
+            var sync = (SincronizacaoPageViewModel)pagina.BindingContext;
+            await Sincronizar(sync.SyncClientesCommand, () => sync.LastSyncClientes);
+            await Sincronizar(sync.SyncProdutosCommand, () => sync.LastSyncProdutos);
+            await Sincronizar(sync.SyncFormasPagamentoCommand, () => sync.LastSyncFormaPagamento);
+            await Sincronizar(sync.SyncBancosCommand, () => sync.LastSyncBancos);
+            await Sincronizar(sync.SyncPedidoCommand, () => sync.LastSyncPedidos);
+            await AppHost.Show<MenuPage>(() => pagina.Navigation.PopAsync());
+            return menuVm;
+        }
+
+        private static async Task Sincronizar(System.Windows.Input.ICommand comando, Func<DateTime> ultima)
+        {
+            await AppHost.OnLoop(() => comando.Execute(null));
+            await AppHost.Until(() => ultima().Date == DateTime.Today && !Acr.UserDialogs.UserDialogs.IsLoadingShowing);
+        }
+
+        /// <summary>
+        /// Opens the consult from the menu and applies a filter of March 2025 (the seller's synced
+        /// order) with the client picked in the search popup.
+        /// </summary>
+        private async Task<(ConsultasPedidoPage Page, ConsultasPedidoPageViewModel Vm)> Consultar(MenuPageViewModel menu)
+        {
+            var pagina = await AppHost.Show<ConsultasPedidoPage>(() => menu.ConsultaCommand.Execute(null));
+            var consulta = (ConsultasPedidoPageViewModel)pagina.BindingContext;
+            var filtros = (FiltrosConsultaPageViewModel)(await AppHost.Show<FiltrosConsultaPage>(() => consulta.AbrirFiltrosCommand.Execute(null))).BindingContext;
+            await AppHost.Until(() => filtros.ListCliente != null);
+            filtros.IsUseFiltroData = true;
+            filtros.FiltroDataIni = new DateTime(2025, 3, 1);
+            filtros.FiltroDataFim = new DateTime(2025, 3, 31);
+            await Escolher<string>(filtros.AbrirPesquisaCidadesCommand, c => c == "SAO PAULO");
+            await Escolher<Clientes>(filtros.AbrirPesquisaClientesCommand, c => c.Id == 1);
+            await AppHost.Until(() => filtros.NomeCliente == "MERCADO BOM PRECO LTDA");
+            filtros.SomenteAtualizados = true;
+            filtros.SomenteBonificados = "Somente Vendas";
+            await AppHost.Show<ConsultasPedidoPage>(() => filtros.AplicarCommand.Execute(null));
+            await AppHost.Until(() => consulta.GrupoVendedor != null);
+            return (pagina, consulta);
+        }
+
+        /// <summary>
+        /// Opens a search popup and taps the row of the item chosen.
+        /// </summary>
+        private static async Task Escolher<T>(System.Windows.Input.ICommand abrir, Func<T, bool> escolha)
+        {
+            await AppHost.OnLoop(() => abrir.Execute(null));
+            await AppHost.Until(() => PopupNavigation.Instance.PopupStack.Count == 1);
+            await AppHost.OnLoop(() =>
+            {
+                var popup = (PesquisarDialog<T>)PopupNavigation.Instance.PopupStack[0];
+                var lista = (ListView)((StackLayout)((Frame)popup.Content).Content).Children[0];
+                lista.NotifyRowTapped(((System.Collections.Generic.List<Pesquisar<T>>)lista.ItemsSource).FindIndex(p => escolha(p.Item)), null);
+            });
+            await AppHost.Until(() => PopupNavigation.Instance.PopupStack.Count == 0);
+        }
+
+        [Fact]
+        public async Task Consult_lists_the_filtered_orders_with_the_seller_totals_and_the_filter_chips()
+        {
+            var (pagina, consulta) = await Consultar(await Entrar());
+
+            var pedido = Assert.Single(consulta.Pedido);
+            Assert.Equal("MERCADO BOM PRECO LTDA", pedido.NomeCliente);
+            Assert.Equal(338.5, consulta.GrupoVendedor.ValorTotal, 2);
+            Assert.Equal(1, consulta.GrupoVendedor.QtdPedidos);
+            Assert.Equal(2, consulta.GrupoVendedor.QtdProdutos);
+            Assert.False(consulta.ExibeMensagem);
+            var chips = ((StackLayout)pagina.FindByName("chips")).Children.Cast<MaterialChipView>().Select(c => c.Text);
+            Assert.Equal(new[] { "01/03/2025", "31/03/2025", "SAO PAULO", "BOM PRECO", "Sincronizados", "Somente Vendas" }, chips);
+        }
+    }
+}
