@@ -127,6 +127,51 @@ namespace VelmeLia.Tests
             await AppHost.Until(() => PopupNavigation.Instance.PopupStack.Count == 0);
         }
 
+        /// <summary>
+        /// The text of a PDF's pages as its content streams hold it (the reports write Latin-1
+        /// text in the standard fonts), and its page count.
+        /// </summary>
+        private static (int Paginas, string Texto) LerPdf(string arquivo)
+        {
+            var leitor = new iTextSharp.text.pdf.PdfReader(arquivo);
+            var texto = string.Concat(Enumerable.Range(1, leitor.NumberOfPages).Select(p => System.Text.Encoding.Latin1.GetString(leitor.GetPageContent(p))));
+            return (leitor.NumberOfPages, texto);
+        }
+
+        /// <summary>
+        /// Hands each report on to the app's own and keeps a copy of the file it makes, which the
+        /// app deletes once it is printed.
+        /// </summary>
+        private sealed class Relatorios : VelmeLia.Interfaces.IReportGeneration
+        {
+            private readonly VelmeLia.Interfaces.IReportGeneration _app = Resolve<VelmeLia.Interfaces.IReportGeneration>();
+            public readonly System.Collections.Generic.List<string> Copias = new System.Collections.Generic.List<string>();
+
+            public static Relatorios Guardar()
+            {
+                var relatorios = new Relatorios();
+                ((Prism.Ioc.IContainerRegistry)((Prism.DryIoc.PrismApplication)Xamarin.Forms.Application.Current).Container).RegisterInstance<VelmeLia.Interfaces.IReportGeneration>(relatorios);
+                return relatorios;
+            }
+
+            private string Copia(string arquivo)
+            {
+                var copia = Path.Combine(Path.GetTempPath(), "velmelia-tests", Guid.NewGuid().ToString("N") + ".pdf");
+                File.Copy(arquivo, copia);
+                Copias.Add(copia);
+                return arquivo;
+            }
+
+            public string Create(Pedidos order, string externalCardPath = null, Boleto boleto = null, int quantity = 1, OrderResumeData orderResumeData = null)
+                => _app.Create(order, externalCardPath, boleto, quantity, orderResumeData);
+
+            public string Boleto(Pedidos order, string externalCardPath = null, Boleto boleto = null) => Copia(_app.Boleto(order, externalCardPath, boleto));
+
+            public string Order(Pedidos order, string externalCardPath = null, int quantity = 1) => Copia(_app.Order(order, externalCardPath, quantity));
+
+            public string OrderResume(OrderResumeData orderResumeData, string externalCardPath = null, int quantity = 1) => Copia(_app.OrderResume(orderResumeData, externalCardPath, quantity));
+        }
+
         [Fact]
         public async Task Consult_lists_the_filtered_orders_with_the_seller_totals_and_the_filter_chips()
         {
@@ -140,6 +185,29 @@ namespace VelmeLia.Tests
             Assert.False(consulta.ExibeMensagem);
             var chips = ((StackLayout)pagina.FindByName("chips")).Children.Cast<MaterialChipView>().Select(c => c.Text);
             Assert.Equal(new[] { "01/03/2025", "31/03/2025", "SAO PAULO", "BOM PRECO", "Sincronizados", "Somente Vendas" }, chips);
+        }
+
+        [Fact]
+        public async Task Print_sends_the_summary_of_the_consulted_orders_to_the_printer_as_an_image()
+        {
+            var menu = await Entrar();
+            var relatorios = Relatorios.Guardar();
+            var (_, consulta) = await Consultar(menu);
+
+            await AppHost.OnLoop(() => consulta.ImprimirCommand.Execute(null));
+            await AppHost.Until(() => File.Exists(Impressora) && !Acr.UserDialogs.UserDialogs.IsLoadingShowing);
+
+            var texto = LerPdf(Assert.Single(relatorios.Copias)).Texto;
+            Assert.Contains("Vendedor CARLOS ALBERTO SOUZA", texto);
+            Assert.Contains("(MERCADO BOM PRECO LTDA)", texto);
+            Assert.Contains("(30/60/90 DIAS)", texto);
+            Assert.Contains("(338.50)", texto);
+            var bytes = File.ReadAllBytes(Impressora);
+            // Centred, then the page as a raster image (GS v 0) no wider than 570 dots, then three
+            // lines fed.
+            Assert.Equal(new byte[] { 0x1B, 0x61, 1, 0x1D, 0x76, 0x30, 0 }, bytes.Take(7));
+            Assert.InRange(bytes[7] | bytes[8] << 8, 1, 570 / 8 + 1);
+            Assert.Equal(new byte[] { 0x1B, 0x64, 3 }, bytes.TakeLast(3));
         }
     }
 }

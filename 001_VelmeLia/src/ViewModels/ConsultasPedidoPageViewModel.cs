@@ -182,7 +182,7 @@ namespace VelmeLia.ViewModels
             // Nothing is generated unless the printer connects; on failure only an alert is shown.
             if (await _printerService.ConnectToDevice(Core.Models.Config.BtPrinterAddress))
             {
-                _dialog.Loading("Gerando impressão\npor favor aguarde...");
+                _dialog.ShowLoading("Gerando impressão\npor favor aguarde...");
                 await PrintOrder();
                 _dialog.HideLoading();
             }
