@@ -80,6 +80,8 @@ namespace VelmeLia
             containerRegistry.RegisterForNavigation<ConsultasPedidoPage>();
             containerRegistry.RegisterForNavigation<FiltrosConsultaPage>();
             containerRegistry.RegisterForNavigation<ProdutoImageZoomPage>();
+            containerRegistry.RegisterForNavigation<VisualizarPedidoPage>();
+            containerRegistry.RegisterForNavigation<InfoProdutoItemPage>();
         }
     }
 }

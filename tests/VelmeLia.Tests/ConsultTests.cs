@@ -7,6 +7,7 @@ using LiteDB;
 using Microsoft.AspNetCore.Builder;
 using Rg.Plugins.Popup.Services;
 using VelmeLia.Core.Models;
+using VelmeLia.Core.Services;
 using VelmeLia.Database.Collections;
 using VelmeLia.Dialogs;
 using VelmeLia.Models;
@@ -33,6 +34,13 @@ namespace VelmeLia.Tests
 
         public async Task InitializeAsync()
         {
+            // LiteDB shows a type's mapping to other threads before it has filled it, and at login
+            // two tabs load the orders with their references at once; the mappings are built here
+            // first so that race (LiteException "Member ... not found") cannot end a test.
+            using (var db = new LiteDatabase(":memory:"))
+            {
+                db.GetCollection<Pedidos>().IncludeAll();
+            }
             _home = TestHome.NewHome();
             _server = await TestHome.StartBackOffice();
             _console = Console.Out;
@@ -59,7 +67,8 @@ namespace VelmeLia.Tests
         /// </summary>
         private async Task<MenuPageViewModel> Entrar(string impressora = "00:11:22:33:44:55")
         {
-            await AppHost.Until(() => Resolve<LiteDatabase>().GetCollection<Empresas>().Count() == 2);
+            // The Welcome page has stored the companies once it fetches their logos.
+            await AppHost.Until(() => File.Exists(Path.Combine(Xamarin.Essentials.FileSystem.CacheDirectory, "logo-filial2.png")));
             var welcome = (WelcomePageViewModel)_welcome.BindingContext;
             var ajustes = await AppHost.Show<SettingsPage>(() => welcome.AbrirConfiguracoesCommand.Execute(null));
             ((SettingsPageViewModel)ajustes.BindingContext).BtPrinterAddress = impressora;
@@ -208,6 +217,28 @@ namespace VelmeLia.Tests
             Assert.Equal(new byte[] { 0x1B, 0x61, 1, 0x1D, 0x76, 0x30, 0 }, bytes.Take(7));
             Assert.InRange(bytes[7] | bytes[8] << 8, 1, 570 / 8 + 1);
             Assert.Equal(new byte[] { 0x1B, 0x64, 3 }, bytes.TakeLast(3));
+        }
+
+        [Fact]
+        public async Task Tapping_a_consulted_order_shows_it_with_its_items_and_a_tapped_item_opens_its_detail()
+        {
+            var (_, consulta) = await Consultar(await Entrar());
+
+            consulta.PedidoSelecionado = consulta.Pedido[0];
+            var pagina = await AppHost.Show<VisualizarPedidoPage>(() => consulta.SelecionaItemCommand.Execute(null));
+            var pedido = (VisualizarPedidoPageViewModel)pagina.BindingContext;
+
+            Assert.Equal(5001, pedido.PedidoSistema);
+            Assert.Equal("MERCADO BOM PRECO LTDA", pedido.Cliente);
+            Assert.Equal("30/60/90 DIAS", pedido.CondicaoPagamento);
+            Assert.Equal(338.5, pedido.Total, 2);
+            Assert.Equal("Entregar pela manha", pedido.Observacao);
+            Assert.Equal("Emitir NF-e", pedido.TextNfeButton);
+            var linhas = ((StackLayout)((StackLayout)pagina.FindByName("Context")).Children.Last()).Children;
+            Assert.Equal(2, linhas.Count);
+            var item = await AppHost.Show<InfoProdutoItemPage>(() =>
+                ((TapGestureRecognizer)linhas[1].GestureRecognizers[0]).Command.Execute(pedido.Itens[1]));
+            Assert.Equal("ARROZ BRANCO TIPO 1 5KG", ((InfoProdutoItemPageViewModel)item.BindingContext).Item.Produto.Descricao);
         }
     }
 }

@@ -1,14 +1,13 @@
 using System.Windows.Input;
 using Prism.Navigation;
 using VelmeLia.Database.Collections;
-using VelmeLia.ViewModels.ConvertConditions;
 using Xamarin.Forms;
 
 namespace VelmeLia.ViewModels
 {
     /// <summary>
-    /// Shows one order item, with flags that tell whether its discount and surcharge are
-    /// percentages.
+    /// Shows one order item, with flags that tell whether its discount and surcharge are fixed
+    /// values (shown as money) rather than percentages.
     /// </summary>
     public class InfoProdutoItemPageViewModel : ViewModelBase
     {
@@ -40,8 +39,8 @@ namespace VelmeLia.ViewModels
             if (parameters["item"] != null)
             {
                 Item = (Itens)parameters["item"];
-                IsValorDesconto = Item.TipoDesconto == TipoValor.Porcentagem;
-                IsValorAcrescimo = Item.TipoAcrescimo == TipoValor.Porcentagem;
+                IsValorDesconto = Item.TipoDesconto == TipoValor.Valor;
+                IsValorAcrescimo = Item.TipoAcrescimo == TipoValor.Valor;
             }
         }
 

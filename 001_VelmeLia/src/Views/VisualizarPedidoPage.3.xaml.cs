@@ -39,7 +39,7 @@ namespace VelmeLia.Views
                 };
                 // Each item gets its own name scope. That way "gridCollection" can be registered
                 // once per row without clashing with the page's names or other rows.
-                var nameScope = new NameScope();
+                INameScope nameScope = new NameScope();
                 NameScope.SetNameScope(gridCollection, nameScope);
                 nameScope.RegisterName("gridCollection", gridCollection);
 

@@ -7,6 +7,9 @@ namespace VelmeLia.Views
 {
 	public partial class VisualizarPedidoPage : ContentPage
 	{
+		private StackLayout divider;
+		private StackLayout Context;
+
 		/// <summary>
 		/// Builds the page in code; converters must be registered before bindings resolve.
 		/// </summary>
@@ -140,11 +143,7 @@ namespace VelmeLia.Views
 			var scrollView = new ScrollView();
 
 			var itensTemplate = new DataTemplate();
-			var itensTemplateLoader = new af
-			{
-				parentValues = new object[] { itensTemplate, itensLayout, Context, scrollView, relativeLayout, this },
-				root = this
-			};
+			var itensTemplateLoader = new ItemTemplateLoader(this);
 			((IDataTemplate)itensTemplate).LoadTemplate = itensTemplateLoader.LoadDataTemplate;
 			BindableLayout.SetItemTemplate(itensLayout, itensTemplate);
 			Context.Children.Add(itensLayout);
