@@ -62,6 +62,36 @@ namespace VelmeLia.Tests
         private string Impressora => Path.Combine(_home, "printer.bin");
 
         /// <summary>
+        /// Waits until the printer has received the given number of reports (each one ends by
+        /// feeding three lines) and the app has closed its loading indicator; returns the bytes.
+        /// </summary>
+        private async Task<byte[]> Impresso(int relatorios = 1)
+        {
+            byte[] bytes = null;
+            await AppHost.Until(() =>
+            {
+                bytes = File.Exists(Impressora) ? File.ReadAllBytes(Impressora) : new byte[0];
+                var fins = Enumerable.Range(0, Math.Max(0, bytes.Length - 2)).Count(i => bytes[i] == 0x1B && bytes[i + 1] == 0x64 && bytes[i + 2] == 3);
+                return fins >= relatorios && !Acr.UserDialogs.UserDialogs.IsLoadingShowing;
+            });
+            return bytes;
+        }
+
+        /// <summary>
+        /// Asks the back office for the order's NF-e, as the app does (it answers an order's NF-e
+        /// again once emitted).
+        /// </summary>
+        private static async Task<System.Text.Json.Nodes.JsonNode> NotaDoServidor(Pedidos pedido)
+        {
+            using (var http = new System.Net.Http.HttpClient())
+            {
+                var corpo = new System.Net.Http.StringContent($"{{\"iFilial\": 1, \"iOrcamento\": {pedido.Id}, \"iVendedor\": 1}}", System.Text.Encoding.UTF8, "application/json");
+                var resposta = await http.PostAsync(Config.WebServiceUrl + "VendasMobile.wso/GerarNota/JSON/", corpo);
+                return System.Text.Json.Nodes.JsonNode.Parse(await resposta.Content.ReadAsStringAsync());
+            }
+        }
+
+        /// <summary>
         /// Sets the printer in Settings, logs in as carlos (company 1) and syncs clients, products,
         /// terms, banks and the seller's orders from the Sync page; ends on the menu.
         /// </summary>
@@ -98,16 +128,27 @@ namespace VelmeLia.Tests
         }
 
         /// <summary>
-        /// Opens the consult from the menu and applies a filter of March 2025 (the seller's synced
-        /// order) with the client picked in the search popup.
+        /// Opens the consult from the menu and applies the filter set by the given step.
         /// </summary>
-        private async Task<(ConsultasPedidoPage Page, ConsultasPedidoPageViewModel Vm)> Consultar(MenuPageViewModel menu)
+        private async Task<(ConsultasPedidoPage Page, ConsultasPedidoPageViewModel Vm)> Consultar(MenuPageViewModel menu, Func<FiltrosConsultaPageViewModel, Task> filtrar)
         {
             var pagina = await AppHost.Show<ConsultasPedidoPage>(() => menu.ConsultaCommand.Execute(null));
             var consulta = (ConsultasPedidoPageViewModel)pagina.BindingContext;
             var filtros = (FiltrosConsultaPageViewModel)(await AppHost.Show<FiltrosConsultaPage>(() => consulta.AbrirFiltrosCommand.Execute(null))).BindingContext;
             await AppHost.Until(() => filtros.ListCliente != null);
             filtros.IsUseFiltroData = true;
+            await filtrar(filtros);
+            await AppHost.Show<ConsultasPedidoPage>(() => filtros.AplicarCommand.Execute(null));
+            await AppHost.Until(() => consulta.GrupoVendedor != null);
+            return (pagina, consulta);
+        }
+
+        /// <summary>
+        /// March 2025 (the seller's synced order), São Paulo and the client picked in the search
+        /// popups, synced orders, sales only.
+        /// </summary>
+        private static async Task Marco2025(FiltrosConsultaPageViewModel filtros)
+        {
             filtros.FiltroDataIni = new DateTime(2025, 3, 1);
             filtros.FiltroDataFim = new DateTime(2025, 3, 31);
             await Escolher<string>(filtros.AbrirPesquisaCidadesCommand, c => c == "SAO PAULO");
@@ -115,10 +156,46 @@ namespace VelmeLia.Tests
             await AppHost.Until(() => filtros.NomeCliente == "MERCADO BOM PRECO LTDA");
             filtros.SomenteAtualizados = true;
             filtros.SomenteBonificados = "Somente Vendas";
-            await AppHost.Show<ConsultasPedidoPage>(() => filtros.AplicarCommand.Execute(null));
-            await AppHost.Until(() => consulta.GrupoVendedor != null);
-            return (pagina, consulta);
         }
+
+        /// <summary>
+        /// Today's orders (the filter's dates start on today).
+        /// </summary>
+        private static Task Hoje(FiltrosConsultaPageViewModel filtros) => Task.CompletedTask;
+
+        /// <summary>
+        /// Taps the order in the consult's list and waits for it on the order page.
+        /// </summary>
+        private static async Task<(VisualizarPedidoPage Page, VisualizarPedidoPageViewModel Vm)> Visualizar(ConsultasPedidoPageViewModel consulta, int idPedido)
+        {
+            consulta.PedidoSelecionado = consulta.Pedido.Single(p => p.IdPedido == idPedido);
+            var pagina = await AppHost.Show<VisualizarPedidoPage>(() => consulta.SelecionaItemCommand.Execute(null));
+            return (pagina, (VisualizarPedidoPageViewModel)pagina.BindingContext);
+        }
+
+        /// <summary>
+        /// An order of the client on the 30/60/90 term, taken through the app's order service
+        /// (items priced by its ItemService) and sent to the back office.
+        /// </summary>
+        private static async Task<Pedidos> Vender(int cliente, params Itens[] itens)
+        {
+            var db = Resolve<LiteDatabase>();
+            var pedidos = Resolve<PedidosService>();
+            pedidos.NovoPedido();
+            pedidos.AdicionarCliente(db.GetCollection<Clientes>().FindById(cliente));
+            pedidos.AdicionarPagamento(db.GetCollection<FormaPagamento>().FindById(2));
+            foreach (var item in itens)
+            {
+                item.Produto = db.GetCollection<Produtos>().FindById(item.Produto.Id);
+                pedidos.AdicionarItem(new ItemService(item).ToItem());
+            }
+            var pedido = pedidos.Pedido;
+            await pedidos.SalvarPedido();
+            await pedidos.EnviarPedidos(pedido);
+            return pedido;
+        }
+
+        private static Itens Item(int produto, double quantidade) => new Itens { Produto = new Produtos { Id = produto }, Quantidade = quantidade };
 
         /// <summary>
         /// Opens a search popup and taps the row of the item chosen.
@@ -184,7 +261,7 @@ namespace VelmeLia.Tests
         [Fact]
         public async Task Consult_lists_the_filtered_orders_with_the_seller_totals_and_the_filter_chips()
         {
-            var (pagina, consulta) = await Consultar(await Entrar());
+            var (pagina, consulta) = await Consultar(await Entrar(), Marco2025);
 
             var pedido = Assert.Single(consulta.Pedido);
             Assert.Equal("MERCADO BOM PRECO LTDA", pedido.NomeCliente);
@@ -201,7 +278,7 @@ namespace VelmeLia.Tests
         {
             var menu = await Entrar();
             var relatorios = Relatorios.Guardar();
-            var (_, consulta) = await Consultar(menu);
+            var (_, consulta) = await Consultar(menu, Marco2025);
 
             await AppHost.OnLoop(() => consulta.ImprimirCommand.Execute(null));
             await AppHost.Until(() => File.Exists(Impressora) && !Acr.UserDialogs.UserDialogs.IsLoadingShowing);
@@ -222,11 +299,9 @@ namespace VelmeLia.Tests
         [Fact]
         public async Task Tapping_a_consulted_order_shows_it_with_its_items_and_a_tapped_item_opens_its_detail()
         {
-            var (_, consulta) = await Consultar(await Entrar());
+            var (_, consulta) = await Consultar(await Entrar(), Marco2025);
 
-            consulta.PedidoSelecionado = consulta.Pedido[0];
-            var pagina = await AppHost.Show<VisualizarPedidoPage>(() => consulta.SelecionaItemCommand.Execute(null));
-            var pedido = (VisualizarPedidoPageViewModel)pagina.BindingContext;
+            var (pagina, pedido) = await Visualizar(consulta, consulta.Pedido[0].IdPedido);
 
             Assert.Equal(5001, pedido.PedidoSistema);
             Assert.Equal("MERCADO BOM PRECO LTDA", pedido.Cliente);
@@ -239,6 +314,70 @@ namespace VelmeLia.Tests
             var item = await AppHost.Show<InfoProdutoItemPage>(() =>
                 ((TapGestureRecognizer)linhas[1].GestureRecognizers[0]).Command.Execute(pedido.Itens[1]));
             Assert.Equal("ARROZ BRANCO TIPO 1 5KG", ((InfoProdutoItemPageViewModel)item.BindingContext).Item.Produto.Descricao);
+        }
+
+        [Fact]
+        public async Task NFe_of_a_viewed_order_is_emitted_by_the_back_office_and_its_DANFE_printed()
+        {
+            var menu = await Entrar();
+            var pedido = await Vender(2, Item(1002, 10), Item(1005, 4));
+            var (_, consulta) = await Consultar(menu, Hoje);
+            var (_, visualizar) = await Visualizar(consulta, pedido.Id);
+            Assert.Equal("Não", visualizar.IsNfeGeradaMensagem);
+
+            await AppHost.OnLoop(() => visualizar.ImprimirNfeCoommand.Execute(null));
+            var texto = System.Text.Encoding.Latin1.GetString(await Impresso());
+
+            var nota = await NotaDoServidor(pedido);
+            Assert.Equal(4, (int)nota["iSituacao"]);
+            Assert.Equal("Sim", visualizar.IsNfeGeradaMensagem);
+            Assert.Equal("Imprimir NF-e", visualizar.TextNfeButton);
+            Assert.True(visualizar.IsGeraBoleto);
+            Assert.StartsWith("\u001Ba\u0001", texto);
+            Assert.Contains("DANFE SIMPLIFICADO\n", texto);
+            Assert.Contains($"Numero: {nota["sNumero"]} - Serie: 1\n", texto);
+            Assert.Contains((string)nota["sChave"] + "\n", texto);
+            Assert.Contains("1002 ACUCAR REFINADO 1KG\n", texto);
+            Assert.Contains("1005 FEIJAO CARIOCA 1KG\n", texto);
+            Assert.Contains("PADARIA PAO DOURADO LTDA\n", texto);
+            Assert.Contains($"VALOR TOTAL DA NOTA:                     {(double)nota["nTotalNf"],7:F}\n", texto);
+        }
+
+        [Fact]
+        public async Task Boletos_of_the_order_NFe_for_the_bank_chosen_are_printed()
+        {
+            var menu = await Entrar();
+            var relatorios = Relatorios.Guardar();
+            var pedido = await Vender(2, Item(1002, 10));
+            var (_, consulta) = await Consultar(menu, Hoje);
+            var (_, visualizar) = await Visualizar(consulta, pedido.Id);
+            await AppHost.OnLoop(() => visualizar.ImprimirNfeCoommand.Execute(null));
+            await Impresso();
+
+            DialogQueue.Enqueue("BANCO BRADESCO S.A.");
+            await AppHost.OnLoop(() => visualizar.ImprimirBoletoCommand.Execute(null));
+            var bytes = await Impresso(4);
+
+            var numero = (string)(await NotaDoServidor(pedido))["sNumero"];
+            System.Text.Json.Nodes.JsonArray boletos;
+            using (var http = new System.Net.Http.HttpClient())
+            {
+                boletos = (System.Text.Json.Nodes.JsonArray)System.Text.Json.Nodes.JsonNode.Parse(await http.GetStringAsync(
+                    Config.WebServiceUrl + $"VendasMobile.wso/fGeraBoletoNfeApp/JSON/?iNroNf={numero}&iFilial=1&iBancoId=2"));
+            }
+            Assert.Equal(3, boletos.Count);
+            Assert.Equal(3, relatorios.Copias.Count);
+            for (var i = 0; i < 3; i++)
+            {
+                var texto = LerPdf(relatorios.Copias[i]).Texto;
+                Assert.Equal(90, new iTextSharp.text.pdf.PdfReader(relatorios.Copias[i]).GetPageRotation(1));
+                Assert.Contains("(BANCO BRADESCO S.A.)", texto);
+                Assert.Contains($"({boletos[i]["sLinhaDigitavel"]})", texto);
+                Assert.Contains($"({numero}/{i + 1})", texto);
+            }
+            // After the DANFE, each boleto as a raster image (GS v 0).
+            var imagens = Enumerable.Range(0, bytes.Length - 3).Count(i => bytes[i] == 0x1B && bytes[i + 1] == 0x61 && bytes[i + 2] == 1 && bytes[i + 3] == 0x1D && bytes[i + 4] == 0x76);
+            Assert.Equal(4, imagens);
         }
     }
 }

@@ -187,8 +187,6 @@ namespace VelmeLia.Droid.Reports
         /// </summary>
         public string RotatePDF(string path)
         {
-            // On API 30 and above, `path` is a content URI string, not a file path, so PdfReader
-            // and FileStream receive that URI.
             string outputFile = path + $"{new Random().Next().ToString()}.pdf";
             var reader = new PdfReader(path);
             var page1 = reader.GetPageN(1);
@@ -196,33 +194,25 @@ namespace VelmeLia.Droid.Reports
 
             var fs = new FileStream(outputFile, FileMode.Create, FileAccess.Write, FileShare.None);
             PdfStamper stamper = new PdfStamper(reader, fs);
-            // Closing the stamper also closes the output stream. The input file is left in place.
+            // Closing the stamper does not close the output stream, which would keep the file
+            // locked. The input file is left in place.
             stamper.Close();
+            fs.Close();
             reader.Close();
 
             return outputFile;
         }
         /// <summary>
-        /// Path for API 30 and above: inserts a MediaStore entry under Documents/velmeLiaReports
-        /// and writes through the content resolver.
+        /// Path for API 30 and above: like the order and summary reports, the file goes to the app
+        /// cache, so RotatePDF gets a file path it can read and write beside.
         /// </summary>
         public string CreateNewAndroid(Pedidos order, string externalCardPath = null, Boleto boleto = null)
         {
-            var fileName = $"Boleto{new Random().Next()}";
-            var values = new ContentValues();
-            // The display name has no extension. The MIME type is what marks the entry as a PDF.
-            values.Put("_display_name", fileName);
-            values.Put("mime_type", "application/pdf");
-            values.Put("relative_path", Environment.DirectoryDocuments + "/velmeLiaReports/");
-
-            var resolver = CrossCurrentActivity.Current.AppContext.ContentResolver;
-            // Insert can return null if the provider rejects the values. OpenOutputStream would
-            // then fail.
-            var uri = resolver.Insert(MediaStore.Files.GetContentUri("external"), values);
-            Stream stream = resolver.OpenOutputStream(uri, "w");
+            var path = FileSystem.CacheDirectory + $"/boleto{new Random().Next()}.pdf";
+            Stream stream = new FileStream(path, FileMode.OpenOrCreate);
 
             CreateReport(order, externalCardPath, stream, boleto);
-            return uri.ToString();
+            return path;
         }
 
         /// <summary>
