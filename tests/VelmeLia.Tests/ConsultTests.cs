@@ -379,5 +379,59 @@ namespace VelmeLia.Tests
             var imagens = Enumerable.Range(0, bytes.Length - 3).Count(i => bytes[i] == 0x1B && bytes[i + 1] == 0x61 && bytes[i + 2] == 1 && bytes[i + 3] == 0x1D && bytes[i + 4] == 0x76);
             Assert.Equal(4, imagens);
         }
+
+        [Fact]
+        public async Task Share_hands_on_the_order_PDF_and_discounts_show_as_percent_or_money_by_their_type()
+        {
+            var menu = await Entrar();
+            var desconto = Item(1001, 2);
+            desconto.Desconto = 10;
+            var acrescimo = Item(1003, 3);
+            acrescimo.TipoAcrescimo = TipoValor.Valor;
+            acrescimo.Acrescimo = 2;
+            var pedido = await Vender(1, desconto, acrescimo);
+            var (_, consulta) = await Consultar(menu, Hoje);
+            var (pagina, visualizar) = await Visualizar(consulta, pedido.Id);
+
+            await AppHost.OnLoop(() => visualizar.ShareCommand.Execute(null));
+            await Dialogo("act=android.intent.action.SEND typ=application/pdf");
+
+            Assert.Contains($"android.intent.extra.SUBJECT=Pedido {pedido.Id}", _saida.ToString());
+            var arquivo = Assert.Single(Directory.GetFiles(Path.Combine(_home, "external", "Documents", "velmeLiaReports"), "*.pdf"));
+            var (paginas, texto) = LerPdf(arquivo);
+            Assert.Equal(1, paginas);
+            Assert.Contains($"(Nº pedido: {pedido.Id:D7})", texto);
+            Assert.Contains("(1 - MERCADO BOM PRECO LTDA)", texto);
+            Assert.Contains("(REFRIGERANTE COLA 2L)", texto);
+            Assert.Contains("(10%)", texto);
+            Assert.Contains($"({2.0:c})", texto);
+            Assert.Contains($"(Total: {pedido.Total:c})", texto);
+            var linhas = ((StackLayout)((StackLayout)pagina.FindByName("Context")).Children.Last()).Children.Cast<Grid>().ToList();
+            Assert.Equal(new[] { "Desconto: 10%", $"Acréscimo: {2.0:C}" }, new[] { ((Label)linhas[0].Children[2]).Text, ((Label)linhas[1].Children[3]).Text });
+            var item = (InfoProdutoItemPageViewModel)(await AppHost.Show<InfoProdutoItemPage>(() => visualizar.ProdutoItemSelectCommand.Execute(visualizar.Itens[1]))).BindingContext;
+            Assert.False(item.IsValorDesconto);
+            Assert.True(item.IsValorAcrescimo);
+        }
+
+        [Fact]
+        public async Task With_no_printer_or_an_unpaired_one_nothing_prints_and_a_refused_NFe_shows_the_server_text()
+        {
+            var menu = await Entrar(impressora: "");
+            var pedido = await Vender(4, Item(1002, 1));
+            var (_, consulta) = await Consultar(menu, Hoje);
+
+            await AppHost.OnLoop(() => consulta.ImprimirCommand.Execute(null));
+            await Dialogo("Não foi possivel conectar na impressora");
+            Config.BtPrinterAddress = "AA:BB:CC:DD:EE:FF";
+            await AppHost.OnLoop(() => consulta.ImprimirCommand.Execute(null));
+            await AppHost.Until(() => _saida.ToString().Split("Não foi possivel conectar na impressora").Length == 3);
+            var (_, visualizar) = await Visualizar(consulta, pedido.Id);
+            await AppHost.OnLoop(() => visualizar.ImprimirNfeCoommand.Execute(null));
+            await Dialogo("Rejeição: cliente com restrição financeira (negativado)");
+
+            Assert.Equal("Não", visualizar.IsNfeGeradaMensagem);
+            Assert.False(visualizar.IsGeraBoleto);
+            Assert.False(File.Exists(Impressora));
+        }
     }
 }
