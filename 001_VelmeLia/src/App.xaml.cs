@@ -104,6 +104,9 @@ namespace VelmeLia
             containerRegistry.RegisterForNavigation<InfoProdutoItemPage>();
             containerRegistry.RegisterForNavigation<AdicionarProdutoInfoPage>();
             containerRegistry.RegisterForNavigation<PedidosGrupoPage>();
+            containerRegistry.RegisterForNavigation<ConsultasPedidoPage>();
+            containerRegistry.RegisterForNavigation<FiltrosConsultaPage>();
+            containerRegistry.RegisterForNavigation<VisualizarPedidoPage>();
         }
     }
 }

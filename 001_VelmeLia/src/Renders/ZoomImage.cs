@@ -3,13 +3,10 @@ using Xamarin.Forms;
 namespace VelmeLia.Renders
 {
     /// <summary>
-    /// Adds nothing to Image, so a platform renderer can target this type to draw the image with
-    /// pinch zoom.
+    /// The product image of the zoom popup; adds nothing to Image, so a platform renderer can
+    /// target this type to let the user zoom the picture.
     /// </summary>
     public class ZoomImage : Image
     {
-        public ZoomImage()
-        {
-        }
     }
 }

@@ -6,8 +6,8 @@ using Xamarin.Forms;
 namespace VelmeLia.ViewModels
 {
     /// <summary>
-    /// Shows one order item, with flags that tell whether its discount and surcharge are
-    /// percentages.
+    /// Shows one order item, with flags that tell whether its discount and surcharge are fixed
+    /// values (shown as money) rather than percentages.
     /// </summary>
     public class InfoProdutoItemPageViewModel : ViewModelBase
     {
@@ -39,8 +39,8 @@ namespace VelmeLia.ViewModels
             if (parameters["item"] != null)
             {
                 Item = (Itens)parameters["item"];
-                IsValorDesconto = Item.TipoDesconto == TipoValor.Porcentagem;
-                IsValorAcrescimo = Item.TipoAcrescimo == TipoValor.Porcentagem;
+                IsValorDesconto = Item.TipoDesconto == TipoValor.Valor;
+                IsValorAcrescimo = Item.TipoAcrescimo == TipoValor.Valor;
             }
         }
 
