@@ -112,7 +112,15 @@ namespace Prism.Navigation
                 {
                     popped = navigationPage.CurrentPage;
                     var left = PageUtilities.ShownPages(popped);
-                    await navigationPage.PopAsync(true);
+                    PageUtilities.NavigationServicePopping = true;
+                    try
+                    {
+                        await navigationPage.PopAsync(true);
+                    }
+                    finally
+                    {
+                        PageUtilities.NavigationServicePopping = false;
+                    }
                     PageUtilities.OnNavigatedFrom(left, navigationParameters);
                     PageUtilities.DestroyPage(popped);
                     shown = navigationPage.CurrentPage;

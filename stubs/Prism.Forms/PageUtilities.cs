@@ -17,6 +17,12 @@ namespace Prism.Common
     public static class PageUtilities
     {
         static readonly ConditionalWeakTable<TabbedPage, TabState> _tabs = new ConditionalWeakTable<TabbedPage, TabState>();
+        static readonly ConditionalWeakTable<NavigationPage, object> _systemGoBack = new ConditionalWeakTable<NavigationPage, object>();
+
+        /// <summary>
+        /// Set while the navigation service itself pops a page, which then calls the lifecycle.
+        /// </summary>
+        internal static bool NavigationServicePopping;
 
         sealed class TabState
         {
@@ -188,7 +194,28 @@ namespace Prism.Common
                 {
                     ConfigurePage(child);
                 }
+                if (!_systemGoBack.TryGetValue(navigationPage, out _))
+                {
+                    _systemGoBack.Add(navigationPage, new object());
+                    navigationPage.Popped += OnSystemGoBack;
+                }
             }
+        }
+
+        /// <summary>
+        /// The Back key (or the bar's back arrow) popped a page: it is navigated from and
+        /// destroyed, and the page revealed is navigated to, in the Back mode, as GoBackAsync does.
+        /// </summary>
+        static void OnSystemGoBack(object sender, NavigationEventArgs e)
+        {
+            if (NavigationServicePopping)
+            {
+                return;
+            }
+            var parameters = NavigationParameters.CopyOf(null, NavigationMode.Back);
+            OnNavigatedFrom(ShownPages(e.Page), parameters);
+            DestroyPage(e.Page);
+            OnNavigatedTo(ShownPages(((NavigationPage)sender).CurrentPage), parameters);
         }
 
         /// <summary>
