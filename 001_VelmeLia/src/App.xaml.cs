@@ -8,7 +8,9 @@ using VelmeLia.Core.Services;
 using VelmeLia.Core.Services.Interfaces;
 using VelmeLia.Interfaces;
 using VelmeLia.Services;
+using VelmeLia.ViewModels;
 using VelmeLia.Views;
+using VelmeLia.Views.BarcodeReader;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using PedidosService = VelmeLia.Core.Services.PedidosService;
@@ -77,6 +79,18 @@ namespace VelmeLia
             containerRegistry.RegisterForNavigation<PromocaoDetailsPage>();
             containerRegistry.RegisterForNavigation<SincronizacaoPage>();
             containerRegistry.RegisterForNavigation<ConfigurarVendasPage>();
+            containerRegistry.RegisterForNavigation<EscolheClientePage>();
+            containerRegistry.RegisterForNavigation<PesquisarPage>();
+            containerRegistry.RegisterForNavigation<EscolheProdutoPage>();
+            containerRegistry.RegisterForNavigation<AdicionarProdutoPage>();
+            // Its view model is not in a BarcodeReader namespace, so the naming rule misses it.
+            containerRegistry.RegisterForNavigation<BarcodeReaderPage, BarcodeReaderPageViewModel>();
+            containerRegistry.RegisterForNavigation<EscolheCondicaoPagamentoPage>();
+            containerRegistry.RegisterForNavigation<EscolheEstabelecimentoPage>();
+            containerRegistry.RegisterForNavigation<EscolheFormaPagamentoPage>();
+            containerRegistry.RegisterForNavigation<EscolheOpcaoPage>();
+            containerRegistry.RegisterForNavigation<EscolheTipoPage>();
+            containerRegistry.RegisterForNavigation<ResumoPedidoPage>();
         }
     }
 }

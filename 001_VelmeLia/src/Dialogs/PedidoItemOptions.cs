@@ -34,7 +34,7 @@ namespace VelmeLia.Dialogs
         {
             // Edits go to a clone, so the caller's item stays unchanged until Ok hands back the
             // result of ToItem.
-            item = ObjectHelper.Clone(item);
+            item = (Itens)ObjectHelper.Clone(item);
 
             _item = item;
             _itemService = new ItemService(item);

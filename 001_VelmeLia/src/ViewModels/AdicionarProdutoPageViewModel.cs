@@ -9,6 +9,7 @@ using VelmeLia.Database.Collections;
 using VelmeLia.Helpers;
 using VelmeLia.Models;
 using VelmeLia.Services;
+using PedidosService = VelmeLia.Core.Services.PedidosService;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -6,7 +6,7 @@ using VelmeLia.Database.Collections;
 using VelmeLia.Exceptions;
 using VelmeLia.Interfaces;
 using VelmeLia.Services;
-using VelmeLia.Services.Dialog;
+using PedidosService = VelmeLia.Core.Services.PedidosService;
 using Syncfusion.Licensing;
 using System;
 using System.Collections.Generic;
@@ -206,7 +206,7 @@ namespace VelmeLia.ViewModels
                 return _clientesService.List();
             } else
             {
-                return _clientesService.List(c => c.Vendedores.Find(v => v.Id == AuthService.Usuario.Id) != null || c.Vendedores.Count == 0);
+                return _clientesService.List(c => c.Vendedores.Select(v => v.Id).Any(id => id == AuthService.Usuario.Id) || c.Vendedores.Count == 0);
             } 
         }
         private void PesquisarAction()

@@ -5,7 +5,6 @@ using Prism.Common;
 using Prism.Navigation;
 using VelmeLia.Core.Services;
 using VelmeLia.Database.Collections;
-using VelmeLia.Database.Helpers;
 using VelmeLia.Database.Models;
 using VelmeLia.Models;
 using System.Collections.Generic;

@@ -13,6 +13,7 @@ using VelmeLia.Database.Collections;
 using VelmeLia.Helpers;
 using VelmeLia.Interfaces;
 using VelmeLia.Services;
+using PedidosService = VelmeLia.Core.Services.PedidosService;
 using Xamarin.Forms;
 
 namespace VelmeLia.ViewModels
@@ -173,9 +174,9 @@ namespace VelmeLia.ViewModels
                             // The plain type applies for any quantity; the progressive type needs
                             // the item quantity to reach the promotion's threshold, for example a
                             // threshold of 10 matches at 10 or 12 but not at 9.
-                            if (Promocao.ConvertPromocaoTipo(promocao.Tipo) == ePromocaoTipo.BonificaoItensMesmoPedido || (Promocao.ConvertPromocaoTipo(promocao.Tipo) == ePromocaoTipo.BonificaoItensMesmoPedidoProgressiva && promoItem.Quantitdade <= ret.Quantidade))
+                            if (Promocao.ConvertPromocaoTipo(promocao.Tipo) == ePromocaoTipo.Normal || (Promocao.ConvertPromocaoTipo(promocao.Tipo) == ePromocaoTipo.Quantidade && promoItem.Quantitdade <= ret.Quantidade))
                             {
-                                var itemPromoService = new ItemService(item: ret) { IdPromocao = promoItem.Id, DescontoPromo = promoItem.Desconto, TipoDesc = TipoValor.Valor };
+                                var itemPromoService = new ItemService(item: ret) { IdPromocao = promoItem.Id, DescontoPromo = promoItem.Desconto };
                                 itemPromoService.Recalcula(true);
                                 itemEditado = itemPromoService.ToItem();
                             }
@@ -187,7 +188,7 @@ namespace VelmeLia.ViewModels
                 // discount set to zero, which drops any promotion left over from an earlier edit.
                 if (itemEditado == null)
                 {
-                    var itemService = new ItemService(item: ret) { IdPromocao = 0, DescontoPromo = 0, TipoDesc = TipoValor.Valor };
+                    var itemService = new ItemService(item: ret) { IdPromocao = 0, DescontoPromo = 0 };
                     itemService.Recalcula(true);
                     itemEditado = itemService.ToItem();
                 }
@@ -226,9 +227,9 @@ namespace VelmeLia.ViewModels
                         var promoItem = promocao.Itens.FindFirst(i => i.Id == item.Produto.Id);
                         if (promoItem != null)
                         {
-                            if (Promocao.ConvertPromocaoTipo(promocao.Tipo) == ePromocaoTipo.BonificaoItensMesmoPedido || (Promocao.ConvertPromocaoTipo(promocao.Tipo) == ePromocaoTipo.BonificaoItensMesmoPedidoProgressiva && promoItem.Quantitdade <= item.Quantidade))
+                            if (Promocao.ConvertPromocaoTipo(promocao.Tipo) == ePromocaoTipo.Normal || (Promocao.ConvertPromocaoTipo(promocao.Tipo) == ePromocaoTipo.Quantidade && promoItem.Quantitdade <= item.Quantidade))
                             {
-                                var itemPromoService = new ItemService(item) { IdPromocao = promoItem.Id, DescontoPromo = promoItem.Desconto, TipoDesc = TipoValor.Valor };
+                                var itemPromoService = new ItemService(item) { IdPromocao = promoItem.Id, DescontoPromo = promoItem.Desconto };
                                 itemPromoService.Recalcula(true);
                                 itemPromo = itemPromoService.ToItem();
                             }
@@ -238,7 +239,7 @@ namespace VelmeLia.ViewModels
 
                 if (itemPromo == null)
                 {
-                    var itemService = new ItemService(item) { IdPromocao = 0, DescontoPromo = 0, TipoDesc = TipoValor.Valor };
+                    var itemService = new ItemService(item) { IdPromocao = 0, DescontoPromo = 0 };
                     itemService.Recalcula(true);
                     itemPromo = itemService.ToItem();
                 }

@@ -8,5 +8,14 @@ namespace VelmeLia.Views
             // Builds the XAML layout; named controls stay null until this runs.
             InitializeComponent();
         }
+
+        private sealed partial class h
+        {
+            /// <summary>
+            /// The elements around the row template, nearest first, where its resources and names
+            /// are looked up.
+            /// </summary>
+            internal object[] parentValues;
+        }
     }
 }

@@ -4,7 +4,6 @@ namespace VelmeLia.Views
     using Prism.Navigation;
     using Rg.Plugins.Popup.Extensions;
     using VelmeLia.Database.Collections;
-    using VelmeLia.Extensions;
     using VelmeLia.Renders;
     using VelmeLia.Services;
     using System;
@@ -12,7 +11,6 @@ namespace VelmeLia.Views
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EscolheClientePage : CustomContentPage
     {
         #pragma warning disable 169 // "The field is never used"

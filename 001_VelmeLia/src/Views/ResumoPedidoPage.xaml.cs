@@ -7,6 +7,13 @@ namespace VelmeLia.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ResumoPedidoPage : ContentPage
     {
+        public ResumoPedidoPage()
+        {
+            InitializeComponent();
+            // Each line of the order is drawn by the card CreateItemTemplate builds.
+            itens.ItemTemplate = new DataTemplate(CreateItemTemplate);
+        }
+
         /// <summary>
         /// Builds the per-line order card in code: a two-column grid of six fixed-height rows, each
         /// label placed by row and column. Called once per template, so the grid and labels are

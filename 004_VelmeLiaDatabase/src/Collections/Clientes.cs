@@ -141,5 +141,12 @@ namespace VelmeLia.Database.Collections
         /// </summary>
         [JsonIgnore]
         public bool IsOrderInMonth => UltimaVenda.Month == DateTime.Now.Month && UltimaVenda.Year == DateTime.Now.Year;
+
+        /// <summary>
+        /// Position given by the customer picker when it reorders its list; neither sent nor
+        /// stored.
+        /// </summary>
+        [JsonIgnore, BsonIgnore]
+        public int Index { get; set; }
     }
 }
