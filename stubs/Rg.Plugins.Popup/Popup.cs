@@ -191,6 +191,9 @@ namespace Rg.Plugins.Popup.Droid.Services
     {
         public Task AddAsync(PopupPage page)
         {
+            // On the phone a shown popup has a renderer, which enables the platform for it: its
+            // DisplayAlert calls then reach the screen.
+            page.IsPlatformEnabled = true;
             ((IPageController)page).SendAppearing();
             return Task.CompletedTask;
         }
