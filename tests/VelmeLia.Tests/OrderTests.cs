@@ -38,6 +38,9 @@ namespace VelmeLia.Tests
         {
             _cultura = CultureInfo.DefaultThreadCurrentCulture;
             CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("pt-BR");
+            // LiteDB maps a type on first use, and not safely from two threads: on the first run
+            // in a process the menu's load and the first sync can map Precos at once. Mapped here.
+            BsonMapper.Global.ToDocument(new Pedidos { Itens = { new Itens { Produto = TestHome.Produto(1, 1, 1, 1) } } });
             TestHome.NewHome();
             _server = await TestHome.StartBackOffice();
             _console = Console.Out;
@@ -47,6 +50,11 @@ namespace VelmeLia.Tests
 
         public async Task DisposeAsync()
         {
+            // The popup stack outlives the app: a popup a test leaves open is closed.
+            while (PopupNavigation.Instance.PopupStack.Count > 0)
+            {
+                await AppHost.OnLoop(() => PopupNavigation.Instance.PopAsync());
+            }
             _host.Dispose();
             Console.SetOut(_console);
             CultureInfo.DefaultThreadCurrentCulture = _cultura;
@@ -192,6 +200,162 @@ namespace VelmeLia.Tests
             Assert.Equal(297, Saldo(1002));
             Assert.Equal(DateTime.Today, Resolve<LiteDatabase>().GetCollection<Clientes>().FindById(1).UltimaVenda.Date);
             await AppHost.Until(() => Vm<MenuPageViewModel>(menu).TotalMensal?.Quantidade == 1);
+        }
+
+        /// <summary>
+        /// Taps the row of a step's list (establishment, payment method, option, type).
+        /// </summary>
+        private static async Task<TPage> Escolher<TPage>(Page passo, string valor) where TPage : Page
+        {
+            dynamic vm = passo.BindingContext;
+            var item = ((IDictionary<string, string>)vm.Lista).Single(l => l.Value == valor);
+            return await AppHost.Show<TPage>(() => ((System.Windows.Input.ICommand)vm.EscolheCommand).Execute(new ListViewExTappedParam { Item = item }));
+        }
+
+        [Fact]
+        public async Task Order_of_the_bMindy_company_found_by_barcode_goes_through_its_four_steps()
+        {
+            var menu = await Entrar(2);
+            var clientes = Vm<EscolheClientePageViewModel>(await AppHost.Show<EscolheClientePage>(() => Vm<MenuPageViewModel>(menu).NovoPedidoCommand.Execute(null)));
+            var itens = await EscolherCliente(clientes, 5);
+            var produtos = await AbrirProdutos(itens);
+
+            var leitor = await AppHost.Show<VelmeLia.Views.BarcodeReader.BarcodeReaderPage>(() => produtos.LerCodigoBarrasCommand.Execute(null));
+            var camera = Views<ZXing.Net.Mobile.Forms.ZXingScannerView>(leitor).Single();
+            await AppHost.OnLoop(() => camera.RaiseScanResult(new ZXing.Result("7891000000076", null, null, ZXing.BarcodeFormat.EAN_13)));
+            await AppHost.Until(() => produtos.Lista.Count == 1);
+            await AdicionarItem(produtos, 1007, "2");
+            await AppHost.OnLoop(Voltar);
+            await AppHost.Until(() => itens.Itens.Count == 1);
+            var condicoes = Vm<EscolheCondicaoPagamentoPageViewModel>(await AppHost.Show<EscolheCondicaoPagamentoPage>(() => itens.IrFormaPagamentoCommand.Execute(null)));
+            var passo = await AppHost.Show<EscolheEstabelecimentoPage>(() =>
+                condicoes.EscolheCondicaoCommand.Execute(new ListViewExTappedParam { Item = condicoes.Lista.Single(f => f.Id == 1) }));
+            var forma = await Escolher<EscolheFormaPagamentoPage>(passo, "Atacado");
+            var opcao = await Escolher<EscolheOpcaoPage>(forma, "Pix");
+            var tipo = await Escolher<EscolheTipoPage>(opcao, "Opção 03");
+            var resumo = Vm<ResumoPedidoPageViewModel>(await Escolher<ResumoPedidoPage>(tipo, "Bonificação"));
+            Assert.True(resumo.IsMindy);
+            await AppHost.Show<MenuPage>(() => resumo.SalvarCommand.Execute(null));
+
+            var pedido = Pedido(101);
+            Assert.Equal((2, 5, 1), (pedido.Empresa.Id, pedido.Cliente.Id, pedido.FormaPagamento.Id));
+            Assert.Equal(("A", "P", "3", "B"), (pedido.Estabelecimento.Key, pedido.MeioPagamento.Key, pedido.Opcao.Key, pedido.TipoOrcamento.Key));
+            Assert.Equal((1007, 2d, 119.8), (pedido.Itens.Single().Produto.Id, pedido.Itens.Single().Quantidade, Math.Round(pedido.Total, 2)));
+        }
+
+        /// <summary>
+        /// The home's pending orders tab, once its list has loaded.
+        /// </summary>
+        private static async Task<PedidosPageViewModel> Pendentes(MenuPage menu, int quantos)
+        {
+            var home = (MainPage)menu.Parent;
+            var pedidos = Vm<PedidosPageViewModel>(await AppHost.Show<PedidosPage>(() => home.CurrentPage = home.Children[1]));
+            await AppHost.Until(() => pedidos.Pedido?.Count == quantos && !pedidos.IsLoading);
+            return pedidos;
+        }
+
+        /// <summary>
+        /// Taps the first pending order and answers the action sheet.
+        /// </summary>
+        private static void Acao(PedidosPageViewModel pedidos, string acao)
+        {
+            DialogQueue.Enqueue(acao);
+            pedidos.SelecionaPedidoCommand.Execute(new ListViewExTappedParam { Item = pedidos.Pedido[0] });
+        }
+
+        [Fact]
+        public async Task Pending_order_edited_from_its_summary_saves_the_new_client_terms_and_items()
+        {
+            var pedidos = await Pendentes(await TirarPedido(await Entrar()), 1);
+            var resumo = Vm<ResumoPedidoPageViewModel>(await AppHost.Show<ResumoPedidoPage>(() => Acao(pedidos, "Editar")));
+
+            var clientes = Vm<EscolheClientePageViewModel>(await AppHost.Show<EscolheClientePage>(() => resumo.EditarCommand.Execute("EscolheClientePage")));
+            await AppHost.Until(() => clientes.Lista.Count > 0);
+            await AppHost.OnLoop(() => clientes.ClienteSelecionado = clientes.Lista.Single(c => c.Id == 5));
+            await AppHost.Until(() => resumo.Pedido.Cliente.Id == 5);
+            var condicoes = Vm<EscolheCondicaoPagamentoPageViewModel>(await AppHost.Show<EscolheCondicaoPagamentoPage>(() => resumo.EditarCommand.Execute("EscolheCondicaoPagamentoPage")));
+            await AppHost.OnLoop(() => condicoes.EscolheCondicaoCommand.Execute(new ListViewExTappedParam { Item = condicoes.Lista.Single(f => f.Id == 3) }));
+            await AppHost.Until(() => resumo.Pedido.FormaPagamento.Id == 3);
+            var itens = Vm<EscolheProdutoPageViewModel>(await AppHost.Show<EscolheProdutoPage>(() => resumo.EditarCommand.Execute("EscolheProdutoPage")));
+            Assert.True(itens.IsEditPedido);
+            await AppHost.OnLoop(() => itens.ApagarCommand.Execute(itens.Itens.Single(i => i.Produto.Id == 1002)));
+            await AppHost.OnLoop(() => itens.FecharCommand.Execute(null));
+            await AppHost.Until(() => resumo.Itens.Count == 1);
+            await AppHost.Show<MenuPage>(() => resumo.SalvarCommand.Execute(null));
+
+            var pedido = Pedido(101);
+            Assert.Equal((5, 3, 1001), (pedido.Cliente.Id, pedido.FormaPagamento.Id, pedido.Itens.Single().Produto.Id));
+            Assert.Equal(1, Pedidos.Count());
+        }
+
+        [Fact]
+        public async Task Pending_order_deleted_gives_its_stock_back()
+        {
+            var pedidos = await Pendentes(await TirarPedido(await Entrar()), 1);
+            Assert.Equal(118, Saldo(1001));
+
+            await AppHost.OnLoop(() => Acao(pedidos, "Deletar"));
+            await AppHost.Until(() => pedidos.Pedido.Count == 0);
+
+            Assert.Equal(0, Pedidos.Count());
+            Assert.Equal(120, Saldo(1001));
+            Assert.Equal(300, Saldo(1002));
+        }
+
+        [Fact]
+        public async Task Pending_orders_sent_are_numbered_by_the_server_and_come_back_with_their_numbers()
+        {
+            var menu = await TirarPedido(await TirarPedido(await Entrar()), 5);
+            var pedidos = await Pendentes(menu, 2);
+
+            await AppHost.OnLoop(() => pedidos.SyncPedidosCommand.Execute());
+            await Dialogo("Pedidos enviados com sucesso");
+            await AppHost.Until(() => pedidos.Pedido.Count == 0);
+            Assert.Equal(new[] { (101, true, 5005), (102, true, 5006) }, new[] { 101, 102 }.Select(id => (id, Pedido(id).IsSync, Pedido(id).SystemId)));
+
+            var sync = Vm<SincronizacaoPageViewModel>(await AppHost.Show<SincronizacaoPage>(() => Vm<MenuPageViewModel>(menu).SincronizacoesCommand.Execute(null)));
+            await AppHost.OnLoop(() => sync.SyncPedidoCommand.Execute(null));
+            await AppHost.Until(() => Pedido(102).PedidoAtualizado);
+            Assert.Equal((5005, 1), (Pedido(101).SystemId, Pedido(101).Cliente.Id));
+            Assert.Equal((5006, 5), (Pedido(102).SystemId, Pedido(102).Cliente.Id));
+        }
+
+        [Fact]
+        public async Task Wizard_refuses_a_blocked_client_payment_without_items_and_an_item_over_the_maximum_discount()
+        {
+            var menu = await Entrar();
+            var pagina = await AppHost.Show<EscolheClientePage>(() => Vm<MenuPageViewModel>(menu).NovoPedidoCommand.Execute(null));
+            var clientes = Vm<EscolheClientePageViewModel>(pagina);
+            await AppHost.Until(() => clientes.Lista.Count > 0);
+            await AppHost.OnLoop(() => clientes.ClienteSelecionado = clientes.Lista.Single(c => c.Id == 4));
+            Assert.Equal(0, await AppHost.OnLoop(() => Resolve<PedidosService>().Pedido.Cliente.Id));
+            Assert.Same(pagina, await AppHost.OnLoop(() => Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.Last()));
+
+            var itens = await EscolherCliente(clientes, 1);
+            await AppHost.OnLoop(() => itens.IrFormaPagamentoCommand.Execute(null));
+            await Dialogo("Nenhum produto foi adicionado");
+            var produtos = await AbrirProdutos(itens);
+            var popup = await AbrirItem(produtos, 1001);
+            await PreencherItem(popup, "1", "1500");
+            await Dialogo("O desconto desse item está abaixo do permitido de 10%");
+
+            Assert.Same(popup, PopupNavigation.Instance.PopupStack.Single());
+            Assert.Empty(Resolve<PedidosService>().Pedido.Itens);
+        }
+
+        [Fact]
+        public async Task Order_of_a_new_client_not_yet_sent_is_not_sent()
+        {
+            var menu = await Entrar();
+            var novo = await AppHost.OnLoop(() => Resolve<ClientesService>().Create(new Clientes { Nome = "MERCEARIA NOVA LTDA", Fantasia = "MERCEARIA NOVA", Cnpj = "11444777000161" }));
+            var pedidos = await Pendentes(await TirarPedido(menu, novo.Id), 1);
+
+            await AppHost.OnLoop(() => pedidos.SyncPedidosCommand.Execute());
+            await Dialogo("Existe pedidos com cliente novo que não foi sincronizado");
+
+            Assert.False(Pedido(101).IsSync);
+            var servidor = await new System.Net.Http.HttpClient().GetStringAsync(VelmeLia.Core.Models.Config.WebServiceUrl + "VendasMobile.wso/ExportaPedidos/JSON/?iNroFil=1&iNroPed=101&iVendedorId=1");
+            Assert.Equal("[]", servidor);
         }
     }
 }
