@@ -5,7 +5,7 @@ namespace VelmeLia.Views
     {
         public AdicionarProdutoPage()
         {
-            // Builds the XAML layout; named controls stay null until this runs.
+            // Builds the page in code (no XAML); Context stays null until this runs.
             InitializeComponent();
         }
 
