@@ -78,7 +78,9 @@ namespace VelmeLia.Tests
         /// </summary>
         private async Task<MenuPage> Entrar(int empresa = 1)
         {
-            await AppHost.Until(() => Resolve<LiteDatabase>().GetCollection<Empresas>().Count() == 2);
+            // The Welcome page has stored the companies (read from the preferences: a LiteDB read
+            // beside the page's first write can fail).
+            await AppHost.Until(() => VelmeLia.Core.Models.Config.LastSyncEmpresa != default);
             var login = Vm<LoginPageViewModel>(await AppHost.Show<LoginPage>(() => Vm<WelcomePageViewModel>(_welcome).AbrirLoginCommand.Execute(null)));
             await AppHost.Until(() => login.EmpresaSelecionada?.Id == 1);
             login.EmpresaSelecionada = login.Empresas.Single(e => e.Id == empresa);
