@@ -11,6 +11,7 @@ using VelmeLia.Services;
 using VelmeLia.ViewModels;
 using VelmeLia.Views;
 using VelmeLia.Views.Comanda;
+using VelmeLia.Views.BarcodeReader;
 using Xamarin.Essentials;
 using SQLite;
 using Xamarin.Forms;
@@ -107,6 +108,17 @@ namespace VelmeLia
             containerRegistry.RegisterForNavigation<ConsultasPedidoPage>();
             containerRegistry.RegisterForNavigation<FiltrosConsultaPage>();
             containerRegistry.RegisterForNavigation<VisualizarPedidoPage>();
+            containerRegistry.RegisterForNavigation<EscolheClientePage>();
+            containerRegistry.RegisterForNavigation<EscolheProdutoPage>();
+            containerRegistry.RegisterForNavigation<AdicionarProdutoPage>();
+            // Its view model is not in a BarcodeReader namespace, so the naming rule misses it.
+            containerRegistry.RegisterForNavigation<BarcodeReaderPage, BarcodeReaderPageViewModel>();
+            containerRegistry.RegisterForNavigation<EscolheCondicaoPagamentoPage>();
+            containerRegistry.RegisterForNavigation<EscolheEstabelecimentoPage>();
+            containerRegistry.RegisterForNavigation<EscolheFormaPagamentoPage>();
+            containerRegistry.RegisterForNavigation<EscolheOpcaoPage>();
+            containerRegistry.RegisterForNavigation<EscolheTipoPage>();
+            containerRegistry.RegisterForNavigation<ResumoPedidoPage>();
         }
     }
 }

@@ -5,8 +5,17 @@ namespace VelmeLia.Views
     {
         public AdicionarProdutoPage()
         {
-            // Builds the XAML layout; named controls stay null until this runs.
+            // Builds the page in code (no XAML); Context stays null until this runs.
             InitializeComponent();
+        }
+
+        private sealed partial class h
+        {
+            /// <summary>
+            /// The elements around the row template, nearest first, where its resources and names
+            /// are looked up.
+            /// </summary>
+            internal object[] parentValues;
         }
     }
 }
