@@ -39,6 +39,17 @@ namespace VelmeLia
 
         protected override void RegisterTypes(IContainerRegistry containerRegistry)
         {
+            // LiteDB 5 hands out a type's mapping while it still lists its members (LiteDB 4 listed
+            // them first), so pages loading at once could find a member missing: the stored types
+            // are mapped here, before any page reads them.
+            BsonMapper.Global.Entity<Database.Collections.Pedidos>();
+            BsonMapper.Global.Entity<Database.Collections.Itens>();
+            BsonMapper.Global.Entity<Database.Collections.Produtos>();
+            BsonMapper.Global.Entity<Database.Collections.Precos>();
+            BsonMapper.Global.Entity<Database.Collections.Clientes>();
+            BsonMapper.Global.Entity<Database.Collections.Empresas>();
+            BsonMapper.Global.Entity<Core.Models.Databases.Vendedor>();
+            BsonMapper.Global.Entity<Core.Models.Databases.Rota>();
             // The file Settings backs up and restores.
             containerRegistry.RegisterInstance(new LiteDatabase(Path.Combine(FileSystem.AppDataDirectory, "IxtaroDb.db")));
             containerRegistry.RegisterInstance(UserDialogs.Instance);

@@ -225,6 +225,10 @@ namespace Android.App
             // Android's runtime carries the legacy code pages (850 for the thermal printer); .NET
             // has them once registered.
             System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+            // The phone is a Brazilian one: its locale, pt-BR, is the culture the app runs in.
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("pt-BR");
+            System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.DefaultThreadCurrentCulture;
             if (Looper.MainLooper == null || Looper.MainLooper.HasQuit)
             {
                 Looper.PrepareMainLooper();

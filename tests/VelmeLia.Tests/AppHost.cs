@@ -3,6 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
 using Android.OS;
+using Rg.Plugins.Popup.Services;
 using VelmeLia.Droid;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
@@ -107,6 +108,14 @@ namespace VelmeLia.Tests
 
         public void Dispose()
         {
+            // The popup stack is static and would outlive this app: popups left open are closed.
+            OnLoop(() =>
+            {
+                while (PopupNavigation.Instance.PopupStack.Count > 0)
+                {
+                    PopupNavigation.Instance.PopAsync();
+                }
+            }).Wait();
             Looper.MainLooper.Quit();
             _thread.Join();
         }

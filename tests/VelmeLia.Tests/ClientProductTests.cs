@@ -9,6 +9,7 @@ using Microsoft.AspNetCore.Builder;
 using Prism.Navigation;
 using Rg.Plugins.Popup.Services;
 using VelmeLia.Controls.GoalView;
+using VelmeLia.Core.Models;
 using VelmeLia.Core.Services;
 using VelmeLia.Database.Collections;
 using VelmeLia.Interfaces;
@@ -89,7 +90,7 @@ namespace VelmeLia.Tests
         /// </summary>
         private async Task Entrar(bool sincronizar = true)
         {
-            await AppHost.Until(() => Resolve<LiteDatabase>().GetCollection<Empresas>().Count() == 2);
+            await AppHost.Until(() => Config.LastSyncEmpresa != default);
             var login = (LoginPageViewModel)(await AppHost.Show<LoginPage>(() => ((WelcomePageViewModel)_welcome.BindingContext).AbrirLoginCommand.Execute(null))).BindingContext;
             await AppHost.Until(() => login.EmpresaSelecionada?.Id == 1);
             login.Login = "carlos";

@@ -34,13 +34,6 @@ namespace VelmeLia.Tests
 
         public async Task InitializeAsync()
         {
-            // LiteDB shows a type's mapping to other threads before it has filled it, and at login
-            // two tabs load the orders with their references at once; the mappings are built here
-            // first so that race (LiteException "Member ... not found") cannot end a test.
-            using (var db = new LiteDatabase(":memory:"))
-            {
-                db.GetCollection<Pedidos>().IncludeAll();
-            }
             _home = TestHome.NewHome();
             _server = await TestHome.StartBackOffice();
             _console = Console.Out;
@@ -287,7 +280,7 @@ namespace VelmeLia.Tests
             Assert.Contains("Vendedor CARLOS ALBERTO SOUZA", texto);
             Assert.Contains("(MERCADO BOM PRECO LTDA)", texto);
             Assert.Contains("(30/60/90 DIAS)", texto);
-            Assert.Contains("(338.50)", texto);
+            Assert.Contains("(338,50)", texto);
             var bytes = File.ReadAllBytes(Impressora);
             // Centred, then the page as a raster image (GS v 0) no wider than 570 dots, then three
             // lines fed.

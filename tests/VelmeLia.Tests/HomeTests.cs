@@ -55,8 +55,8 @@ namespace VelmeLia.Tests
 
         private async Task<LoginPageViewModel> AbrirLogin()
         {
-            // The Welcome page stores the companies from the back office.
-            await AppHost.Until(() => Resolve<LiteDatabase>().GetCollection<Empresas>().Count() == 2);
+            // The Welcome page has stored the companies from the back office.
+            await AppHost.Until(() => Config.LastSyncEmpresa != default);
             var page = await AppHost.Show<LoginPage>(() => ((WelcomePageViewModel)_welcome.BindingContext).AbrirLoginCommand.Execute(null));
             var login = (LoginPageViewModel)page.BindingContext;
             await AppHost.Until(() => login.EmpresaSelecionada?.Id == 1);

@@ -22,8 +22,7 @@ namespace VelmeLia.Tests
 {
     /// <summary>
     /// The order wizard from the menu's "Novo Pedido" to the order stored, and the pending orders
-    /// tab (edit, delete, send), as carlos on the back-office stand-in. The phone is a Brazilian
-    /// one: the item popup's number entries read digits in the pt-BR culture.
+    /// tab (edit, delete, send), as carlos on the back-office stand-in.
     /// </summary>
     public class OrderTests : IAsyncLifetime
     {
@@ -32,15 +31,9 @@ namespace VelmeLia.Tests
         private WelcomePage _welcome;
         private readonly StringWriter _saida = new StringWriter();
         private TextWriter _console;
-        private CultureInfo _cultura;
 
         public async Task InitializeAsync()
         {
-            _cultura = CultureInfo.DefaultThreadCurrentCulture;
-            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("pt-BR");
-            // LiteDB maps a type on first use, and not safely from two threads: on the first run
-            // in a process the menu's load and the first sync can map Precos at once. Mapped here.
-            BsonMapper.Global.ToDocument(new Pedidos { Itens = { new Itens { Produto = TestHome.Produto(1, 1, 1, 1) } } });
             TestHome.NewHome();
             _server = await TestHome.StartBackOffice();
             _console = Console.Out;
@@ -50,14 +43,8 @@ namespace VelmeLia.Tests
 
         public async Task DisposeAsync()
         {
-            // The popup stack outlives the app: a popup a test leaves open is closed.
-            while (PopupNavigation.Instance.PopupStack.Count > 0)
-            {
-                await AppHost.OnLoop(() => PopupNavigation.Instance.PopAsync());
-            }
             _host.Dispose();
             Console.SetOut(_console);
-            CultureInfo.DefaultThreadCurrentCulture = _cultura;
             await _server.DisposeAsync();
         }
 
