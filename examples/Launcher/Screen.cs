@@ -202,7 +202,9 @@ namespace Launcher
         /// </summary>
         public static string Shown(string text)
         {
-            var named = string.Concat((text ?? "").Select(c => Glyphs.TryGetValue(c, out var name) ? " " + name + " " : c.ToString()));
+            // A glyph of another icon font shows as its code point, e.g. U+F00C.
+            var named = string.Concat((text ?? "").Select(c => Glyphs.TryGetValue(c, out var name) ? " " + name + " "
+                : c >= '\uE000' && c <= '\uF8FF' ? $" U+{(int)c:X4} " : c.ToString()));
             return Regex.Replace(named, @"\s+", " ").Trim();
         }
 

@@ -18,7 +18,8 @@ namespace Launcher
     static class Touches
     {
         static readonly TimeSpan Patience = TimeSpan.FromSeconds(30);
-        const int QuietMillis = 300;
+        // Longer than the app's search debounce (500 ms), so a typed search has run.
+        const int QuietMillis = 700;
 
         public static bool InputEnded { get; private set; }
 
@@ -311,7 +312,7 @@ namespace Launcher
             {
                 return;
             }
-            var node = screen.Descendants().FirstOrDefault(n => n.Type != null && Named(n, field));
+            var node = Find(screen, n => n.Type != null, field);
             if (node == null)
             {
                 Say($"no field \"{field}\"");
@@ -332,10 +333,7 @@ namespace Launcher
             {
                 return;
             }
-            // A picker without a title or name is found by the label just before it.
-            var nodes = screen.Descendants().ToList();
-            var picker = nodes.Where((n, i) => n.Element is Picker && (Named(n, title) || (i > 0 && nodes[i - 1].Kind == "label" && nodes[i - 1].ShowsItself(title))))
-                .Select(n => (Picker)n.Element).FirstOrDefault();
+            var picker = (Picker)Find(screen, n => n.Element is Picker, title)?.Element;
             int index = picker == null ? -1 : picker.Items.ToList().FindIndex(i => Screen.Same(i, choice));
             if (picker == null)
             {
@@ -374,6 +372,17 @@ namespace Launcher
             }
             var formats = scanner.Options?.PossibleFormats;
             scanner.RaiseScanResult(new ZXing.Result(code, null, null, formats != null && formats.Count > 0 ? formats[0] : ZXing.BarcodeFormat.QR_CODE));
+        }
+
+        /// <summary>
+        /// The field or picker with that placeholder, title or x:Name; else, for one that has
+        /// none, the first after the label that shows the name.
+        /// </summary>
+        static Node Find(Node screen, Func<Node, bool> kind, string name)
+        {
+            var nodes = screen.Descendants().ToList();
+            int label = nodes.FindIndex(n => n.Kind == "label" && n.ShowsItself(name));
+            return nodes.FirstOrDefault(n => kind(n) && Named(n, name)) ?? (label < 0 ? null : nodes.Skip(label + 1).FirstOrDefault(kind));
         }
 
         static bool Named(Node node, string name)
