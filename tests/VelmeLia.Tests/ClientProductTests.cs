@@ -28,48 +28,26 @@ namespace VelmeLia.Tests
     /// Clients, products, titles, last orders, routes, goal, comanda, import and the pages nothing
     /// opens, from the home through the app as App joins it, against the back-office stand-in.
     /// </summary>
-    public class ClientProductTests : IAsyncLifetime
+    public class ClientProductTests : AppTest
     {
-        private WebApplication _server;
-        private AppHost _host;
-        private WelcomePage _welcome;
         private MenuPage _menu;
-        private readonly StringWriter _saida = new StringWriter();
         private readonly List<string> _telas = new List<string>();
-        private TextWriter _console;
-        private TextWriter _erro;
 
-        public async Task InitializeAsync()
+        public override Task InitializeAsync()
         {
-            TestHome.NewHome();
-            _server = await TestHome.StartBackOffice();
-            _console = Console.Out;
-            _erro = Console.Error;
-            Console.SetOut(TextWriter.Synchronized(_saida));
-            Console.SetError(Console.Out);
             FormsAppCompatActivity.PageShown += Mostrada;
-            (_host, _welcome) = await AppHost.Start<WelcomePage>();
+            return base.InitializeAsync();
         }
 
-        public async Task DisposeAsync()
+        public override Task DisposeAsync()
         {
             FormsAppCompatActivity.PageShown -= Mostrada;
-            _host.Dispose();
-            Console.SetOut(_console);
-            Console.SetError(_erro);
-            await _server.DisposeAsync();
+            return base.DisposeAsync();
         }
 
         private void Mostrada(Page page) => _telas.Add(page.GetType().Name);
 
-        private static T Resolve<T>() => HomeTests.Resolve<T>();
-
         private MenuPageViewModel Menu => (MenuPageViewModel)_menu.BindingContext;
-
-        /// <summary>
-        /// Waits until dialogs have printed the text the given number of times.
-        /// </summary>
-        private Task Dialogo(string texto, int vezes = 1) => AppHost.Until(() => _saida.ToString().Split(texto).Length > vezes);
 
         /// <summary>
         /// Waits until the app went to the named page: shown, or refused for not being registered
@@ -90,22 +68,15 @@ namespace VelmeLia.Tests
         /// </summary>
         private async Task Entrar(bool sincronizar = true)
         {
-            await AppHost.Until(() => Config.LastSyncEmpresa != default);
-            var login = (LoginPageViewModel)(await AppHost.Show<LoginPage>(() => ((WelcomePageViewModel)_welcome.BindingContext).AbrirLoginCommand.Execute(null))).BindingContext;
-            await AppHost.Until(() => login.EmpresaSelecionada?.Id == 1);
-            login.Login = "carlos";
-            login.Senha = "1234";
-            _menu = await AppHost.Show<MenuPage>(() => login.MakeLoginCommand.Execute());
+            _menu = await Entrar(await AbrirLogin());
             // The menu's load (totals, alerts, goal) ends before anything else reads the database.
             await AppHost.Until(() => Menu.Goal > 0);
             if (sincronizar)
             {
                 var page = await AppHost.Show<SincronizacaoPage>(() => Menu.SincronizacoesCommand.Execute(null));
                 var sync = (SincronizacaoPageViewModel)page.BindingContext;
-                await AppHost.OnLoop(() => sync.SyncClientesCommand.Execute(null));
-                await Dialogo("Sincronização feita com sucesso");
-                await AppHost.OnLoop(() => sync.SyncProdutosCommand.Execute(null));
-                await Dialogo("Sincronização feita com sucesso", 2);
+                await Sincronizar(sync.SyncClientesCommand, () => sync.LastSyncClientes);
+                await Sincronizar(sync.SyncProdutosCommand, () => sync.LastSyncProdutos);
                 await AppHost.Show<MenuPage>(() => page.Navigation.PopAsync());
             }
         }

@@ -23,35 +23,8 @@ namespace VelmeLia.Tests
     /// Consulting the seller's orders, printing their summary, viewing one, its NF-e and boleto on
     /// the thermal printer and sharing its PDF, through the app against the back-office stand-in.
     /// </summary>
-    public class ConsultTests : IAsyncLifetime
+    public class ConsultTests : AppTest
     {
-        private string _home;
-        private WebApplication _server;
-        private AppHost _host;
-        private WelcomePage _welcome;
-        private readonly StringWriter _saida = new StringWriter();
-        private TextWriter _console;
-
-        public async Task InitializeAsync()
-        {
-            _home = TestHome.NewHome();
-            _server = await TestHome.StartBackOffice();
-            _console = Console.Out;
-            Console.SetOut(TextWriter.Synchronized(_saida));
-            (_host, _welcome) = await AppHost.Start<WelcomePage>();
-        }
-
-        public async Task DisposeAsync()
-        {
-            _host.Dispose();
-            Console.SetOut(_console);
-            await _server.DisposeAsync();
-        }
-
-        private static T Resolve<T>() => HomeTests.Resolve<T>();
-
-        private Task Dialogo(string texto) => AppHost.Until(() => _saida.ToString().Contains(texto));
-
         private string Impressora => Path.Combine(_home, "printer.bin");
 
         /// <summary>
@@ -96,11 +69,7 @@ namespace VelmeLia.Tests
             var ajustes = await AppHost.Show<SettingsPage>(() => welcome.AbrirConfiguracoesCommand.Execute(null));
             ((SettingsPageViewModel)ajustes.BindingContext).BtPrinterAddress = impressora;
             await AppHost.Show<WelcomePage>(() => ajustes.Navigation.PopAsync());
-            var login = (LoginPageViewModel)(await AppHost.Show<LoginPage>(() => welcome.AbrirLoginCommand.Execute(null))).BindingContext;
-            await AppHost.Until(() => login.EmpresaSelecionada?.Id == 1);
-            login.Login = "carlos";
-            login.Senha = "1234";
-            var menu = await AppHost.Show<MenuPage>(() => login.MakeLoginCommand.Execute());
+            var menu = await Entrar(await AbrirLogin());
             var menuVm = (MenuPageViewModel)menu.BindingContext;
 
             var pagina = await AppHost.Show<SincronizacaoPage>(() => menuVm.SincronizacoesCommand.Execute(null));
@@ -114,11 +83,6 @@ namespace VelmeLia.Tests
             return menuVm;
         }
 
-        private static async Task Sincronizar(System.Windows.Input.ICommand comando, Func<DateTime> ultima)
-        {
-            await AppHost.OnLoop(() => comando.Execute(null));
-            await AppHost.Until(() => ultima().Date == DateTime.Today && !Acr.UserDialogs.UserDialogs.IsLoadingShowing);
-        }
 
         /// <summary>
         /// Opens the consult from the menu and applies the filter set by the given step.

@@ -22,54 +22,8 @@ namespace VelmeLia.Tests
     /// From the Welcome page: settings, log in, the home's tabs, sync and switching company, each
     /// through the app as App and the Android head join it, against the back-office stand-in.
     /// </summary>
-    public class HomeTests : IAsyncLifetime
+    public class HomeTests : AppTest
     {
-        private WebApplication _server;
-        private AppHost _host;
-        private WelcomePage _welcome;
-        private readonly StringWriter _saida = new StringWriter();
-        private TextWriter _console;
-
-        public async Task InitializeAsync()
-        {
-            TestHome.NewHome();
-            _server = await TestHome.StartBackOffice();
-            _console = Console.Out;
-            Console.SetOut(TextWriter.Synchronized(_saida));
-            (_host, _welcome) = await AppHost.Start<WelcomePage>();
-        }
-
-        public async Task DisposeAsync()
-        {
-            _host.Dispose();
-            Console.SetOut(_console);
-            await _server.DisposeAsync();
-        }
-
-        public static T Resolve<T>() => ((PrismApplication)Xamarin.Forms.Application.Current).Container.Resolve<T>();
-
-        /// <summary>
-        /// Waits until a dialog has printed the text.
-        /// </summary>
-        private Task Dialogo(string texto) => AppHost.Until(() => _saida.ToString().Contains(texto));
-
-        private async Task<LoginPageViewModel> AbrirLogin()
-        {
-            // The Welcome page has stored the companies from the back office.
-            await AppHost.Until(() => Config.LastSyncEmpresa != default);
-            var page = await AppHost.Show<LoginPage>(() => ((WelcomePageViewModel)_welcome.BindingContext).AbrirLoginCommand.Execute(null));
-            var login = (LoginPageViewModel)page.BindingContext;
-            await AppHost.Until(() => login.EmpresaSelecionada?.Id == 1);
-            return login;
-        }
-
-        private async Task<MenuPage> Entrar(LoginPageViewModel login, string usuario = "carlos", string senha = "1234")
-        {
-            login.Login = usuario;
-            login.Senha = senha;
-            return await AppHost.Show<MenuPage>(() => login.MakeLoginCommand.Execute());
-        }
-
         private static MenuPageViewModel Menu(MenuPage menu) => (MenuPageViewModel)menu.BindingContext;
 
         [Fact]

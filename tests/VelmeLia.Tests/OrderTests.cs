@@ -24,34 +24,8 @@ namespace VelmeLia.Tests
     /// The order wizard from the menu's "Novo Pedido" to the order stored, and the pending orders
     /// tab (edit, delete, send), as carlos on the back-office stand-in.
     /// </summary>
-    public class OrderTests : IAsyncLifetime
+    public class OrderTests : AppTest
     {
-        private WebApplication _server;
-        private AppHost _host;
-        private WelcomePage _welcome;
-        private readonly StringWriter _saida = new StringWriter();
-        private TextWriter _console;
-
-        public async Task InitializeAsync()
-        {
-            TestHome.NewHome();
-            _server = await TestHome.StartBackOffice();
-            _console = Console.Out;
-            Console.SetOut(TextWriter.Synchronized(_saida));
-            (_host, _welcome) = await AppHost.Start<WelcomePage>();
-        }
-
-        public async Task DisposeAsync()
-        {
-            _host.Dispose();
-            Console.SetOut(_console);
-            await _server.DisposeAsync();
-        }
-
-        private static T Resolve<T>() => HomeTests.Resolve<T>();
-
-        private Task Dialogo(string texto) => AppHost.Until(() => _saida.ToString().Contains(texto));
-
         private static ILiteCollection<Pedidos> Pedidos => Resolve<LiteDatabase>().GetCollection<Pedidos>();
 
         private static Pedidos Pedido(int id) => Pedidos.Include(p => p.Itens.Select(i => i.Produto)).FindById(id);
@@ -65,22 +39,11 @@ namespace VelmeLia.Tests
         /// </summary>
         private async Task<MenuPage> Entrar(int empresa = 1)
         {
-            // The Welcome page has stored the companies (read from the preferences: a LiteDB read
-            // beside the page's first write can fail).
-            await AppHost.Until(() => VelmeLia.Core.Models.Config.LastSyncEmpresa != default);
-            var login = Vm<LoginPageViewModel>(await AppHost.Show<LoginPage>(() => Vm<WelcomePageViewModel>(_welcome).AbrirLoginCommand.Execute(null)));
-            await AppHost.Until(() => login.EmpresaSelecionada?.Id == 1);
-            login.EmpresaSelecionada = login.Empresas.Single(e => e.Id == empresa);
-            login.Login = "carlos";
-            login.Senha = "1234";
-            var menu = await AppHost.Show<MenuPage>(() => login.MakeLoginCommand.Execute());
+            var menu = await Entrar(await AbrirLogin(), empresa: empresa);
             var sync = Vm<SincronizacaoPageViewModel>(await AppHost.Show<SincronizacaoPage>(() => Vm<MenuPageViewModel>(menu).SincronizacoesCommand.Execute(null)));
-            await AppHost.OnLoop(() => sync.SyncProdutosCommand.Execute(null));
-            await Dialogo("Sincronização feita com sucesso");
-            await AppHost.OnLoop(() => sync.SyncClientesCommand.Execute(null));
-            await AppHost.Until(() => sync.LastSyncClientes.Date == DateTime.Today);
-            await AppHost.OnLoop(() => sync.SyncFormasPagamentoCommand.Execute(null));
-            await AppHost.Until(() => sync.LastSyncFormaPagamento.Date == DateTime.Today);
+            await Sincronizar(sync.SyncProdutosCommand, () => sync.LastSyncProdutos);
+            await Sincronizar(sync.SyncClientesCommand, () => sync.LastSyncClientes);
+            await Sincronizar(sync.SyncFormasPagamentoCommand, () => sync.LastSyncFormaPagamento);
             return await AppHost.Show<MenuPage>(() => Voltar());
         }
 
