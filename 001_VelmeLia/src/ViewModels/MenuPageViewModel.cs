@@ -206,13 +206,17 @@ namespace VelmeLia.ViewModels
                     SyncPedidos = _alertService.IsSincPedidos();
                     SyncClientesNovos = _alertService.IsSincClientesNovos();
 
-                    // The month's goal is fetched when online; offline the stored one is shown.
-                    try
+                    // The month's goal is fetched once, when online; GetGoal shows the first one
+                    // stored, so fetching it again on each activation only added rows.
+                    if (_goalService.GetGoal() == null)
                     {
-                        await _goalService.CachedData();
-                    }
-                    catch (Exception)
-                    {
+                        try
+                        {
+                            await _goalService.CachedData();
+                        }
+                        catch (Exception)
+                        {
+                        }
                     }
                     Goal = _goalService.GetGoal()?.GoalValue ?? 0;
                     Total = TotalMensal.Valor;

@@ -83,8 +83,7 @@ namespace VelmeLia.ViewModels
                 }
             }
 
-            // Ordering by IsAtivo puts false before true, so inactive promotions come first.
-            Promocoes = _promocaoService.PromocoesAtivas(_clienteFilter, _formaPagamentoFilter).OrderBy(p => p.IsAtivo).ToList();
+            OnLoadPage();
 
         }
 
@@ -94,6 +93,7 @@ namespace VelmeLia.ViewModels
         /// </summary>
         private void OnLoadPage()
         {
+            // Ordering by IsAtivo puts false before true, so inactive promotions come first.
             Promocoes = _promocaoService.PromocoesAtivas(_clienteFilter, _formaPagamentoFilter).OrderBy(p => p.IsAtivo).ToList();
             IsLoading = false;
         }
