@@ -98,6 +98,7 @@ namespace VelmeLia.ViewModels
             // local data stays as it is.
             if (System.IO.File.Exists(outputStorage)) {
                 System.IO.File.Delete(pathInternal);
+                System.IO.File.Delete(FileSystem.AppDataDirectory + "/IxtaroDb-log.db");
                 System.IO.File.Copy(outputStorage, pathInternal, true);
                 await _dialogs.AlertAsync("Backup importado com sucesso", "", "Fechar");
             } else {
@@ -115,6 +116,7 @@ namespace VelmeLia.ViewModels
             var outputStorage = fileManager.ExternalFolder() + "/siacdb.db";
 
             // Overwrite is on, so only the latest backup is kept in the external folder.
+            _liteDatabase.Checkpoint();
             System.IO.File.Copy(pathInternal, outputStorage, true);
             
             _dialogs.HideLoading();
