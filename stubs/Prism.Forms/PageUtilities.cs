@@ -279,6 +279,11 @@ namespace Prism.Common
         {
             foreach (var page in pages)
             {
+                // A page pushed over a TabbedPage, or leaving it, makes its selected tab inactive.
+                if (page is TabbedPage tabbedPage && _tabs.TryGetValue(tabbedPage, out var state) && state.Active != null)
+                {
+                    SetActive(state.Active, false);
+                }
                 InvokeViewAndViewModelAction<INavigatedAware>(page, target => target.OnNavigatedFrom(parameters));
             }
         }
@@ -287,6 +292,11 @@ namespace Prism.Common
         {
             foreach (var page in pages)
             {
+                // A TabbedPage shown again makes its selected tab active again.
+                if (page is TabbedPage tabbedPage)
+                {
+                    ActivateTab(tabbedPage);
+                }
                 InvokeViewAndViewModelAction<INavigatedAware>(page, target => target.OnNavigatedTo(parameters));
             }
         }

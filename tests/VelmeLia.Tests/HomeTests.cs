@@ -45,6 +45,8 @@ namespace VelmeLia.Tests
             Assert.True(File.Exists(Path.Combine(new VelmeLia.Droid.FileManager().ExternalFolder(), "siacdb.db")));
             await AppHost.OnLoop(() => settings.ImportarBackupCommand.Execute(null));
             await Dialogo("Backup importado com sucesso");
+            using (var restaurado = new LiteDatabase(Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, "IxtaroDb.db")))
+                Assert.Equal(3, restaurado.GetCollection<Vendedor>().Count());
         }
 
         [Fact]
@@ -152,6 +154,9 @@ namespace VelmeLia.Tests
             await AppHost.OnLoop(() => filiais.EmpresaSelecionada = filiais.Empresas.Single(e => e.Id == 2));
 
             Assert.Equal(2, AuthService.Empresa.Id);
+            await AppHost.Show<MenuPage>(() => page.Navigation.PopAsync());
+            var filial = (Xamarin.Forms.Label)((Xamarin.Forms.StackLayout)((Xamarin.Forms.ScrollView)menu.Content).Content).Children[1];
+            Assert.Equal("VELMELIA MINDY CAMPINAS LTDA", filial.Text);
         }
     }
 }
