@@ -145,7 +145,8 @@ namespace VelmeLia.Tests
         {
             await Entrar();
             var consulta = await AppHost.Show<ConsultaClientePage>(() => Menu.ConsultaClienteCommand.Execute(null));
-            var cadastro = await Abrir<CadastroClientePageViewModel>(() => Tocar(consulta, "Novo Cliente"));
+            var formulario = await AppHost.Show<CadastroClientePage>(() => Tocar(consulta, "Novo Cliente"));
+            var cadastro = (CadastroClientePageViewModel)formulario.BindingContext;
             cadastro.CpfCnpj = "12345678000100";
             await AppHost.OnLoop(() => cadastro.BuscarCnpjCommand.Execute(null));
             await Dialogo("CNPJ inválido");
@@ -156,7 +157,7 @@ namespace VelmeLia.Tests
             cadastro.CpfCnpj = "77889900000166";
             await AppHost.OnLoop(() => cadastro.BuscarCnpjCommand.Execute(null));
             await AppHost.Until(() => cadastro.NomeCidade == "RIO DE JANEIRO");
-            Assert.Equal("COMERCIAL NOVA ERA LTDA", cadastro.NomeEmpresa);
+            Assert.Equal(("COMERCIAL NOVA ERA LTDA", "22040-002"), (cadastro.NomeEmpresa, Achar<Entry>(formulario, e => e.Placeholder == "CEP").Text));
             cadastro.Cep = "01310100";
             await AppHost.OnLoop(() => cadastro.BuscarCepCommand.Execute(null));
             await AppHost.Until(() => cadastro.NomeCidade == "SAO PAULO");

@@ -127,7 +127,8 @@ namespace VelmeLia.ViewModels
                 Endereco = cnpj.Logradouro;
                 Numero = cnpj.Numero;
                 Bairro = cnpj.Bairro;
-                Cep = cnpj.Cep;
+                // The CNPJ lookup writes the CEP as "22.040-002"; the CEP lookup and the mask use "22040-002".
+                Cep = cnpj.Cep?.Replace(".", "");
                 Telefone = cnpj.Telefone;
                 Email = cnpj.Email;
                 SelecionaCidade(cnpj.Municipio);
