@@ -233,11 +233,16 @@ namespace VelmeLia.Tests
             await AppHost.OnLoop(() => itens.ApagarCommand.Execute(itens.Itens.Single(i => i.Produto.Id == 1002)));
             await AppHost.OnLoop(() => itens.FecharCommand.Execute(null));
             await AppHost.Until(() => resumo.Itens.Count == 1);
-            await AppHost.Show<MenuPage>(() => resumo.SalvarCommand.Execute(null));
+            var menu = await AppHost.Show<MenuPage>(() => resumo.SalvarCommand.Execute(null));
 
             var pedido = Pedido(101);
             Assert.Equal((5, 3, 1001), (pedido.Cliente.Id, pedido.FormaPagamento.Id, pedido.Itens.Single().Produto.Id));
             Assert.Equal(1, Pedidos.Count());
+            Assert.Equal((118, 300), (Saldo(1001), Saldo(1002)));
+            pedidos = await Pendentes(menu, 1);
+            await AppHost.OnLoop(() => Acao(pedidos, "Deletar"));
+            await AppHost.Until(() => Pedidos.Count() == 0);
+            Assert.Equal((120, 300), (Saldo(1001), Saldo(1002)));
         }
 
         [Fact]

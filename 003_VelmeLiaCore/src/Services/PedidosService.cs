@@ -201,6 +201,20 @@ namespace VelmeLia.Core.Services
                 pedido.Id = Config.LastIdPedido;
             }
 
+            // A stored order first gives back what it had taken, so the stock always reflects the
+            // order as last saved.
+            var anterior = _db.GetCollection<Pedidos>().FindById(pedido.Id);
+            if (anterior != null && AuthService.Empresa.IsControlaEstoque)
+            {
+                anterior.Itens.ForEach(a =>
+                {
+                    var produto = pedido.Itens.FirstOrDefault(i => i.Produto.Id == a.Produto.Id)?.Produto ?? _db.GetCollection<Produtos>().FindById(a.Produto.Id);
+                    produto?.SetSaldo(AuthService.Empresa.IsSaldoGeral, AuthService.Empresa.Id, produto.GetSaldo(AuthService.Empresa.IsSaldoGeral, AuthService.Empresa.Id) + a.Quantidade);
+                    if (produto != null)
+                        _db.GetCollection<Produtos>().Update(produto);
+                });
+            }
+
             _db.GetCollection<Pedidos>()
                 .Upsert(pedido);
 
@@ -219,9 +233,7 @@ namespace VelmeLia.Core.Services
                 }
 
 
-            // Stock is reduced by each item's quantity on every call, including re-saves of an
-            // order already stored, so the same quantities are subtracted again each time. Apagar
-            // adds them back on delete.
+            // Stock is reduced by each item's quantity; Apagar adds them back on delete.
             if (AuthService.Empresa.IsControlaEstoque)
             {
                 pedido.Itens.ForEach(i =>
