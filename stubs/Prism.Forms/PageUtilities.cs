@@ -279,8 +279,8 @@ namespace Prism.Common
         {
             foreach (var page in pages)
             {
-                // A page pushed over a TabbedPage, or leaving it, makes its selected tab inactive.
-                if (page is TabbedPage tabbedPage && _tabs.TryGetValue(tabbedPage, out var state) && state.Active != null)
+                // A page pushed over a TabbedPage (still shown under it) makes its selected tab inactive.
+                if (page is TabbedPage tabbedPage && IsShown(tabbedPage) && _tabs.TryGetValue(tabbedPage, out var state) && state.Active != null)
                 {
                     SetActive(state.Active, false);
                 }

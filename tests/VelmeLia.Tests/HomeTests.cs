@@ -87,6 +87,7 @@ namespace VelmeLia.Tests
 
             _welcome = await AppHost.Show<WelcomePage>(() => Menu(menu).SairCommand.Execute(null));
             Assert.Null(AuthService.Usuario);
+            Assert.DoesNotContain("[Prism]", _saida.ToString());
 
             menu = await Entrar(await AbrirLogin());
             var activity = CrossCurrentActivity.Current.Activity;
