@@ -108,8 +108,9 @@ namespace VelmeLia.Tests
 
         public void Dispose()
         {
-            // The popup stack is static and would outlive this app: popups left open are closed.
-            OnLoop(() =>
+            // The popup stack is static and would outlive this app: popups left open are closed,
+            // unless the main loop ended with the last activity.
+            if (_thread.IsAlive) OnLoop(() =>
             {
                 while (PopupNavigation.Instance.PopupStack.Count > 0)
                 {
