@@ -209,9 +209,10 @@ namespace VelmeLia.Core.Services
                 anterior.Itens.ForEach(a =>
                 {
                     var produto = pedido.Itens.FirstOrDefault(i => i.Produto.Id == a.Produto.Id)?.Produto ?? _db.GetCollection<Produtos>().FindById(a.Produto.Id);
-                    produto?.SetSaldo(AuthService.Empresa.IsSaldoGeral, AuthService.Empresa.Id, produto.GetSaldo(AuthService.Empresa.IsSaldoGeral, AuthService.Empresa.Id) + a.Quantidade);
-                    if (produto != null)
-                        _db.GetCollection<Produtos>().Update(produto);
+                    if (produto == null)
+                        return;
+                    produto.SetSaldo(AuthService.Empresa.IsSaldoGeral, AuthService.Empresa.Id, produto.GetSaldo(AuthService.Empresa.IsSaldoGeral, AuthService.Empresa.Id) + a.Quantidade);
+                    _db.GetCollection<Produtos>().Update(produto);
                 });
             }
 
