@@ -197,11 +197,9 @@ namespace Prism.Navigation
             Page root = null;
             NavigationPage navigationPage = null;
             var modals = new List<Page>();
-            var created = new List<Page>();
             foreach (var segment in segments)
             {
                 var page = CreatePage(segment);
-                created.Add(page);
                 await PageUtilities.OnInitializedAsync(page, parameters);
                 if (root == null)
                 {
@@ -249,7 +247,6 @@ namespace Prism.Navigation
             {
                 PageUtilities.OnNavigatedTo(PageUtilities.ShownPages(modal), parameters);
             }
-            ActivateTabs(created);
         }
 
         async Task NavigateRelativeAsync(List<string> segments, NavigationParameters parameters, bool? useModalNavigation, bool animated)
@@ -257,11 +254,9 @@ namespace Prism.Navigation
             var context = ContextPage();
             var navigationPage = context as NavigationPage ?? PageUtilities.FindNavigationPage(context);
             var modal = useModalNavigation == true || navigationPage == null;
-            var created = new List<Page>();
             foreach (var segment in segments)
             {
                 var page = CreatePage(segment);
-                created.Add(page);
                 await PageUtilities.OnInitializedAsync(page, parameters);
                 List<Page> left;
                 if (modal || page is NavigationPage)
@@ -283,15 +278,6 @@ namespace Prism.Navigation
                     navigationPage = pushedNavigation;
                     modal = false;
                 }
-            }
-            ActivateTabs(created);
-        }
-
-        static void ActivateTabs(IEnumerable<Page> created)
-        {
-            foreach (var page in created.SelectMany(PageUtilities.AllPages).OfType<TabbedPage>())
-            {
-                PageUtilities.ActivateTab(page);
             }
         }
 
