@@ -138,6 +138,8 @@ namespace VelmeLia.Tests
             Assert.Equal(enviados[0].SystemId, importado.SystemId);
             Assert.Equal(20, importado.Itens.Sum(i => i.ValorLiquido), 6);
             Assert.Equal("Produto 1001", importado.Itens[0].Produto.Descricao);
+            // Order 5001 also holds product 1004, not stored here.
+            Assert.True(await service.SyncPedidos());
         }
 
         [Fact]

@@ -43,28 +43,28 @@ namespace VelmeLia.Database.Collections
         public bool IsAtivo { get; set; }
 
         /// <summary>
-        /// May be null when the payload omits vtPrecos; the branch lookups below then throw.
+        /// May be null when the payload omits vtPrecos; the branch lookups below then find no entry.
         /// </summary>
         [JsonProperty(PropertyName = "vtPrecos")]
         public List<Precos> Precos { get; set; }
 
         /// <summary>
-        /// Branch mode takes the first Precos entry with this branch id. With no match, Find
-        /// returns null and reading Saldo throws NullReferenceException.
+        /// Branch mode takes the first Precos entry with this branch id; with no match the branch
+        /// holds no stock, 0.
         /// </summary>
         public double GetSaldo(bool isSaldoGeral, int filialId)
-            => isSaldoGeral ? Saldo : Precos.Find(p => p.Empresa.Id == filialId).Saldo;
+            => isSaldoGeral ? Saldo : Precos?.Find(p => p.Empresa.Id == filialId)?.Saldo ?? 0;
 
         /// <summary>
         /// Same selection as GetSaldo: general mode writes Saldo, otherwise the first matching
-        /// branch entry. A missing branch throws, and nothing is written.
+        /// branch entry. A branch with no entry has no stock to write, and nothing is written.
         /// </summary>
         public void SetSaldo(bool isSaldoGeral, int filialId, double newSaldo)
         {
             if (isSaldoGeral)
                 Saldo = newSaldo;
-            else
-                Precos.Find(p => p.Empresa.Id == filialId).Saldo = newSaldo;
+            else if (Precos?.Find(p => p.Empresa.Id == filialId) is Precos preco)
+                preco.Saldo = newSaldo;
         }
     }
 }
