@@ -171,6 +171,12 @@ namespace VelmeLia.Tests
             Assert.True(await service.Apagar(salvo));
             Assert.Null(await service.Get(41));
             Assert.Equal(8, db.GetCollection<Produtos>().FindById(11).Precos[0].Saldo);
+
+            // A client not stored here.
+            service.NovoPedido();
+            service.AdicionarCliente(new Clientes { Id = 4 });
+            await service.SalvarPedido();
+            Assert.NotNull(await service.Get(42));
         }
 
         [Fact]

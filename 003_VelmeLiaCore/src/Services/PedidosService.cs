@@ -219,14 +219,15 @@ namespace VelmeLia.Core.Services
             _db.GetCollection<Pedidos>()
                 .Upsert(pedido);
 
-            // Only a customer with a non-zero Id is looked up. The customer's last-sale date only
-            // moves forward, so saving an older order never overwrites a newer date.
+            // Only a customer with a non-zero Id is looked up, and one not stored here is skipped.
+            // The customer's last-sale date only moves forward, so saving an older order never
+            // overwrites a newer date.
             if(pedido.Cliente != null)
                 if (pedido.Cliente?.Id != 0)
                 {
                     var clientes = _db.GetCollection<Clientes>();
                     var c = clientes.FindById(pedido.Cliente?.Id ?? 0);
-                    if (c.UltimaVenda < pedido.DataLancamento)
+                    if (c != null && c.UltimaVenda < pedido.DataLancamento)
                     {
                         c.UltimaVenda = pedido.DataLancamento;
                         clientes.Update(c);
