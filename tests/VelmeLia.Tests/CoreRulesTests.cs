@@ -22,6 +22,8 @@ namespace VelmeLia.Tests
 
         private static Itens Item(Produtos produto, double quantidade) => new Itens { Produto = produto, Quantidade = quantidade };
 
+        private static DateTime UltimoDiaDoMes => new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.DaysInMonth(DateTime.Today.Year, DateTime.Today.Month), 18, 0, 0);
+
         [Fact]
         public void ItemService_recalculates_from_price_table_discount_and_surcharge()
         {
@@ -172,11 +174,21 @@ namespace VelmeLia.Tests
             Assert.Null(await service.Get(41));
             Assert.Equal(8, db.GetCollection<Produtos>().FindById(11).Precos[0].Saldo);
 
+            // An order on the month's last day counts in the month.
+            db.GetCollection<FormaPagamento>().Insert(new FormaPagamento { Id = 2 });
+            service.NovoPedido();
+            service.AdicionarCliente(new Clientes { Id = 3 });
+            service.AdicionarPagamento(new FormaPagamento { Id = 2 });
+            service.Pedido.DataLancamento = UltimoDiaDoMes;
+            await service.SalvarPedido();
+            Assert.True(service.ExistClientePedidosNoMes(3));
+            Assert.Single(service.ExistPedidosNoMes());
+
             // A client not stored here.
             service.NovoPedido();
             service.AdicionarCliente(new Clientes { Id = 4 });
             await service.SalvarPedido();
-            Assert.NotNull(await service.Get(42));
+            Assert.NotNull(await service.Get(43));
         }
 
         [Fact]
@@ -211,6 +223,9 @@ namespace VelmeLia.Tests
 
             var ativos = await clientes.Get().WaitAsync(TimeSpan.FromSeconds(10));
             Assert.Equal("Renomeado", Assert.Single(ativos).Nome);
+            db.GetCollection<Pedidos>().Insert(new Pedidos { Id = 1, Cliente = novo, DataLancamento = UltimoDiaDoMes });
+            clientes.UpdateLastOrderInMonth();
+            Assert.Equal(UltimoDiaDoMes, clientes.Get(novo.Id).UltimaVenda);
             clientes.Delete(c => !c.IsAtivo);
             Assert.Single(clientes.List());
         }

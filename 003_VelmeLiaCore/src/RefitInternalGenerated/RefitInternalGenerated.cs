@@ -200,9 +200,9 @@ namespace VelmeLia.Core.Services
         {
             var today = DateTime.Today;
             // These are the month bounds. DaysInMonth gives the last day, for example 30 for a
-            // 30-day month. The upper bound is midnight at the start of that day.
+            // 30-day month. The upper bound is the last instant of that day.
             var primeiroDiaDoMes = new DateTime(today.Year, today.Month, 1);
-            var ultimoDiaDoMes = new DateTime(today.Year, today.Month, DateTime.DaysInMonth(today.Year, today.Month));
+            var ultimoDiaDoMes = new DateTime(today.Year, today.Month, DateTime.DaysInMonth(today.Year, today.Month)).AddDays(1).AddTicks(-1);
 
             var pedidos = _pedidosService.Get(p => p.DataLancamento >= primeiroDiaDoMes && p.DataLancamento <= ultimoDiaDoMes);
 

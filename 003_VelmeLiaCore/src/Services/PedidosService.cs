@@ -369,7 +369,7 @@ namespace VelmeLia.Core.Services
         {
             var today = DateTime.Today;
             var primeiroDiaDoMes = new DateTime(today.Year, today.Month, 1);
-            var ultimoDiaDoMes = new DateTime(today.Year, today.Month, DateTime.DaysInMonth(today.Year, today.Month));
+            var ultimoDiaDoMes = new DateTime(today.Year, today.Month, DateTime.DaysInMonth(today.Year, today.Month)).AddDays(1).AddTicks(-1);
 
             var coll = _db.GetCollection<Pedidos>();
             // Makes sure an index on Cliente.Id exists before filtering by customer.
@@ -381,7 +381,7 @@ namespace VelmeLia.Core.Services
         {
             var today = DateTime.Today;
             var primeiroDiaDoMes = new DateTime(today.Year, today.Month, 1);
-            var ultimoDiaDoMes = new DateTime(today.Year, today.Month, DateTime.DaysInMonth(today.Year, today.Month));
+            var ultimoDiaDoMes = new DateTime(today.Year, today.Month, DateTime.DaysInMonth(today.Year, today.Month)).AddDays(1).AddTicks(-1);
 
 
             var res = _db.GetCollection<Pedidos>()
@@ -450,7 +450,7 @@ namespace VelmeLia.Core.Services
         {
             var today = DateTime.Today;
             var primeiroDiaDoMes = new DateTime(today.Year, today.Month, 1);
-            var ultimoDiaDoMes = new DateTime(today.Year, today.Month, DateTime.DaysInMonth(today.Year, today.Month));
+            var ultimoDiaDoMes = new DateTime(today.Year, today.Month, DateTime.DaysInMonth(today.Year, today.Month)).AddDays(1).AddTicks(-1);
 
 
             // Grouping by product Id leaves each product sold this month listed once.
