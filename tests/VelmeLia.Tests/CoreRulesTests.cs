@@ -174,7 +174,7 @@ namespace VelmeLia.Tests
             Assert.Null(await service.Get(41));
             Assert.Equal(8, db.GetCollection<Produtos>().FindById(11).Precos[0].Saldo);
 
-            // An order on the month's last day counts in the month.
+            // An order on the month's last day counts in the month; lists with no filter.
             db.GetCollection<FormaPagamento>().Insert(new FormaPagamento { Id = 2 });
             service.NovoPedido();
             service.AdicionarCliente(new Clientes { Id = 3 });
@@ -183,6 +183,8 @@ namespace VelmeLia.Tests
             await service.SalvarPedido();
             Assert.True(service.ExistClientePedidosNoMes(3));
             Assert.Single(service.ExistPedidosNoMes());
+            Assert.Single(await service.PedidosAgrupados());
+            Assert.Single(await service.PedidosOrderResume());
 
             // A client not stored here.
             service.NovoPedido();

@@ -574,10 +574,10 @@ namespace VelmeLia.Core.Services
                     pedidos = a.FindAll();
                     
                 }
-                // Each filter passes when it is switched off or its field is empty. Only orders of
-                // the current company are listed.
+                // Each filter passes when it is switched off or its field is empty, and all pass
+                // with no filtroConsulta. Only orders of the current company are listed.
                 return pedidos
-                    .Where(p => p.Empresa.Id == AuthService.Empresa.Id && (
+                    .Where(p => p.Empresa.Id == AuthService.Empresa.Id && (filtroConsulta == null || (
                                     (p.DataFaturado >= filtroConsulta.DataInicialFaturamento.Date && p.DataFaturado <= filtroConsulta.DataFinalFaturamento.Date.AddDays(1)) ||
                                         !filtroConsulta.IsUseDateFilterFaturamento) &&
                                 (filtroConsulta.Cliente != null && filtroConsulta.Cliente.Id == p.Cliente.Id || filtroConsulta.Cliente == null) &&
@@ -586,7 +586,7 @@ namespace VelmeLia.Core.Services
                                 ((filtroConsulta.SomenteBonificados == "Somente Vendas" && (p.Bonificacao == "Sem Bonificação" || string.IsNullOrEmpty(p.Bonificacao))) ||
                                  (filtroConsulta.SomenteBonificados == "Somente Bonificaçao" && p.Bonificacao != "Sem Bonificação" && !string.IsNullOrEmpty(p.Bonificacao)) ||
                                  filtroConsulta.SomenteBonificados == "Todos" || string.IsNullOrEmpty(filtroConsulta.SomenteBonificados))
-                    )
+                    ))
                     .Select(p => new PedidosPorCliente()
                     {
                         IdPedido = p.Id,
@@ -629,7 +629,7 @@ namespace VelmeLia.Core.Services
 
                 }
                 return pedidos
-                    .Where(p => p.Empresa.Id == AuthService.Empresa.Id && (
+                    .Where(p => p.Empresa.Id == AuthService.Empresa.Id && (filtroConsulta == null || (
                                     (filtroConsulta.IsUseDateFilterFaturamento && p.DataFaturado >= filtroConsulta.DataInicialFaturamento.Date && p.DataFaturado <= filtroConsulta.DataFinalFaturamento.Date.AddDays(1)) ||
                                         !filtroConsulta.IsUseDateFilterFaturamento) &&
                                 (filtroConsulta.Cliente != null && filtroConsulta.Cliente.Id == p.Cliente.Id || filtroConsulta.Cliente == null) &&
@@ -638,7 +638,7 @@ namespace VelmeLia.Core.Services
                                 ((filtroConsulta.SomenteBonificados == "Somente Vendas" && (p.Bonificacao == "Sem Bonificação" || string.IsNullOrEmpty(p.Bonificacao))) ||
                                  (filtroConsulta.SomenteBonificados == "Somente Bonificaçao" && p.Bonificacao != "Sem Bonificação" && !string.IsNullOrEmpty(p.Bonificacao)) ||
                                  filtroConsulta.SomenteBonificados == "Todos" || string.IsNullOrEmpty(filtroConsulta.SomenteBonificados))
-                    )
+                    ))
                     .Select(p => new PedidosPorCliente()
                     {
                         IdPedido = p.Id,
