@@ -80,6 +80,7 @@ namespace VelmeLia.Tests
             Assert.Contains(await produtos.Get(true), p => p.Id == 1001 && p.Precos.Any(pr => pr.Empresa.Nome != null));
             Assert.DoesNotContain(await produtos.Get(), p => p.Id == 1007);
             var updater = new UpdaterService();
+            Assert.NotNull(_communication.Build<Core.Endpoints.Interfaces.IClienteEndpoint>("https://127.0.0.1/"));
             var clientes = new ClientesService(_db, pedidos, _http, _communication);
             var promocoes = new PromocaoService(_db, _communication);
 

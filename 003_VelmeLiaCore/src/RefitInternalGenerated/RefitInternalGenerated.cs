@@ -475,10 +475,9 @@ namespace VelmeLia.Core.Services
         public ICommunicationRequest<T> Build<T>(string url)
         {
             Uri uri;
-            // Only absolute URLs with the plain http scheme are accepted, so an https address is
-            // rejected here.
+            // Only absolute URLs with the http or https scheme are accepted.
             var isValidUrl = !string.IsNullOrEmpty(url) && Uri.TryCreate(url, UriKind.Absolute, out uri) &&
-                             uri.Scheme == Uri.UriSchemeHttp;
+                             (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps);
 
             // The empty check runs first so that an empty URL gets its own message rather than
             // "URL Invalida".
