@@ -222,6 +222,7 @@ namespace VelmeLia.Tests
             clientes.Create(new Clientes { Nome = "Inativo" });
             novo.Nome = "Renomeado";
             clientes.CreateOrUpdate(novo);
+            Assert.Equal("Renomeado", Assert.Single(clientes.ListViewPagination(c => c.IsAtivo)).Cliente.Nome);
 
             var ativos = await clientes.Get().WaitAsync(TimeSpan.FromSeconds(10));
             Assert.Equal("Renomeado", Assert.Single(ativos).Nome);

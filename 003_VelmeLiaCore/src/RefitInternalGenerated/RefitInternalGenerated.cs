@@ -162,8 +162,8 @@ namespace VelmeLia.Core.Services
 
         public IEnumerable<ClientePlp> ListViewPagination(Expression<Func<Clientes, bool>> predicate, int page = 0)
         {
-            // Pages hold 30 clients each, so page 2 skips 60 and returns clients 61 to 90.
-            return _db.FindAll().Skip(30 * page).Take(30).Select(p =>
+            // Pages hold 30 matching clients each, so page 2 skips 60 and returns clients 61 to 90.
+            return _db.Find(predicate).Skip(30 * page).Take(30).Select(p =>
             {
                 return new ClientePlp(p)
                 {
@@ -174,7 +174,7 @@ namespace VelmeLia.Core.Services
 
         public IEnumerable<ClientePlp> ListViewAsync(Expression<Func<Clientes, bool>> predicate, int page = 0)
         {
-            return _db.FindAll().Skip(30 * page).Take(30).Select(p =>
+            return _db.Find(predicate).Skip(30 * page).Take(30).Select(p =>
             {
                 return new ClientePlp(p)
                 {
