@@ -541,7 +541,7 @@ namespace VelmeLia.Core.Services
             {
                 var request = new HttpRequestOptions()
                 {
-                    Timeout = 0.2,
+                    Timeout = 12, //segundos
                     Url = Config.WebServiceUrl + $"VendasMobile.wso/EnviaRota/JSON/?iVendedorId={idVendedor.ToString()}"
                 };
 
