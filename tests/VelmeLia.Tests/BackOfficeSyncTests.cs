@@ -68,6 +68,10 @@ namespace VelmeLia.Tests
             Assert.Same(empresa, AuthService.Empresa);
             Assert.Equal(AuthService.Usuario.IdMaxVendedor, Config.LastIdPedido);
             Assert.Equal(3, _db.GetCollection<Core.Models.Databases.Vendedor>().Count());
+            var vendedores = new VendedoresService(_db, _http);
+            await vendedores.Get();
+            vendedores.Delete(AuthService.Usuario);
+            Assert.DoesNotContain(await vendedores.Get(), v => v.Id == 1);
         }
 
         [Fact]

@@ -226,6 +226,8 @@ namespace VelmeLia.Tests
 
             var ativos = await clientes.Get().WaitAsync(TimeSpan.FromSeconds(10));
             Assert.Equal("Renomeado", Assert.Single(ativos).Nome);
+            ativos[0].Nome = "Editado";
+            Assert.Equal("Renomeado", Assert.Single(await clientes.Get()).Nome);
             db.GetCollection<Pedidos>().Insert(new Pedidos { Id = 1, Cliente = novo, DataLancamento = UltimoDiaDoMes });
             clientes.UpdateLastOrderInMonth();
             Assert.Equal(UltimoDiaDoMes, clientes.Get(novo.Id).UltimaVenda);

@@ -24,7 +24,7 @@ namespace VelmeLia.Core.Services
         protected LiteDatabase DatabaseService { get; private set; }
         protected ILiteCollection<T> _db => DatabaseService.GetCollection<T>();
         /// <summary>
-        /// Every read hands out deep clones, so callers can edit the returned items without
+        /// Every read hands out shallow clones, so callers can edit the returned items without
         /// touching the cached list; reading it is null until something is loaded.
         /// </summary>
         protected List<T> _data { get => NewData(); set => _dataInternal = value; }
@@ -85,7 +85,7 @@ namespace VelmeLia.Core.Services
 
         /// <summary>
         /// Only the first call hits the database; later calls reuse the cached list whatever
-        /// IncludeAll is passed.
+        /// IncludeAll is passed. Each call returns clones, never the cached list itself.
         /// </summary>
         public virtual async Task<List<T>> Get(bool IncludeAll = false)
         {
@@ -97,7 +97,7 @@ namespace VelmeLia.Core.Services
 
             _data = data ?? throw new GetDataException("Não foi possível carregar os produtos.");
 
-            return data;
+            return _data;
         }
 
         public async Task RefreshList()

@@ -42,12 +42,12 @@ namespace VelmeLia.Core.Services
         }
 
         /// <summary>
-        /// The cache is cleared right after the load starts, so each call reads the database again
-        /// and no salesperson list stays cached between calls.
+        /// The cache is cleared once the load ends, so each call reads the database again and no
+        /// salesperson list stays cached between calls.
         /// </summary>
-        public override Task<List<Vendedor>> Get(bool IncludeAll = false)
+        public override async Task<List<Vendedor>> Get(bool IncludeAll = false)
         {
-            var taskReturn = base.Get(IncludeAll);
+            var taskReturn = await base.Get(IncludeAll);
 
             _data = null;
             return taskReturn;
