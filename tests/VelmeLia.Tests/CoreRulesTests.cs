@@ -46,6 +46,10 @@ namespace VelmeLia.Tests
 
             item.TipoDesc = TipoValor.Valor;
             Assert.Equal(30, item.Total, 6);
+
+            // A promotion's discount comes off before the surcharge and the discount.
+            item.DescontoPromo = 50;
+            Assert.Equal(12, item.Total, 6);
         }
 
         [Fact]

@@ -106,7 +106,7 @@ namespace VelmeLia.Core.Services
             set
             {
                 _item.DescontoPromo = value;
-                Recalcula();
+                Recalcula(true);
             }
         }
         public int IdPromocao
