@@ -24,6 +24,20 @@ namespace VelmeLia.Tests
 
         private static DateTime UltimoDiaDoMes => new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.DaysInMonth(DateTime.Today.Year, DateTime.Today.Month), 18, 0, 0);
 
+        private class Relatorio : PDFReport
+        {
+            public Relatorio() : base(200)
+            {
+            }
+
+            protected override System.Collections.Generic.List<iTextSharp.text.IElement> OnGenerate(iTextSharp.text.pdf.ColumnText document)
+            {
+                var paragrafo = new iTextSharp.text.Paragraph("Pedido 41");
+                document.AddElement(paragrafo);
+                return new() { paragrafo };
+            }
+        }
+
         [Fact]
         public void ItemService_recalculates_from_price_table_discount_and_surcharge()
         {
@@ -277,6 +291,22 @@ namespace VelmeLia.Tests
             var bytes = new BoletoReport(path).GenerateThermalReport();
 
             Assert.Equal(new byte[] { 0x1B, 0x61, 1, 0x1D, 0x76, 0x30, 0, 2, 0, 2, 0, 0xFF, 0x00, 0xFF, 0x00, 0x1B, 0x64, 3 }, bytes);
+            Assert.Equal(new byte[] { 0x1B, 0x61, 1, 0x1B, 0x64, 3 }, new BoletoReport(null).GenerateThermalReport());
+            AuthService.Empresa = new Empresas { Logotipo = "logo.png" };
+            Assert.Null(new OrderReport(new Pedidos()).GenerateLogo());
+        }
+
+        [Fact]
+        public void PDFReport_saves_the_generated_document_over_a_longer_file()
+        {
+            var path = System.IO.Path.Combine(TestHome.NewHome(), "pedido.pdf");
+            System.IO.File.WriteAllBytes(path, new byte[100000]);
+            var report = new Relatorio();
+            report.Generate();
+
+            report.Save(path);
+
+            Assert.Equal(report.Stream.ToArray(), System.IO.File.ReadAllBytes(path));
         }
     }
 }

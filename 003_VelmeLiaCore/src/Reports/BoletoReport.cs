@@ -80,7 +80,7 @@ namespace VelmeLia.Core.Reports
 
         public byte[] GenerateLogo()
         {
-            // No image path gives a null logo, which is passed on unchanged to PrintImage.
+            // No image path gives a null logo, and the report then prints no image.
             if (!string.IsNullOrEmpty(_image))
                 return FileHelper.OpenFile(_image);
 
@@ -93,8 +93,10 @@ namespace VelmeLia.Core.Reports
             var emiter = new ESCPOS_NET.Emitters.EPSON();
 
             bb.Append(emiter.CenterAlign());
+            var logo = GenerateLogo();
             // The logo is scaled to a width of 570 before it is centered.
-            bb.Append(emiter.PrintImage(GenerateLogo(), true, true, 570, 0));
+            if (logo != null)
+                bb.Append(emiter.PrintImage(logo, true, true, 570, 0));
             bb.Append(emiter.FeedLines(3));
 
             return bb.ToArray();

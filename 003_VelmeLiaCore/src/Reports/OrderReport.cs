@@ -59,16 +59,14 @@ namespace VelmeLia.Core.Reports
         }
 
         /// <summary>
-        /// Returns null when the company has no logo name or the file is absent under the SD card
-        /// path; the caller then skips the image.
+        /// Returns null when the company has no logo name, no SD card path was given or the file is
+        /// absent under it; the caller then skips the image.
         /// </summary>
         public byte[] GenerateLogo()
         {
             var logoFilename = AuthService.Empresa.Logotipo;
-            if (!string.IsNullOrEmpty(logoFilename))
+            if (!string.IsNullOrEmpty(logoFilename) && _sdCardPath != null)
             {
-                // Path.Combine throws if _sdCardPath is null, which is the case when the
-                // single-argument constructor was used and a logo name is set.
                 var file = Path.Combine(_sdCardPath, logoFilename);
 
                 if (File.Exists(file))

@@ -41,9 +41,8 @@ namespace VelmeLia.Core.Reports
         /// <param name="path">The Path to save the file</param>
         public void Save(string path)
         {
-            // OpenOrCreate does not truncate, so writing a shorter report over an existing longer
-            // file leaves its old tail bytes.
-            using (var fs = new FileStream(path, FileMode.OpenOrCreate))
+            // Create truncates an existing file, so a shorter report leaves none of its old bytes.
+            using (var fs = new FileStream(path, FileMode.Create))
             {
                 Stream.WriteTo(fs);
             }
