@@ -14,9 +14,9 @@ namespace VelmeLia.Core.Helpers
         /// <returns>Byte[] de arquivo baixado</returns>
         public static async Task<byte[]> DownloadFile(string url)
         {
-            // A new HttpClient is created for every download.
-            var client = new HttpClient();
-            var response = await client.GetAsync(url);
+            // A new HttpClient is created for every download, and released with its response.
+            using var client = new HttpClient();
+            using var response = await client.GetAsync(url);
 
             if (response.IsSuccessStatusCode)
             {

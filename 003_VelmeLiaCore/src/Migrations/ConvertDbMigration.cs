@@ -65,7 +65,7 @@ namespace VelmeLia.Core.Migrations
             // Reads the SQLite file from the app data directory; if the file is absent,
             // SQLiteConnection creates an empty one and both table checks return false.
             var databasePath = FileSystem.AppDataDirectory + "/IxtaroDb.db3";
-            var dbSql = new SQLite.SQLiteConnection(databasePath);
+            using var dbSql = new SQLite.SQLiteConnection(databasePath);
 
             //Migrar Cliente
             if (TableExists("Cliente", dbSql))
