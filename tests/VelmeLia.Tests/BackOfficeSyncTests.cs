@@ -68,6 +68,10 @@ namespace VelmeLia.Tests
             Assert.Same(empresa, AuthService.Empresa);
             Assert.Equal(AuthService.Usuario.IdMaxVendedor, Config.LastIdPedido);
             Assert.Equal(3, _db.GetCollection<Core.Models.Databases.Vendedor>().Count());
+            var vendedores = new VendedoresService(_db, _http);
+            await vendedores.Get();
+            vendedores.Delete(AuthService.Usuario);
+            Assert.DoesNotContain(await vendedores.Get(), v => v.Id == 1);
         }
 
         [Fact]
@@ -80,6 +84,7 @@ namespace VelmeLia.Tests
             Assert.Contains(await produtos.Get(true), p => p.Id == 1001 && p.Precos.Any(pr => pr.Empresa.Nome != null));
             Assert.DoesNotContain(await produtos.Get(), p => p.Id == 1007);
             var updater = new UpdaterService();
+            Assert.NotNull(_communication.Build<Core.Endpoints.Interfaces.IClienteEndpoint>("https://127.0.0.1/"));
             var clientes = new ClientesService(_db, pedidos, _http, _communication);
             var promocoes = new PromocaoService(_db, _communication);
 
@@ -138,6 +143,8 @@ namespace VelmeLia.Tests
             Assert.Equal(enviados[0].SystemId, importado.SystemId);
             Assert.Equal(20, importado.Itens.Sum(i => i.ValorLiquido), 6);
             Assert.Equal("Produto 1001", importado.Itens[0].Produto.Descricao);
+            // Order 5001 also holds product 1004, not stored here.
+            Assert.True(await service.SyncPedidos());
         }
 
         [Fact]

@@ -22,6 +22,22 @@ namespace VelmeLia.Tests
 
         private static Itens Item(Produtos produto, double quantidade) => new Itens { Produto = produto, Quantidade = quantidade };
 
+        private static DateTime UltimoDiaDoMes => new DateTime(DateTime.Today.Year, DateTime.Today.Month, DateTime.DaysInMonth(DateTime.Today.Year, DateTime.Today.Month), 18, 0, 0);
+
+        private class Relatorio : PDFReport
+        {
+            public Relatorio() : base(200)
+            {
+            }
+
+            protected override System.Collections.Generic.List<iTextSharp.text.IElement> OnGenerate(iTextSharp.text.pdf.ColumnText document)
+            {
+                var paragrafo = new iTextSharp.text.Paragraph("Pedido 41");
+                document.AddElement(paragrafo);
+                return new() { paragrafo };
+            }
+        }
+
         [Fact]
         public void ItemService_recalculates_from_price_table_discount_and_surcharge()
         {
@@ -44,6 +60,10 @@ namespace VelmeLia.Tests
 
             item.TipoDesc = TipoValor.Valor;
             Assert.Equal(30, item.Total, 6);
+
+            // A promotion's discount comes off before the surcharge and the discount.
+            item.DescontoPromo = 50;
+            Assert.Equal(12, item.Total, 6);
         }
 
         [Fact]
@@ -171,6 +191,24 @@ namespace VelmeLia.Tests
             Assert.True(await service.Apagar(salvo));
             Assert.Null(await service.Get(41));
             Assert.Equal(8, db.GetCollection<Produtos>().FindById(11).Precos[0].Saldo);
+
+            // An order on the month's last day counts in the month; lists with no filter.
+            db.GetCollection<FormaPagamento>().Insert(new FormaPagamento { Id = 2 });
+            service.NovoPedido();
+            service.AdicionarCliente(new Clientes { Id = 3 });
+            service.AdicionarPagamento(new FormaPagamento { Id = 2 });
+            service.Pedido.DataLancamento = UltimoDiaDoMes;
+            await service.SalvarPedido();
+            Assert.True(service.ExistClientePedidosNoMes(3));
+            Assert.Single(service.ExistPedidosNoMes());
+            Assert.Single(await service.PedidosAgrupados());
+            Assert.Single(await service.PedidosOrderResume());
+
+            // A client not stored here.
+            service.NovoPedido();
+            service.AdicionarCliente(new Clientes { Id = 4 });
+            await service.SalvarPedido();
+            Assert.NotNull(await service.Get(43));
         }
 
         [Fact]
@@ -202,9 +240,15 @@ namespace VelmeLia.Tests
             clientes.Create(new Clientes { Nome = "Inativo" });
             novo.Nome = "Renomeado";
             clientes.CreateOrUpdate(novo);
+            Assert.Equal("Renomeado", Assert.Single(clientes.ListViewPagination(c => c.IsAtivo)).Cliente.Nome);
 
             var ativos = await clientes.Get().WaitAsync(TimeSpan.FromSeconds(10));
             Assert.Equal("Renomeado", Assert.Single(ativos).Nome);
+            ativos[0].Nome = "Editado";
+            Assert.Equal("Renomeado", Assert.Single(await clientes.Get()).Nome);
+            db.GetCollection<Pedidos>().Insert(new Pedidos { Id = 1, Cliente = novo, DataLancamento = UltimoDiaDoMes });
+            clientes.UpdateLastOrderInMonth();
+            Assert.Equal(UltimoDiaDoMes, clientes.Get(novo.Id).UltimaVenda);
             clientes.Delete(c => !c.IsAtivo);
             Assert.Single(clientes.List());
         }
@@ -247,6 +291,22 @@ namespace VelmeLia.Tests
             var bytes = new BoletoReport(path).GenerateThermalReport();
 
             Assert.Equal(new byte[] { 0x1B, 0x61, 1, 0x1D, 0x76, 0x30, 0, 2, 0, 2, 0, 0xFF, 0x00, 0xFF, 0x00, 0x1B, 0x64, 3 }, bytes);
+            Assert.Equal(new byte[] { 0x1B, 0x61, 1, 0x1B, 0x64, 3 }, new BoletoReport(null).GenerateThermalReport());
+            AuthService.Empresa = new Empresas { Logotipo = "logo.png" };
+            Assert.Null(new OrderReport(new Pedidos()).GenerateLogo());
+        }
+
+        [Fact]
+        public void PDFReport_saves_the_generated_document_over_a_longer_file()
+        {
+            var path = System.IO.Path.Combine(TestHome.NewHome(), "pedido.pdf");
+            System.IO.File.WriteAllBytes(path, new byte[100000]);
+            var report = new Relatorio();
+            report.Generate();
+
+            report.Save(path);
+
+            Assert.Equal(report.Stream.ToArray(), System.IO.File.ReadAllBytes(path));
         }
     }
 }

@@ -162,8 +162,8 @@ namespace VelmeLia.Core.Services
 
         public IEnumerable<ClientePlp> ListViewPagination(Expression<Func<Clientes, bool>> predicate, int page = 0)
         {
-            // Pages hold 30 clients each, so page 2 skips 60 and returns clients 61 to 90.
-            return _db.FindAll().Skip(30 * page).Take(30).Select(p =>
+            // Pages hold 30 matching clients each, so page 2 skips 60 and returns clients 61 to 90.
+            return _db.Find(predicate).Skip(30 * page).Take(30).Select(p =>
             {
                 return new ClientePlp(p)
                 {
@@ -174,7 +174,7 @@ namespace VelmeLia.Core.Services
 
         public IEnumerable<ClientePlp> ListViewAsync(Expression<Func<Clientes, bool>> predicate, int page = 0)
         {
-            return _db.FindAll().Skip(30 * page).Take(30).Select(p =>
+            return _db.Find(predicate).Skip(30 * page).Take(30).Select(p =>
             {
                 return new ClientePlp(p)
                 {
@@ -200,9 +200,9 @@ namespace VelmeLia.Core.Services
         {
             var today = DateTime.Today;
             // These are the month bounds. DaysInMonth gives the last day, for example 30 for a
-            // 30-day month. The upper bound is midnight at the start of that day.
+            // 30-day month. The upper bound is the last instant of that day.
             var primeiroDiaDoMes = new DateTime(today.Year, today.Month, 1);
-            var ultimoDiaDoMes = new DateTime(today.Year, today.Month, DateTime.DaysInMonth(today.Year, today.Month));
+            var ultimoDiaDoMes = new DateTime(today.Year, today.Month, DateTime.DaysInMonth(today.Year, today.Month)).AddDays(1).AddTicks(-1);
 
             var pedidos = _pedidosService.Get(p => p.DataLancamento >= primeiroDiaDoMes && p.DataLancamento <= ultimoDiaDoMes);
 
@@ -475,10 +475,9 @@ namespace VelmeLia.Core.Services
         public ICommunicationRequest<T> Build<T>(string url)
         {
             Uri uri;
-            // Only absolute URLs with the plain http scheme are accepted, so an https address is
-            // rejected here.
+            // Only absolute URLs with the http or https scheme are accepted.
             var isValidUrl = !string.IsNullOrEmpty(url) && Uri.TryCreate(url, UriKind.Absolute, out uri) &&
-                             uri.Scheme == Uri.UriSchemeHttp;
+                             (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps);
 
             // The empty check runs first so that an empty URL gets its own message rather than
             // "URL Invalida".
@@ -542,7 +541,7 @@ namespace VelmeLia.Core.Services
             {
                 var request = new HttpRequestOptions()
                 {
-                    Timeout = 0.2,
+                    Timeout = 12, //segundos
                     Url = Config.WebServiceUrl + $"VendasMobile.wso/EnviaRota/JSON/?iVendedorId={idVendedor.ToString()}"
                 };
 

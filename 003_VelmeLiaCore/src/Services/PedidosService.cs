@@ -219,14 +219,15 @@ namespace VelmeLia.Core.Services
             _db.GetCollection<Pedidos>()
                 .Upsert(pedido);
 
-            // Only a customer with a non-zero Id is looked up. The customer's last-sale date only
-            // moves forward, so saving an older order never overwrites a newer date.
+            // Only a customer with a non-zero Id is looked up, and one not stored here is skipped.
+            // The customer's last-sale date only moves forward, so saving an older order never
+            // overwrites a newer date.
             if(pedido.Cliente != null)
                 if (pedido.Cliente?.Id != 0)
                 {
                     var clientes = _db.GetCollection<Clientes>();
                     var c = clientes.FindById(pedido.Cliente?.Id ?? 0);
-                    if (c.UltimaVenda < pedido.DataLancamento)
+                    if (c != null && c.UltimaVenda < pedido.DataLancamento)
                     {
                         c.UltimaVenda = pedido.DataLancamento;
                         clientes.Update(c);
@@ -368,7 +369,7 @@ namespace VelmeLia.Core.Services
         {
             var today = DateTime.Today;
             var primeiroDiaDoMes = new DateTime(today.Year, today.Month, 1);
-            var ultimoDiaDoMes = new DateTime(today.Year, today.Month, DateTime.DaysInMonth(today.Year, today.Month));
+            var ultimoDiaDoMes = new DateTime(today.Year, today.Month, DateTime.DaysInMonth(today.Year, today.Month)).AddDays(1).AddTicks(-1);
 
             var coll = _db.GetCollection<Pedidos>();
             // Makes sure an index on Cliente.Id exists before filtering by customer.
@@ -380,7 +381,7 @@ namespace VelmeLia.Core.Services
         {
             var today = DateTime.Today;
             var primeiroDiaDoMes = new DateTime(today.Year, today.Month, 1);
-            var ultimoDiaDoMes = new DateTime(today.Year, today.Month, DateTime.DaysInMonth(today.Year, today.Month));
+            var ultimoDiaDoMes = new DateTime(today.Year, today.Month, DateTime.DaysInMonth(today.Year, today.Month)).AddDays(1).AddTicks(-1);
 
 
             var res = _db.GetCollection<Pedidos>()
@@ -449,7 +450,7 @@ namespace VelmeLia.Core.Services
         {
             var today = DateTime.Today;
             var primeiroDiaDoMes = new DateTime(today.Year, today.Month, 1);
-            var ultimoDiaDoMes = new DateTime(today.Year, today.Month, DateTime.DaysInMonth(today.Year, today.Month));
+            var ultimoDiaDoMes = new DateTime(today.Year, today.Month, DateTime.DaysInMonth(today.Year, today.Month)).AddDays(1).AddTicks(-1);
 
 
             // Grouping by product Id leaves each product sold this month listed once.
@@ -573,10 +574,10 @@ namespace VelmeLia.Core.Services
                     pedidos = a.FindAll();
                     
                 }
-                // Each filter passes when it is switched off or its field is empty. Only orders of
-                // the current company are listed.
+                // Each filter passes when it is switched off or its field is empty, and all pass
+                // with no filtroConsulta. Only orders of the current company are listed.
                 return pedidos
-                    .Where(p => p.Empresa.Id == AuthService.Empresa.Id && (
+                    .Where(p => p.Empresa.Id == AuthService.Empresa.Id && (filtroConsulta == null || (
                                     (p.DataFaturado >= filtroConsulta.DataInicialFaturamento.Date && p.DataFaturado <= filtroConsulta.DataFinalFaturamento.Date.AddDays(1)) ||
                                         !filtroConsulta.IsUseDateFilterFaturamento) &&
                                 (filtroConsulta.Cliente != null && filtroConsulta.Cliente.Id == p.Cliente.Id || filtroConsulta.Cliente == null) &&
@@ -585,7 +586,7 @@ namespace VelmeLia.Core.Services
                                 ((filtroConsulta.SomenteBonificados == "Somente Vendas" && (p.Bonificacao == "Sem Bonificação" || string.IsNullOrEmpty(p.Bonificacao))) ||
                                  (filtroConsulta.SomenteBonificados == "Somente Bonificaçao" && p.Bonificacao != "Sem Bonificação" && !string.IsNullOrEmpty(p.Bonificacao)) ||
                                  filtroConsulta.SomenteBonificados == "Todos" || string.IsNullOrEmpty(filtroConsulta.SomenteBonificados))
-                    )
+                    ))
                     .Select(p => new PedidosPorCliente()
                     {
                         IdPedido = p.Id,
@@ -628,7 +629,7 @@ namespace VelmeLia.Core.Services
 
                 }
                 return pedidos
-                    .Where(p => p.Empresa.Id == AuthService.Empresa.Id && (
+                    .Where(p => p.Empresa.Id == AuthService.Empresa.Id && (filtroConsulta == null || (
                                     (filtroConsulta.IsUseDateFilterFaturamento && p.DataFaturado >= filtroConsulta.DataInicialFaturamento.Date && p.DataFaturado <= filtroConsulta.DataFinalFaturamento.Date.AddDays(1)) ||
                                         !filtroConsulta.IsUseDateFilterFaturamento) &&
                                 (filtroConsulta.Cliente != null && filtroConsulta.Cliente.Id == p.Cliente.Id || filtroConsulta.Cliente == null) &&
@@ -637,7 +638,7 @@ namespace VelmeLia.Core.Services
                                 ((filtroConsulta.SomenteBonificados == "Somente Vendas" && (p.Bonificacao == "Sem Bonificação" || string.IsNullOrEmpty(p.Bonificacao))) ||
                                  (filtroConsulta.SomenteBonificados == "Somente Bonificaçao" && p.Bonificacao != "Sem Bonificação" && !string.IsNullOrEmpty(p.Bonificacao)) ||
                                  filtroConsulta.SomenteBonificados == "Todos" || string.IsNullOrEmpty(filtroConsulta.SomenteBonificados))
-                    )
+                    ))
                     .Select(p => new PedidosPorCliente()
                     {
                         IdPedido = p.Id,
