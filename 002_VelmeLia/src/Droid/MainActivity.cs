@@ -62,8 +62,9 @@ namespace VelmeLia.Droid
             Xamarin.Essentials.Platform.Init(this, bundle);
             CrossCurrentActivity.Current.Init(this, bundle);
 
-            // Runtime permissions start at API 23. Both requests use code 0, and their results
-            // arrive in OnRequestPermissionsResult.
+            // Runtime permissions start at API 23. Android drops a second request made while one
+            // is pending, so the Bluetooth scan and connect permissions go in the same request;
+            // its results arrive in OnRequestPermissionsResult.
             if ((int)Build.VERSION.SdkInt >= 23)
             {
                 string[] permisos = { Manifest.Permission.ReadExternalStorage,
@@ -72,12 +73,11 @@ namespace VelmeLia.Droid
                     Manifest.Permission.AccessFineLocation,
                     Manifest.Permission.Bluetooth,
                     Manifest.Permission.BluetoothAdmin};
-                RequestPermissions(permisos, 0);
-            }
-            if ((int)Build.VERSION.SdkInt >= 30)
-            {
-                string[] permisos = { Manifest.Permission.BluetoothConnect,
-                    Manifest.Permission.BluetoothScan};
+                if ((int)Build.VERSION.SdkInt >= 30)
+                {
+                    permisos = permisos.Concat(new[] { Manifest.Permission.BluetoothConnect,
+                        Manifest.Permission.BluetoothScan}).ToArray();
+                }
                 RequestPermissions(permisos, 0);
             }
             // The dialog and popup plugins get the activity before Forms starts.
