@@ -28,16 +28,19 @@ namespace Rg.Plugins.Popup
         }
 
         /// <summary>
-        /// While a popup is showing, the back press goes to the top popup (its OnBackButtonPressed)
-        /// and the result is true, leaving the caller to close it. Otherwise the handler runs (the
-        /// activity's own back handling) and the result is false.
+        /// While a popup is showing, the back press goes to the top popup (its OnBackButtonPressed),
+        /// which is closed unless that returns true, and the result is true. Otherwise the handler
+        /// runs (the activity's own back handling) and the result is false.
         /// </summary>
         public static bool SendBackPressed(Action backPressedHandler = null)
         {
             var stack = PopupNavigation.Instance.PopupStack;
             if (stack.Count > 0)
             {
-                stack[stack.Count - 1].SendBackButtonPressed();
+                if (!stack[stack.Count - 1].SendBackButtonPressed())
+                {
+                    PopupNavigation.Instance.PopAsync();
+                }
                 return true;
             }
             backPressedHandler?.Invoke();

@@ -218,7 +218,22 @@ namespace VelmeLia.Tests
         [Fact]
         public async Task Consult_lists_the_filtered_orders_with_the_seller_totals_and_the_filter_chips()
         {
-            var (pagina, consulta) = await Consultar(await Entrar(), Marco2025);
+            // Back on the client search closes it, once, and keeps the client chosen.
+            var falhas = new System.Collections.Concurrent.ConcurrentQueue<Exception>();
+            EventHandler<UnobservedTaskExceptionEventArgs> falhou = (_, e) => falhas.Enqueue(e.Exception);
+            var (pagina, consulta) = await Consultar(await Entrar(), async filtros =>
+            {
+                await Marco2025(filtros);
+                TaskScheduler.UnobservedTaskException += falhou;
+                await AppHost.OnLoop(() => filtros.AbrirPesquisaClientesCommand.Execute(null));
+                await AppHost.Until(() => PopupNavigation.Instance.PopupStack.Count == 1);
+                await AppHost.OnLoop(() => ActivityHost.CurrentActivity.OnBackPressed());
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                TaskScheduler.UnobservedTaskException -= falhou;
+            });
+            Assert.Empty(falhas);
+            Assert.Empty(PopupNavigation.Instance.PopupStack);
 
             var pedido = Assert.Single(consulta.Pedido);
             Assert.Equal("MERCADO BOM PRECO LTDA", pedido.NomeCliente);

@@ -148,9 +148,11 @@ namespace VelmeLia.Droid
                 return;
             }
 
-            // Returns true while a popup is showing, and then the top popup is closed. Otherwise
-            // the default back handling runs.
-            if (Popup.SendBackPressed(base.OnBackPressed))
+            // While a popup is showing, the library gives it the press and closes it unless the
+            // popup handles the press itself; a popup still on top after that is closed here.
+            // Otherwise the default back handling runs.
+            var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
+            if (Popup.SendBackPressed(base.OnBackPressed) && PopupNavigation.Instance.PopupStack.LastOrDefault() == popup)
             {
                 PopupNavigation.Instance.PopAsync(true);
             }
