@@ -177,7 +177,7 @@ namespace VelmeLia.Droid.Reports
             }
             // OpenOrCreate does not truncate, which is why any earlier file with this name was
             // deleted first.
-            var stream = new FileStream(stringPath, FileMode.OpenOrCreate);
+            using var stream = new FileStream(stringPath, FileMode.OpenOrCreate);
             CreateReport(order, externalCardPath, stream, boleto);
             return stringPath;
         }
@@ -209,7 +209,7 @@ namespace VelmeLia.Droid.Reports
         public string CreateNewAndroid(Pedidos order, string externalCardPath = null, Boleto boleto = null)
         {
             var path = FileSystem.CacheDirectory + $"/boleto{new Random().Next()}.pdf";
-            Stream stream = new FileStream(path, FileMode.OpenOrCreate);
+            using Stream stream = new FileStream(path, FileMode.OpenOrCreate);
 
             CreateReport(order, externalCardPath, stream, boleto);
             return path;

@@ -341,7 +341,7 @@ namespace VelmeLia.Droid.Reports
             }
 
             // OpenOrCreate does not truncate, which is why the file is removed first.
-            FileStream fileStream = new FileStream(file, FileMode.OpenOrCreate);
+            using FileStream fileStream = new FileStream(file, FileMode.OpenOrCreate);
 
             CreateReport(order, externalCardPath, fileStream, boleto, quantity);
             return file;
@@ -353,7 +353,7 @@ namespace VelmeLia.Droid.Reports
             // Written to the app cache, which needs no storage permission; fileName is not used.
             var file = Xamarin.Essentials.FileSystem.CacheDirectory + $"/order{new Random().Next()}.pdf"; 
 
-            FileStream fileStream = new FileStream(file, FileMode.OpenOrCreate);
+            using FileStream fileStream = new FileStream(file, FileMode.OpenOrCreate);
 
             CreateReport(order, externalCardPath, fileStream, boleto, quantity);
             return file;

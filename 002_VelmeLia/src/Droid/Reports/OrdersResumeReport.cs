@@ -225,8 +225,7 @@ namespace VelmeLia.Droid.Reports
             tableFoPa.AddCell(AddCellData("", 2, 16));
 
             tableFoPa.AddCell(AddCellData("Total Geral", 10, 16));
-            // This grand total sums Customer values, not PaymentMethods.
-            tableFoPa.AddCell(AddCellData(orderResumeData.Customer.Sum(c => c.Value).ToString("n2"), 2, 16));
+            tableFoPa.AddCell(AddCellData(orderResumeData.PaymentMethods.Sum(c => c.Value).ToString("n2"), 2, 16));
             ct.AddElement(AddElementCell(tableFoPa));
 
             //spaces
@@ -277,7 +276,7 @@ namespace VelmeLia.Droid.Reports
             {
                 File.Delete(stringPath);
             }
-            var stream = new FileStream(stringPath, FileMode.OpenOrCreate);
+            using var stream = new FileStream(stringPath, FileMode.OpenOrCreate);
             CreateReport(order, externalCardPath, stream, boleto, quantity, orderResumeData);
             return stringPath;
         }
@@ -287,7 +286,7 @@ namespace VelmeLia.Droid.Reports
             // is not added to MediaStore.
             var path = FileSystem.CacheDirectory + $"/order{new Random().Next()}.pdf";
 
-            Stream stream = new FileStream(path, FileMode.OpenOrCreate);
+            using Stream stream = new FileStream(path, FileMode.OpenOrCreate);
 
             CreateReport(order, externalCardPath, stream, boleto, quantity, orderResumeData);
             return path;

@@ -224,8 +224,8 @@ namespace VelmeLia.Droid.Reports
                 File.Delete(userpath);
             }
 
-            // The stream is not closed here; CreateReport closes it.
-            FileStream fs = new FileStream(userpath, FileMode.OpenOrCreate);
+            // CreateReport closes the stream; the using closes it too when CreateReport throws.
+            using FileStream fs = new FileStream(userpath, FileMode.OpenOrCreate);
             CreateReport(order, externalCardPath, fs);
 
             return userpath;
@@ -248,7 +248,7 @@ namespace VelmeLia.Droid.Reports
 
             var contentResolver = Plugin.CurrentActivity.CrossCurrentActivity.Current.AppContext.ContentResolver;
             var uri = contentResolver.Insert(MediaStore.Files.GetContentUri("external"), values);
-            var stream = contentResolver.OpenOutputStream(uri, "w");
+            using var stream = contentResolver.OpenOutputStream(uri, "w");
 
             CreateReport(order, externalCardPath, stream);
 
