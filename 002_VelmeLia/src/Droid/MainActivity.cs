@@ -62,8 +62,9 @@ namespace VelmeLia.Droid
             Xamarin.Essentials.Platform.Init(this, bundle);
             CrossCurrentActivity.Current.Init(this, bundle);
 
-            // Runtime permissions start at API 23. Both requests use code 0, and their results
-            // arrive in OnRequestPermissionsResult.
+            // Runtime permissions start at API 23. Android drops a second request made while one
+            // is pending, so the Bluetooth scan and connect permissions go in the same request;
+            // its results arrive in OnRequestPermissionsResult.
             if ((int)Build.VERSION.SdkInt >= 23)
             {
                 string[] permisos = { Manifest.Permission.ReadExternalStorage,
@@ -72,12 +73,11 @@ namespace VelmeLia.Droid
                     Manifest.Permission.AccessFineLocation,
                     Manifest.Permission.Bluetooth,
                     Manifest.Permission.BluetoothAdmin};
-                RequestPermissions(permisos, 0);
-            }
-            if ((int)Build.VERSION.SdkInt >= 30)
-            {
-                string[] permisos = { Manifest.Permission.BluetoothConnect,
-                    Manifest.Permission.BluetoothScan};
+                if ((int)Build.VERSION.SdkInt >= 30)
+                {
+                    permisos = permisos.Concat(new[] { Manifest.Permission.BluetoothConnect,
+                        Manifest.Permission.BluetoothScan}).ToArray();
+                }
                 RequestPermissions(permisos, 0);
             }
             // The dialog and popup plugins get the activity before Forms starts.
@@ -148,9 +148,11 @@ namespace VelmeLia.Droid
                 return;
             }
 
-            // Returns true while a popup is showing, and then the top popup is closed. Otherwise
-            // the default back handling runs.
-            if (Popup.SendBackPressed(base.OnBackPressed))
+            // While a popup is showing, the library gives it the press and closes it unless the
+            // popup handles the press itself; a popup still on top after that is closed here.
+            // Otherwise the default back handling runs.
+            var popup = PopupNavigation.Instance.PopupStack.LastOrDefault();
+            if (Popup.SendBackPressed(base.OnBackPressed) && PopupNavigation.Instance.PopupStack.LastOrDefault() == popup)
             {
                 PopupNavigation.Instance.PopAsync(true);
             }
