@@ -176,7 +176,18 @@ namespace VelmeLia.Tests
             var camera = Views<ZXing.Net.Mobile.Forms.ZXingScannerView>(leitor).Single();
             await AppHost.OnLoop(() => camera.RaiseScanResult(new ZXing.Result("7891000000076", null, null, ZXing.BarcodeFormat.EAN_13)));
             await AppHost.Until(() => produtos.Lista.Count == 1);
-            await AdicionarItem(produtos, 1007, "2");
+            // On a phone whose culture writes decimals with a dot, table A is picked and the unit
+            // price typed as digits, the last three the decimals: 4990 is 4.990.
+            var popup = await AbrirItem(produtos, 1007);
+            await AppHost.OnLoop(() =>
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("en-US");
+                Views<Picker>(popup).Single().SelectedIndex = 1;
+                Views<VelmeLia.Controls.NumberEntry>(popup).Single().Text = "4990";
+            });
+            await PreencherItem(popup, "2");
+            await AppHost.Until(() => PopupNavigation.Instance.PopupStack.Count == 0);
+            await AppHost.OnLoop(() => CultureInfo.CurrentCulture = new CultureInfo("pt-BR"));
             await AppHost.OnLoop(Voltar);
             await AppHost.Until(() => itens.Itens.Count == 1);
             var condicoes = Vm<EscolheCondicaoPagamentoPageViewModel>(await AppHost.Show<EscolheCondicaoPagamentoPage>(() => itens.IrFormaPagamentoCommand.Execute(null)));
@@ -192,7 +203,7 @@ namespace VelmeLia.Tests
             var pedido = Pedido(101);
             Assert.Equal((2, 5, 1), (pedido.Empresa.Id, pedido.Cliente.Id, pedido.FormaPagamento.Id));
             Assert.Equal(("A", "P", "3", "B"), (pedido.Estabelecimento.Key, pedido.MeioPagamento.Key, pedido.Opcao.Key, pedido.TipoOrcamento.Key));
-            Assert.Equal((1007, 2d, 119.8), (pedido.Itens.Single().Produto.Id, pedido.Itens.Single().Quantidade, Math.Round(pedido.Total, 2)));
+            Assert.Equal((1007, 2d, 4.99 * 12 * 2), (pedido.Itens.Single().Produto.Id, pedido.Itens.Single().Quantidade, Math.Round(pedido.Total, 2)));
         }
 
         /// <summary>

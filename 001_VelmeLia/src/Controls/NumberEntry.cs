@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -18,10 +19,10 @@ namespace VelmeLia.Controls
         }
 
         /// <summary>
-        /// Setting Text inside the handler raises TextChanged again; this flag flips on every call
-        /// so that the nested call is skipped.
+        /// Setting Text inside the handler to another text raises TextChanged again; this flag is
+        /// set only then, so that the nested call is skipped.
         /// </summary>
-        private bool _auxEventChanged = true;
+        private bool _auxEventChanged = false;
 
         public int DecimalDigits
         {
@@ -62,11 +63,13 @@ namespace VelmeLia.Controls
                     double doubleValue = 0;
                     if (!string.IsNullOrEmpty(value))
                     {
-                        // Parsing uses the current culture, so the comma is read as the decimal
-                        // separator only under cultures that use one.
-                        doubleValue = Double.Parse(value);
+                        // The comma added above is read as the decimal separator under any
+                        // culture; the text below is shown in the current one.
+                        doubleValue = Double.Parse(value, new CultureInfo("pt-BR"));
                     }
-                    this.Text = doubleValue.ToString(EntryType + DecimalDigits.ToString());
+                    string texto = doubleValue.ToString(EntryType + DecimalDigits.ToString());
+                    _auxEventChanged = texto != e.NewTextValue;
+                    this.Text = texto;
 
                     Value = doubleValue;
 
@@ -74,8 +77,10 @@ namespace VelmeLia.Controls
                     this.CursorPosition = this.Text.Length;
                 }
             }
-
-            _auxEventChanged = !_auxEventChanged;
+            else
+            {
+                _auxEventChanged = false;
+            }
 
         }
     }

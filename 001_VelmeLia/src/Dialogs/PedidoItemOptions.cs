@@ -8,6 +8,7 @@ using VelmeLia.Database.Collections;
 using static VelmeLia.Utils.FileManagerUtil;
 using VelmeLia.Views;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -348,9 +349,9 @@ namespace VelmeLia.Dialogs
             {
                 NumberEntry entryBox = (NumberEntry)sender;
 
-                // The currency prefix is removed so the text can parse as a number. Text that
-                // still does not parse sets the unit price to 0 rather than keeping the old value.
-                if (double.TryParse(e.NewTextValue.Replace("R$ ", ""), out var newValue))
+                // The text parses as currency in the current culture. Text that does not parse
+                // sets the unit price to 0 rather than keeping the old value.
+                if (double.TryParse(e.NewTextValue, NumberStyles.Currency, CultureInfo.CurrentCulture, out var newValue))
                 {
                     _itemService.PrecoUnitario = newValue;
                 }
