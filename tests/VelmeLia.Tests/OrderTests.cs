@@ -311,6 +311,38 @@ namespace VelmeLia.Tests
             Assert.Empty(Resolve<PedidosService>().Pedido.Itens);
         }
 
+        /// <summary>
+        /// Opens the item page on the item, as a product's edit, and waits until it shows.
+        /// </summary>
+        private static async Task<AdicionarProdutoInfoPageViewModel> AbrirInfo(Itens item) =>
+            Vm<AdicionarProdutoInfoPageViewModel>(await AppHost.Show<AdicionarProdutoInfoPage>(() =>
+                Resolve<Prism.Navigation.INavigationService>().NavigateAsync("AdicionarProdutoInfoPage", new Prism.Navigation.NavigationParameters { { "produto", item } })));
+
+        [Fact]
+        public async Task Item_page_prices_a_saved_item_and_saves_its_new_percentage_discount_on_the_new_quantity()
+        {
+            var menu = await Entrar();
+            await AppHost.Show<EscolheClientePage>(() => Vm<MenuPageViewModel>(menu).NovoPedidoCommand.Execute(null));
+            var produto = Resolve<LiteDatabase>().GetCollection<Produtos>().IncludeAll().FindById(1001);
+            var item = new Itens { Produto = produto, Quantidade = 1, ValorUnitario = 19.9, ValorOriginal = 19.9, ValorDesconto = 3, ValorTotal = 16.9 };
+
+            var info = await AbrirInfo(item);
+            Assert.Equal(("Venda", "Valor", 3d, 16.9), (info.PrecoSelecionado?.Nome.Split(' ')[0], info.TipoDescontoNome, info.Desconto, info.Total));
+            await AppHost.OnLoop(() =>
+            {
+                info.TipoDescontoNome = "Porcentagem";
+                info.Desconto = 5;
+                info.PlusCommand.Execute(null);
+            });
+            Assert.Equal(19.9 * 2 * 0.95, info.Total, 2);
+            await AppHost.Show<EscolheClientePage>(() => info.AdicionarCommand.Execute(null));
+
+            Assert.Same(item, Resolve<PedidosService>().Pedido.Itens.Single());
+            Assert.Equal((2d, 5d, 0d), (item.Quantidade, item.PercDesconto, item.ValorDesconto));
+            info = await AbrirInfo(item);
+            Assert.Equal(("Porcentagem", 5d), (info.TipoDescontoNome, info.Desconto));
+        }
+
         [Fact]
         public async Task Order_of_a_new_client_not_yet_sent_is_not_sent()
         {

@@ -110,7 +110,8 @@ namespace VelmeLia.ViewModels
             set
             {
                 SetProperty(ref _quantidade, value);
-                AplicaQuantidade();
+                // The discount and surcharge are applied again to the new quantity's total.
+                AplicaDesconto();
             }
         }
 
@@ -269,8 +270,10 @@ namespace VelmeLia.ViewModels
         {
             Item.Quantidade = Quantidade;
 
-            // Any type other than "Porcentagem" is saved as an amount; the other field is left as
-            // it was.
+            // Any type other than "Porcentagem" is saved as an amount. The amount is cleared first,
+            // since a reload takes a saved amount over the percentage.
+            Item.ValorDesconto = 0;
+            Item.ValorAcrescimo = 0;
             if (TipoDescontoNome == "Porcentagem")
                 Item.PercDesconto = Desconto;
             else
@@ -370,7 +373,8 @@ namespace VelmeLia.ViewModels
 
         public override void Initialize(INavigationParameters parameters)
         {
-            // Only an Itens passed as "produto" is accepted; anything else leaves Item unset.
+            // Only an Itens passed as "produto" is accepted; anything else leaves Item unset. The
+            // price tables, and a saved item's values, are loaded once the item is known.
             if (parameters["produto"] != null && parameters["produto"] is Itens)
             {
                 var produto = (Itens)parameters["produto"];
@@ -378,6 +382,7 @@ namespace VelmeLia.ViewModels
                 Item = produto;
                 // Picks the price row for the logged-in company; this is null when none matches.
                 PrecoFilial = produto.Produto.Precos.Find(i => i.Empresa.Id == AuthService.Empresa.Id);
+                InicializaDados();
             }
         }
 
