@@ -303,6 +303,12 @@ namespace VelmeLia.Tests
             await AppHost.OnLoop(() => itens.IrFormaPagamentoCommand.Execute(null));
             await Dialogo("Nenhum produto foi adicionado");
             var produtos = await AbrirProdutos(itens);
+            // The sort by code replaces the list on the main loop, where the list's searches run.
+            var noLoop = new List<bool>();
+            produtos.PropertyChanged += (s, e) => noLoop.Add(e.PropertyName != nameof(produtos.Lista) || !Device.IsInvokeRequired);
+            await AppHost.OnLoop(() => produtos.TrocarOrdenacaoCommand.Execute("1"));
+            await AppHost.Until(() => produtos.Lista[0].Produto.Id == 1001);
+            Assert.DoesNotContain(false, noLoop);
             var popup = await AbrirItem(produtos, 1001);
             await PreencherItem(popup, "1", "1500");
             await Dialogo("O desconto desse item está abaixo do permitido de 10%");

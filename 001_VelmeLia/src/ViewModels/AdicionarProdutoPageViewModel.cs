@@ -161,8 +161,8 @@ namespace VelmeLia.ViewModels
 
             TipoOrdenacao = int.Parse(ordem.ToString());
 
-            // Runs the search off the UI thread. Lista is still replaced from that thread.
-            await Task.Run(() =>
+            // Runs the search on the UI thread, where Lista is replaced and the other searches run.
+            await Xamarin.Forms.Device.InvokeOnMainThreadAsync(() =>
                           {
                               OnPesquisar();
                           });
