@@ -315,6 +315,10 @@ namespace VelmeLia.Tests
 
             Assert.Same(popup, PopupNavigation.Instance.PopupStack.Single());
             Assert.Empty(Resolve<PedidosService>().Pedido.Itens);
+            // The Back key closes the item popup with no item.
+            await AppHost.OnLoop(Voltar);
+            await AppHost.Until(() => PopupNavigation.Instance.PopupStack.Count == 0);
+            Assert.Empty(Resolve<PedidosService>().Pedido.Itens);
         }
 
         /// <summary>

@@ -39,10 +39,9 @@ namespace VelmeLia.Helpers
                 _itemOptionOpen = true;
                 PedidoItemOptions view = new PedidoItemOptions(item, produto);
                 await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(view);
-                // The flag clears as soon as the popup is pushed, before the user picks, so
-                // another dialog may open while this one awaits its result.
-                _itemOptionOpen = false;
                 itens = await view.GetItem();
+                // The flag stays set until the user has chosen, as in Pesquisar.
+                _itemOptionOpen = false;
             }
             return itens;
         }
