@@ -358,6 +358,13 @@ namespace VelmeLia.Tests
         {
             var menu = await Entrar();
             var novo = await AppHost.OnLoop(() => Resolve<ClientesService>().Create(new Clientes { Nome = "MERCEARIA NOVA LTDA", Fantasia = "MERCEARIA NOVA", Cnpj = "11444777000161" }));
+            // The new client has no city: the order's city list offers the others.
+            var clientes = Vm<EscolheClientePageViewModel>(await AppHost.Show<EscolheClientePage>(() => Vm<MenuPageViewModel>(menu).NovoPedidoCommand.Execute(null)));
+            await AppHost.Until(() => clientes.Lista.Count > 0);
+            var cidades = Vm<PesquisarPageViewModel>(await AppHost.Show<PesquisarPage>(() => clientes.ListaCidadesCommand.Execute(null)));
+            Assert.Equal(new[] { "Todas as Cidades", "RIO DE JANEIRO", "SAO PAULO", "CAMPINAS" }, cidades.Lista.Values);
+            await AppHost.Show<EscolheClientePage>(() => cidades.SelecionaItemCommand.Execute(new ListViewExTappedParam { Item = cidades.Lista.First() }));
+            await AppHost.Show<MenuPage>(() => Voltar());
             var pedidos = await Pendentes(await TirarPedido(menu, novo.Id), 1);
 
             await AppHost.OnLoop(() => pedidos.SyncPedidosCommand.Execute());

@@ -151,7 +151,8 @@ namespace VelmeLia.ViewModels
         }
         /// <summary>
         /// Clearing sets the city to empty, which OnPesquisar treats as no city filter and
-        /// NomeCidade shows as "Todas as Cidades"; the search text is kept.
+        /// NomeCidade shows as "Todas as Cidades", and the sort back to trade name with its
+        /// toggle; the search text is kept.
         /// </summary>
         Task LimparFiltro()
         {
@@ -160,6 +161,9 @@ namespace VelmeLia.ViewModels
                 _dialogs.ShowLoading("Carregando Lista...");
                 NomeCidade = "";
                 TipoOrdenacao = 3;
+                FiltroCodigoSelect = false;
+                FiltroRazaoSelect = false;
+                FiltroFantasiaSelect = true;
                 OnPesquisar();
                 _dialogs.HideLoading();
             });
@@ -177,8 +181,9 @@ namespace VelmeLia.ViewModels
             if(_listaCidades == null)
             {
                 // Grouping on the city name removes duplicates; each entry uses the name as both
-                // key and label.
-                _listaCidades = _lista.Select(s => s.NomeCidade).GroupBy(c => c).Select(c => new KeyValuePair<object, string>(c.Key, c.Key)).ToList();
+                // key and label. A customer with no city name adds none: the empty key below is
+                // the only one.
+                _listaCidades = _lista.Select(s => s.NomeCidade).Where(c => !String.IsNullOrEmpty(c)).GroupBy(c => c).Select(c => new KeyValuePair<object, string>(c.Key, c.Key)).ToList();
                 // The empty key at the top stands for all cities and clears the city filter once
                 // chosen.
                 _listaCidades.Insert(0, new KeyValuePair<object, string>("", "Todas as Cidades"));
