@@ -14,6 +14,7 @@ namespace VelmeLia.ViewModels
         private bool _isScanning;
         private bool _isAnalyzing;
         private string _result;
+        private bool _codigoLido;
         public ICommand QRScanResultCommand { get; set; }
         public ICommand CloseCommand { get; set; }
 
@@ -58,9 +59,12 @@ namespace VelmeLia.ViewModels
 
         public async void QRScanResult(object result)
         {
-            // Empty reads keep the scanner running. A null result throws on ToString.
-            if (!string.IsNullOrEmpty(result.ToString()))
+            // Empty reads keep the scanner running. A null result throws on ToString. Only the
+            // first code read goes back: reads that come before the queued work below has run
+            // are dropped here.
+            if (!string.IsNullOrEmpty(result.ToString()) && !_codigoLido)
             {
+                _codigoLido = true;
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     // Turns analysis off first so repeated reads of the same code do not navigate
