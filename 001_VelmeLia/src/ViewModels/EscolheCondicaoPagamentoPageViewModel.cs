@@ -45,11 +45,18 @@ namespace VelmeLia.ViewModels
         public async override Task InitializeAsync(INavigationParameters parameters)
         {
             _dialogs.ShowLoading("Carregando lista de Formas de pagamento");
-            var response = await _formasPagamentoService.Get(false);
-            // Only terms with Ativo equal to "S" are offered.
-            Lista = response.Where(f => f.Ativo == "S")
-                .OrderBy(f => f.Nome).ToList();
-            _dialogs.HideLoading();
+            try
+            {
+                var response = await _formasPagamentoService.Get(false);
+                // Only terms with Ativo equal to "S" are offered.
+                Lista = response.Where(f => f.Ativo == "S")
+                    .OrderBy(f => f.Nome).ToList();
+            }
+            finally
+            {
+                // Hides the loading dialog also when the load fails.
+                _dialogs.HideLoading();
+            }
             // isEdit is read only after the list loads; a tap before then still uses the forward
             // flow.
             if (parameters["isEdit"] != null)
