@@ -55,7 +55,7 @@ namespace VelmeLia.ViewModels
         public ObservableCollection<PedidoSync> Pedido
         {
             get => _pedido;
-            set => SetProperty(ref _pedido, value);
+            set => SetProperty(ref _pedido, value, () => RaisePropertyChanged(nameof(ExibeMensagemSemRegistro)));
         }
 
         public string[] Exibicoes { get; set; }
@@ -73,7 +73,7 @@ namespace VelmeLia.ViewModels
         public bool IsLoading
         {
             get => _isLoading;
-            set => SetProperty(ref _isLoading, value);
+            set => SetProperty(ref _isLoading, value, () => RaisePropertyChanged(nameof(ExibeMensagemSemRegistro)));
         }
 
         public bool IsEmpty
