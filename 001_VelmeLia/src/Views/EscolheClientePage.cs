@@ -49,11 +49,11 @@ namespace VelmeLia.Views
                 // Skips one number past the debtor, or past the start value when there is none.
                 currentIndex += 1;
                 // The first loop numbers customers by list position, while this loop walks them by
-                // Fantasia and overwrites any Index already given, so a customer ahead of the
-                // debtor keeps its early number only if it is negative.
+                // Fantasia and overwrites any Index already given but the debtor's, so later
+                // debtors are numbered with the rest.
                 foreach (var cliente in listClientes.ItemsSource.Cast<Clientes>().OrderBy(x => x.Fantasia))
                 {
-                    if (!cliente.IsNegative)
+                    if (cliente != proximoNegativado?.Item)
                     {
                         cliente.Index = currentIndex;
                         currentIndex++;
