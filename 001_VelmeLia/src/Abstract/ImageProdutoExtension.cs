@@ -25,18 +25,17 @@ namespace VelmeLia.Abstract
 
         public object ProvideValue(IServiceProvider serviceProvider)
         {
-            // Source only gates the lookup; its bytes are never read.
-            if (Source == null)
+            // Source only gates the lookup; its bytes are never read. The parameterless
+            // constructor names no product, so there is no file to look up.
+            if (Source == null || _produto == null)
             {
                 return null;
             }
-            // The file name is the product Id followed directly by "jpg" with no dot, so stored
-            // files must use that exact name. The parameterless constructor leaves _produto null,
-            // and this line then throws when Source is set.
-            if (FileManager.IsFileExist(_produto.Id + "jpg"))
+            // The file name is the product Id with ".jpg", as the product sync stores it.
+            if (FileManager.IsFileExist(_produto.Id + ".jpg"))
             {
                 // The factory reads the file each time the stream is requested, not once here.
-                return ImageSource.FromStream(() => new MemoryStream(FileManager.GetFile(_produto.Id + "jpg")));
+                return ImageSource.FromStream(() => new MemoryStream(FileManager.GetFile(_produto.Id + ".jpg")));
             }
             return null;
         }
