@@ -176,7 +176,18 @@ namespace VelmeLia.Tests
             var camera = Views<ZXing.Net.Mobile.Forms.ZXingScannerView>(leitor).Single();
             await AppHost.OnLoop(() => camera.RaiseScanResult(new ZXing.Result("7891000000076", null, null, ZXing.BarcodeFormat.EAN_13)));
             await AppHost.Until(() => produtos.Lista.Count == 1);
-            await AdicionarItem(produtos, 1007, "2");
+            // On a phone whose culture writes decimals with a dot, table A is picked and the unit
+            // price typed as digits, the last three the decimals: 4990 is 4.990.
+            var popup = await AbrirItem(produtos, 1007);
+            await AppHost.OnLoop(() =>
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("en-US");
+                Views<Picker>(popup).Single().SelectedIndex = 1;
+                Views<VelmeLia.Controls.NumberEntry>(popup).Single().Text = "4990";
+            });
+            await PreencherItem(popup, "2");
+            await AppHost.Until(() => PopupNavigation.Instance.PopupStack.Count == 0);
+            await AppHost.OnLoop(() => CultureInfo.CurrentCulture = new CultureInfo("pt-BR"));
             await AppHost.OnLoop(Voltar);
             await AppHost.Until(() => itens.Itens.Count == 1);
             var condicoes = Vm<EscolheCondicaoPagamentoPageViewModel>(await AppHost.Show<EscolheCondicaoPagamentoPage>(() => itens.IrFormaPagamentoCommand.Execute(null)));
@@ -192,7 +203,7 @@ namespace VelmeLia.Tests
             var pedido = Pedido(101);
             Assert.Equal((2, 5, 1), (pedido.Empresa.Id, pedido.Cliente.Id, pedido.FormaPagamento.Id));
             Assert.Equal(("A", "P", "3", "B"), (pedido.Estabelecimento.Key, pedido.MeioPagamento.Key, pedido.Opcao.Key, pedido.TipoOrcamento.Key));
-            Assert.Equal((1007, 2d, 119.8), (pedido.Itens.Single().Produto.Id, pedido.Itens.Single().Quantidade, Math.Round(pedido.Total, 2)));
+            Assert.Equal((1007, 2d, 4.99 * 12 * 2), (pedido.Itens.Single().Produto.Id, pedido.Itens.Single().Quantidade, Math.Round(pedido.Total, 2)));
         }
 
         /// <summary>
@@ -292,12 +303,54 @@ namespace VelmeLia.Tests
             await AppHost.OnLoop(() => itens.IrFormaPagamentoCommand.Execute(null));
             await Dialogo("Nenhum produto foi adicionado");
             var produtos = await AbrirProdutos(itens);
+            // The sort by code replaces the list on the main loop, where the list's searches run.
+            var noLoop = new List<bool>();
+            produtos.PropertyChanged += (s, e) => noLoop.Add(e.PropertyName != nameof(produtos.Lista) || !Device.IsInvokeRequired);
+            await AppHost.OnLoop(() => produtos.TrocarOrdenacaoCommand.Execute("1"));
+            await AppHost.Until(() => produtos.Lista[0].Produto.Id == 1001);
+            Assert.DoesNotContain(false, noLoop);
             var popup = await AbrirItem(produtos, 1001);
             await PreencherItem(popup, "1", "1500");
             await Dialogo("O desconto desse item está abaixo do permitido de 10%");
 
             Assert.Same(popup, PopupNavigation.Instance.PopupStack.Single());
             Assert.Empty(Resolve<PedidosService>().Pedido.Itens);
+            // The Back key closes the item popup with no item.
+            await AppHost.OnLoop(Voltar);
+            await AppHost.Until(() => PopupNavigation.Instance.PopupStack.Count == 0);
+            Assert.Empty(Resolve<PedidosService>().Pedido.Itens);
+        }
+
+        /// <summary>
+        /// Opens the item page on the item, as a product's edit, and waits until it shows.
+        /// </summary>
+        private static async Task<AdicionarProdutoInfoPageViewModel> AbrirInfo(Itens item) =>
+            Vm<AdicionarProdutoInfoPageViewModel>(await AppHost.Show<AdicionarProdutoInfoPage>(() =>
+                Resolve<Prism.Navigation.INavigationService>().NavigateAsync("AdicionarProdutoInfoPage", new Prism.Navigation.NavigationParameters { { "produto", item } })));
+
+        [Fact]
+        public async Task Item_page_prices_a_saved_item_and_saves_its_new_percentage_discount_on_the_new_quantity()
+        {
+            var menu = await Entrar();
+            await AppHost.Show<EscolheClientePage>(() => Vm<MenuPageViewModel>(menu).NovoPedidoCommand.Execute(null));
+            var produto = Resolve<LiteDatabase>().GetCollection<Produtos>().IncludeAll().FindById(1001);
+            var item = new Itens { Produto = produto, Quantidade = 1, ValorUnitario = 19.9, ValorOriginal = 19.9, ValorDesconto = 3, ValorTotal = 16.9 };
+
+            var info = await AbrirInfo(item);
+            Assert.Equal(("Venda", "Valor", 3d, 16.9), (info.PrecoSelecionado?.Nome.Split(' ')[0], info.TipoDescontoNome, info.Desconto, info.Total));
+            await AppHost.OnLoop(() =>
+            {
+                info.TipoDescontoNome = "Porcentagem";
+                info.Desconto = 5;
+                info.PlusCommand.Execute(null);
+            });
+            Assert.Equal(19.9 * 2 * 0.95, info.Total, 2);
+            await AppHost.Show<EscolheClientePage>(() => info.AdicionarCommand.Execute(null));
+
+            Assert.Same(item, Resolve<PedidosService>().Pedido.Itens.Single());
+            Assert.Equal((2d, 5d, 0d), (item.Quantidade, item.PercDesconto, item.ValorDesconto));
+            info = await AbrirInfo(item);
+            Assert.Equal(("Porcentagem", 5d), (info.TipoDescontoNome, info.Desconto));
         }
 
         [Fact]
@@ -305,6 +358,13 @@ namespace VelmeLia.Tests
         {
             var menu = await Entrar();
             var novo = await AppHost.OnLoop(() => Resolve<ClientesService>().Create(new Clientes { Nome = "MERCEARIA NOVA LTDA", Fantasia = "MERCEARIA NOVA", Cnpj = "11444777000161" }));
+            // The new client has no city: the order's city list offers the others.
+            var clientes = Vm<EscolheClientePageViewModel>(await AppHost.Show<EscolheClientePage>(() => Vm<MenuPageViewModel>(menu).NovoPedidoCommand.Execute(null)));
+            await AppHost.Until(() => clientes.Lista.Count > 0);
+            var cidades = Vm<PesquisarPageViewModel>(await AppHost.Show<PesquisarPage>(() => clientes.ListaCidadesCommand.Execute(null)));
+            Assert.Equal(new[] { "Todas as Cidades", "RIO DE JANEIRO", "SAO PAULO", "CAMPINAS" }, cidades.Lista.Values);
+            await AppHost.Show<EscolheClientePage>(() => cidades.SelecionaItemCommand.Execute(new ListViewExTappedParam { Item = cidades.Lista.First() }));
+            await AppHost.Show<MenuPage>(() => Voltar());
             var pedidos = await Pendentes(await TirarPedido(menu, novo.Id), 1);
 
             await AppHost.OnLoop(() => pedidos.SyncPedidosCommand.Execute());
