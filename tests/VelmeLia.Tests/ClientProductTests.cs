@@ -163,7 +163,9 @@ namespace VelmeLia.Tests
             await AppHost.Until(() => cadastro.NomeCidade == "SAO PAULO");
             Assert.Equal("Avenida Paulista", cadastro.Endereco);
             var cidades = await Abrir<PesquisarPageViewModel>(() => cadastro.ListaCidadesCommand.Execute(null));
-            await AppHost.Show<CadastroClientePage>(() => cidades.SelecionaItemCommand.Execute(new ListViewExTappedParam { Item = cidades.Lista.First(c => c.Value == "CURITIBA") }));
+            var curitiba = new ListViewExTappedParam { Item = cidades.Lista.First(c => c.Value == "CURITIBA") };
+            // A double tap chooses once.
+            await AppHost.Show<CadastroClientePage>(() => { cidades.SelecionaItemCommand.Execute(curitiba); cidades.SelecionaItemCommand.Execute(curitiba); });
             await AppHost.Show<ConsultaClientePage>(() => cadastro.SalvarCommand.Execute(null));
 
             var novo = Resolve<ClientesService>().List(c => c.IsClienteNovo).Single();

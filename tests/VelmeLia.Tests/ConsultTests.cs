@@ -165,7 +165,11 @@ namespace VelmeLia.Tests
             {
                 var popup = (PesquisarDialog<T>)PopupNavigation.Instance.PopupStack[0];
                 var lista = (ListView)((StackLayout)((Frame)popup.Content).Content).Children[0];
-                lista.NotifyRowTapped(((System.Collections.Generic.List<Pesquisar<T>>)lista.ItemsSource).FindIndex(p => escolha(p.Item)), null);
+                var linha = ((System.Collections.Generic.List<Pesquisar<T>>)lista.ItemsSource).FindIndex(p => escolha(p.Item));
+                // A second tap, or the Back key, before the popup has closed is ignored.
+                lista.NotifyRowTapped(linha, null);
+                lista.NotifyRowTapped(linha, null);
+                popup.SendBackButtonPressed();
             });
             await AppHost.Until(() => PopupNavigation.Instance.PopupStack.Count == 0);
         }

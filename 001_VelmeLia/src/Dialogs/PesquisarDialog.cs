@@ -116,13 +116,16 @@ namespace VelmeLia.Dialogs
         }
 
         /// <summary>
-        /// GetItem must have been called first, otherwise the completion source is null. A second
-        /// completion of the same task throws.
+        /// GetItem must have been called first, otherwise the completion source is null. Only the
+        /// first choice (a tap or the back button) completes the task and closes the popup; a
+        /// later one before it has closed is ignored.
         /// </summary>
         public async void Ok(T item)
         {
-            _taskCompletionSource.SetResult(item);
-            await PopupNavigation.Instance.PopAsync();
+            if (_taskCompletionSource.TrySetResult(item))
+            {
+                await PopupNavigation.Instance.PopAsync();
+            }
         }
         public Task<T> GetItem()
         {
@@ -135,8 +138,10 @@ namespace VelmeLia.Dialogs
         {
             // The caller receives default(T) when the user backs out, so it must treat that value
             // as "nothing chosen".
-            _taskCompletionSource.SetResult(default(T));
-            PopupNavigation.Instance.PopAsync();
+            if (_taskCompletionSource.TrySetResult(default(T)))
+            {
+                PopupNavigation.Instance.PopAsync();
+            }
 
             return true;
         }

@@ -49,9 +49,9 @@ namespace VelmeLia.ViewModels
         public void SelecionaItem(object item)
         {
             var itemNew = (ListViewExTappedParam) item;
-            // Completes the task returned by GetItem; SetResult throws if called twice on the same
-            // source, so a second tap without a new GetItem fails.
-            _taskCompletionSource.SetResult((KeyValuePair<object, string>)itemNew.Item);
+            // Completes the task returned by GetItem; a second tap before the page has closed is
+            // ignored.
+            _taskCompletionSource.TrySetResult((KeyValuePair<object, string>)itemNew.Item);
         }
         
 
