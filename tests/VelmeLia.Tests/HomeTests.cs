@@ -36,6 +36,13 @@ namespace VelmeLia.Tests
             settings.WebServiceUrl = Config.WebServiceUrl;
             await AppHost.OnLoop(() => settings.SincronizaVendedoresCommand.Execute(null));
             await AppHost.Until(() => vendedores.Count() == 3);
+            // A backup that cannot be written (a folder stands in its place) says so and closes its loading.
+            var copia = Path.Combine(new VelmeLia.Droid.FileManager().ExternalFolder(), "siacdb.db");
+            Directory.CreateDirectory(copia);
+            await AppHost.OnLoop(() => settings.BackupCommand.Execute(null));
+            await Dialogo("Não foi possível fazer o backup.");
+            Assert.False(Acr.UserDialogs.UserDialogs.IsLoadingShowing);
+            Directory.Delete(copia);
             await AppHost.OnLoop(() => settings.BackupCommand.Execute(null));
             await Dialogo("Backup finalizado com sucesso");
             await AppHost.OnLoop(() => settings.LimparVendedoresCommand.Execute(null));
@@ -104,8 +111,6 @@ namespace VelmeLia.Tests
         {
             var menu = await Entrar(await AbrirLogin());
             var sync = (SincronizacaoPageViewModel)(await AppHost.Show<SincronizacaoPage>(() => Menu(menu).SincronizacoesCommand.Execute(null))).BindingContext;
-            await AppHost.OnLoop(() => sync.SyncProdutosCommand.Execute(null));
-            await Dialogo("Sincronização feita com sucesso");
             await AppHost.OnLoop(() => sync.SyncClientesCommand.Execute(null));
             await AppHost.Until(() => sync.LastSyncClientes.Date == DateTime.Today);
             await AppHost.OnLoop(() => sync.SyncFormasPagamentoCommand.Execute(null));
@@ -125,22 +130,46 @@ namespace VelmeLia.Tests
             Assert.Equal(2, promocao.Clientes.Count);
             Assert.Equal("A VISTA", promocao.FormasPagamento.Single().Nome);
             Assert.Equal(7.22, promocao.Produtos.Single().PrecoPromocao);
+            // Its product is not synced yet: it shows with no price, and the loading has closed.
+            Assert.Equal(0, promocao.Produtos.Single().Preco);
+            Assert.False(Acr.UserDialogs.UserDialogs.IsLoadingShowing);
+            Assert.False(promocoes.IsLoading);
         }
 
         [Fact]
         public async Task Sync_page_syncs_clients_and_shows_the_error_of_a_server_that_fails()
         {
             var menu = await Entrar(await AbrirLogin());
-            var sync = (SincronizacaoPageViewModel)(await AppHost.Show<SincronizacaoPage>(() => Menu(menu).SincronizacoesCommand.Execute(null))).BindingContext;
+            var page = await AppHost.Show<SincronizacaoPage>(() => Menu(menu).SincronizacoesCommand.Execute(null));
+            var sync = (SincronizacaoPageViewModel)page.BindingContext;
 
             await AppHost.OnLoop(() => sync.SyncClientesCommand.Execute(null));
             await AppHost.Until(() => sync.LastSyncClientes.Date == DateTime.Today);
             Assert.Equal(6, Resolve<ClientesService>().List().Count());
 
+            // Syncs asked for while the products' runs are skipped, and leave its guard: so is a later one.
+            await AppHost.OnLoop(() =>
+            {
+                sync.SyncProdutosCommand.Execute(null);
+                sync.SyncPromocoesCommand.Execute(null);
+                sync.SyncNovosClientesCommand.Execute(null);
+                // The new clients' send runs on a worker, which writes through Console.Out's lock.
+                System.Threading.SpinWait.SpinUntil(() => { lock (Console.Out) return _saida.ToString().Contains("[loading done] Enviando clientes novos"); }, 30000);
+                sync.SyncFormasPagamentoCommand.Execute(null);
+            });
+            await AppHost.Until(() => sync.LastSyncProdutos.Date == DateTime.Today && !Acr.UserDialogs.UserDialogs.IsLoadingShowing);
+            Assert.Equal((default, default), (sync.LastSyncPromocoes, sync.LastSyncFormaPagamento));
+
             await _server.StopAsync();
             await AppHost.OnLoop(() => sync.SyncFormasPagamentoCommand.Execute(null));
             await Dialogo("Não foi possivel fazer a sincronização");
             Assert.Equal(default, sync.LastSyncFormaPagamento);
+
+            // Branch 2 takes no new clients: picking it hides their row.
+            var novos = (VelmeLia.ViewCells.SyncViewCell)((Xamarin.Forms.TableView)((Xamarin.Forms.StackLayout)((Xamarin.Forms.StackLayout)page.Content).Children[0]).Children[0]).Root[0].Last();
+            Assert.True(novos.IsVisible);
+            await AppHost.OnLoop(() => sync.EmpresaSelecionada = Resolve<LiteDatabase>().GetCollection<Empresas>().FindById(2));
+            Assert.False(novos.IsVisible);
         }
 
         [Fact]

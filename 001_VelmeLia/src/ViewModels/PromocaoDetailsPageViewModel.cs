@@ -101,29 +101,34 @@ namespace VelmeLia.ViewModels
 
                     _userDialogs.ShowLoading("Carregando dados da promoção");
 
-                    if (Clientes == null)
+                    try
                     {
-                        // The loaders run on a worker thread and query synchronously; the loading
-                        // dialog covers them.
-                        CarregarClientes();
-                    }
+                        if (Clientes == null)
+                        {
+                            // The loaders run on a worker thread and query synchronously; the
+                            // loading dialog covers them.
+                            CarregarClientes();
+                        }
 
-                    if (FormasPagamento == null)
+                        if (FormasPagamento == null)
+                        {
+                            CarregarFormaPagamento();
+                        }
+
+                        if (Produtos == null)
+                        {
+                            CarregarProdutos();
+                        }
+
+                        // These flags are true when the list is empty or null, i.e. they mark the
+                        // section as having no items.
+                        IsShowClientes = !(Clientes?.Count > 0);
+                        IsShowFormaPagamentos = !(FormasPagamento?.Count > 0);
+                    }
+                    finally
                     {
-                        CarregarFormaPagamento();
+                        _userDialogs.HideLoading();
                     }
-
-                    if (Produtos == null)
-                    {
-                        CarregarProdutos();
-                    }
-
-                    // These flags are true when the list is empty or null, i.e. they mark the
-                    // section as having no items.
-                    IsShowClientes = !(Clientes?.Count > 0);
-                    IsShowFormaPagamentos = !(FormasPagamento?.Count > 0);
-
-                    _userDialogs.HideLoading();
                 }
             });
         }
@@ -142,14 +147,15 @@ namespace VelmeLia.ViewModels
         {
             Produtos = Promocao.Itens.Select(p =>
             {
-                // A missing product falls back to an empty Produtos, so Name is empty for it.
+                // A missing product falls back to an empty Produtos, so Name is empty for it; with
+                // no price for the current company, Preco is 0.
                 var produto = _produtosService.Get(p.Id) ?? new Produtos();
 
                 return new PromocaoItemInfo()
                 {
                     Id = p.Id,
                     PrecoPromocao = p.Preco,
-                    Preco = produto.Precos.Find(i => i.Empresa.Id == AuthService.Empresa.Id).PrecoVenda,
+                    Preco = produto.Precos?.Find(i => i.Empresa.Id == AuthService.Empresa.Id)?.PrecoVenda ?? 0,
                     Name = produto.Descricao,
                     Desconto = p.Desconto
                 };

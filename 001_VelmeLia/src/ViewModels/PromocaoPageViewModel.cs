@@ -67,8 +67,7 @@ namespace VelmeLia.ViewModels
 
         public override void OnNavigatedTo(INavigationParameters parameters)
         {
-            // Calls the base OnNavigatedFrom, not OnNavigatedTo.
-            base.OnNavigatedFrom(parameters);
+            base.OnNavigatedTo(parameters);
 
             if (parameters != null)
             {

@@ -112,14 +112,20 @@ namespace VelmeLia.ViewModels
             IFileManager fileManager = DependencyService.Get<IFileManager>();
             _dialogs.ShowLoading("Fazendo backup...");
 
-            var pathInternal = FileSystem.AppDataDirectory + "/IxtaroDb.db";
-            var outputStorage = fileManager.ExternalFolder() + "/siacdb.db";
+            try {
+                var pathInternal = FileSystem.AppDataDirectory + "/IxtaroDb.db";
+                var outputStorage = fileManager.ExternalFolder() + "/siacdb.db";
 
-            // Overwrite is on, so only the latest backup is kept in the external folder.
-            _liteDatabase.Checkpoint();
-            System.IO.File.Copy(pathInternal, outputStorage, true);
-            
-            _dialogs.HideLoading();
+                // Overwrite is on, so only the latest backup is kept in the external folder.
+                _liteDatabase.Checkpoint();
+                System.IO.File.Copy(pathInternal, outputStorage, true);
+            } catch (Exception e) {
+                await _dialogs.AlertAsync("Não foi possível fazer o backup.", "Erro", "Fechar");
+                return;
+            } finally {
+                _dialogs.HideLoading();
+            }
+
             await _dialogs.AlertAsync("Backup finalizado com sucesso", "", "Fechar");
         }
 

@@ -102,6 +102,7 @@ namespace VelmeLia.ViewModels
                 if (value != null)
                 {
                     AuthService.Empresa = value;
+                    RaisePropertyChanged(nameof(PermiteNovosClientes));
                 }
             }
         }
@@ -149,6 +150,7 @@ namespace VelmeLia.ViewModels
             Task.Run(async () =>
             {
                 _dialogs.ShowLoading("Enviando clientes novos...");
+                var sincronizando = false;
                 try
                 {
                     // If another sync holds the flag, nothing is sent and no message is shown.
@@ -164,7 +166,7 @@ namespace VelmeLia.ViewModels
                             return;
                         }
 
-                        _isSync = true;
+                        _isSync = sincronizando = true;
                         await _clientesService.SendNewClients();
 
                         RaisePropertyChanged(nameof(LastSyncNovosClientes));
@@ -191,8 +193,12 @@ namespace VelmeLia.ViewModels
                 }
                 finally
                 {
-                    // Runs on every exit path, including the early return and the skipped case.
-                    _isSync = false;
+                    // Runs on every exit path; only a send that took the flag clears it, so a
+                    // skipped one leaves the running sync's flag.
+                    if (sincronizando)
+                    {
+                        _isSync = false;
+                    }
                     _dialogs.HideLoading();
                 }
             });
@@ -315,11 +321,12 @@ namespace VelmeLia.ViewModels
         /// </summary>
         private async Task Sync(ICacheable cacheable)
         {
+            var sincronizando = false;
             try
             {
                 if (!_isSync)
                 {
-                    _isSync = true;
+                    _isSync = sincronizando = true;
                     await _updaterService.Run(cacheable);
                     await _dialogs.AlertAsync(
                         "Sincronização feita com sucesso",
@@ -337,7 +344,11 @@ namespace VelmeLia.ViewModels
             }
             finally
             {
-                _isSync = false;
+                // Only the sync that took the flag clears it.
+                if (sincronizando)
+                {
+                    _isSync = false;
+                }
             }
         }
 
