@@ -200,6 +200,22 @@ namespace VelmeLia.ViewModels
             try
             {
                 _dialogs.ShowLoading("Carregando dados...");
+
+                // Cleared first so the picker does not keep a company from a previous visit while
+                // the list reloads.
+                EmpresaSelecionada = null;
+                Empresas = null;
+
+                // A failed load is caught below, so the page stays with no company listed.
+                var empresas = await _empresaService.Get();
+                Empresas = empresas;
+
+                // A null or empty list leaves no company selected; otherwise the first one is
+                // preselected.
+                if (empresas?.Count > 0)
+                {
+                    EmpresaSelecionada = Empresas[0];
+                }
             }
             catch (SemConexaoExceptions e)
             {
@@ -210,21 +226,6 @@ namespace VelmeLia.ViewModels
             }
             finally
             {
-                // Cleared first so the picker does not keep a company from a previous visit while
-                // the list reloads.
-                EmpresaSelecionada = null;
-                Empresas = null;
-
-                // Runs in finally, so the list loads even if showing the loading dialog throws.
-                var empresas = await _empresaService.Get();
-                Empresas = empresas;
-
-                // A null or empty list leaves no company selected; otherwise the first one is
-                // preselected.
-                if (empresas?.Count > 0)
-                {
-                    EmpresaSelecionada = Empresas[0];
-                }
                 _dialogs.HideLoading();
             }
         }
