@@ -226,11 +226,15 @@ namespace VelmeLia.ViewModels {
 
         /// <summary>
         /// Routes are first refreshed from the web service, then the list is rebuilt for the day
-        /// currently shown.
+        /// currently shown. A failed refresh leaves the list as it was and says so.
         /// </summary>
         private async void UpdateRotas() {
-            await _rotaService.UpdateFromWeb(AuthService.Usuario.Id);
-            await CarregarLista((int)_dia);
+            try {
+                await _rotaService.UpdateFromWeb(AuthService.Usuario.Id);
+                await CarregarLista((int)_dia);
+            } catch (Exception e) {
+                await _dialogs.AlertAsync("Não foi possível atualizar as rotas", null, null, null);
+            }
         }
         #endregion
     }
