@@ -183,8 +183,14 @@ namespace VelmeLia.ViewModels
             if (await _printerService.ConnectToDevice(Core.Models.Config.BtPrinterAddress))
             {
                 _dialog.ShowLoading("Gerando impressão\npor favor aguarde...");
-                await PrintOrder();
-                _dialog.HideLoading();
+                try
+                {
+                    await PrintOrder();
+                }
+                finally
+                {
+                    _dialog.HideLoading();
+                }
             }
             else
             {

@@ -193,21 +193,26 @@ namespace VelmeLia.ViewModels
             {
                 _dialogs.ShowLoading("Carregando...");
 
-                var clientes = _clientesService.List();
+                try
+                {
+                    var clientes = _clientesService.List();
 
-                // Cities come only from clients assigned to the logged-in user or to no seller at
-                // all, grouped so each name appears once and sorted alphabetically; the client
-                // list itself is not filtered.
-                var listCidade = (from s in clientes.Where(c => c.Vendedores.Exists(v => v.Id == AuthService.Usuario.Id) || c.Vendedores.Count == 0)
-                                  group s by s.Cidade.Nome
-                                  into a
-                                  orderby a.Key
-                                  select a.Key).ToList();
+                    // Cities come only from clients assigned to the logged-in user or to no seller
+                    // at all, grouped so each name appears once and sorted alphabetically; the
+                    // client list itself is not filtered.
+                    var listCidade = (from s in clientes.Where(c => c.Vendedores.Exists(v => v.Id == AuthService.Usuario.Id) || c.Vendedores.Count == 0)
+                                      group s by s.Cidade.Nome
+                                      into a
+                                      orderby a.Key
+                                      select a.Key).ToList();
 
-                ListaCidades = listCidade;
-                ListCliente = clientes.ToList();
-
-                _dialogs.HideLoading();
+                    ListaCidades = listCidade;
+                    ListCliente = clientes.ToList();
+                }
+                finally
+                {
+                    _dialogs.HideLoading();
+                }
             });
         }
     }
