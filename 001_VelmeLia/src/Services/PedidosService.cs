@@ -130,26 +130,26 @@ namespace VelmeLia.Services
             }
             else if (filtroConsulta != null)
             {
-                // This moves DataFinal forward one day on the caller's own object, so a second
-                // call with the same filter widens the range by another day. Time of day is kept,
-                // unlike the SQL filter, which truncates to the date.
-                filtroConsulta.DataFinal = filtroConsulta.DataFinal.AddDays(1);
+                // The end bound is one day after DataFinal, kept apart from the caller's filter,
+                // which stays as given. Time of day is kept, unlike the SQL filter, which
+                // truncates to the date.
+                var dataFinal = filtroConsulta.DataFinal.AddDays(1);
 
                 if (filtroConsulta.SomenteAtualizados && filtroConsulta.Cliente != null)
                 {
-                    lista = await _db.Table<NovoPedido>().Where(p => (p.EmpresaId == AuthService.Empresa.Id || p.EmpresaId == 0) && p.IdVendedor == AuthService.Usuario.Id && p.IdCliente == filtroConsulta.Cliente.Id && p.DataLancamento >= filtroConsulta.DataInicial && p.DataLancamento < filtroConsulta.DataFinal && p.PedidoAtualizado == true).OrderByDescending(p => p.DataLancamento).ToListAsync();
+                    lista = await _db.Table<NovoPedido>().Where(p => (p.EmpresaId == AuthService.Empresa.Id || p.EmpresaId == 0) && p.IdVendedor == AuthService.Usuario.Id && p.IdCliente == filtroConsulta.Cliente.Id && p.DataLancamento >= filtroConsulta.DataInicial && p.DataLancamento < dataFinal && p.PedidoAtualizado == true).OrderByDescending(p => p.DataLancamento).ToListAsync();
                 }
                 else if (filtroConsulta.SomenteAtualizados)
                 {
-                    lista = await _db.Table<NovoPedido>().Where(p => (p.EmpresaId == AuthService.Empresa.Id || p.EmpresaId == 0) && p.IdVendedor == AuthService.Usuario.Id && p.DataLancamento >= filtroConsulta.DataInicial && p.DataLancamento < filtroConsulta.DataFinal && p.PedidoAtualizado == true).OrderByDescending(p => p.DataLancamento).ToListAsync();
+                    lista = await _db.Table<NovoPedido>().Where(p => (p.EmpresaId == AuthService.Empresa.Id || p.EmpresaId == 0) && p.IdVendedor == AuthService.Usuario.Id && p.DataLancamento >= filtroConsulta.DataInicial && p.DataLancamento < dataFinal && p.PedidoAtualizado == true).OrderByDescending(p => p.DataLancamento).ToListAsync();
                 }
                 else if (filtroConsulta.Cliente != null)
                 {
-                    lista = await _db.Table<NovoPedido>().Where(p => (p.EmpresaId == AuthService.Empresa.Id || p.EmpresaId == 0) && p.IdVendedor == AuthService.Usuario.Id && p.IdCliente == filtroConsulta.Cliente.Id && p.DataLancamento >= filtroConsulta.DataInicial && p.DataLancamento < filtroConsulta.DataFinal).OrderByDescending(p => p.DataLancamento).ToListAsync();
+                    lista = await _db.Table<NovoPedido>().Where(p => (p.EmpresaId == AuthService.Empresa.Id || p.EmpresaId == 0) && p.IdVendedor == AuthService.Usuario.Id && p.IdCliente == filtroConsulta.Cliente.Id && p.DataLancamento >= filtroConsulta.DataInicial && p.DataLancamento < dataFinal).OrderByDescending(p => p.DataLancamento).ToListAsync();
                 }
                 else
                 {
-                    lista = await _db.Table<NovoPedido>().Where(p => (p.EmpresaId == AuthService.Empresa.Id || p.EmpresaId == 0) && p.IdVendedor == AuthService.Usuario.Id && p.DataLancamento >= filtroConsulta.DataInicial && p.DataLancamento < filtroConsulta.DataFinal).OrderByDescending(p => p.DataLancamento).ToListAsync();
+                    lista = await _db.Table<NovoPedido>().Where(p => (p.EmpresaId == AuthService.Empresa.Id || p.EmpresaId == 0) && p.IdVendedor == AuthService.Usuario.Id && p.DataLancamento >= filtroConsulta.DataInicial && p.DataLancamento < dataFinal).OrderByDescending(p => p.DataLancamento).ToListAsync();
                 }
             }
             else
@@ -168,11 +168,11 @@ namespace VelmeLia.Services
                 item.Itens = await _db.Table<ItemPedido>().Where(i => i.IdPedido == item.Id).ToListAsync();
             }
 
-            // The city filter runs in memory after Cliente is loaded, so an order whose client row
-            // is missing would throw here.
+            // The city filter runs in memory after Cliente is loaded; an order whose client row
+            // is missing has no city and is left out.
             if (filtroConsulta != null && !string.IsNullOrEmpty(filtroConsulta.Cidade))
             {
-                lista = lista.Where(l => l.Cliente.NomeCidade == filtroConsulta.Cidade).ToList();
+                lista = lista.Where(l => l.Cliente?.NomeCidade == filtroConsulta.Cidade).ToList();
             }
 
             return lista;
@@ -282,8 +282,8 @@ namespace VelmeLia.Services
         }
 
         /// <summary>
-        /// GetAsync throws when a row is missing, so an order with EmpresaId 0 or a missing client
-        /// fails here, unlike in Load.
+        /// GetAsync throws when a row is missing, so an order with a missing client fails here,
+        /// unlike in Load. EmpresaId 0 takes the first stored Empresa, as in Load.
         /// </summary>
         public async Task<NovoPedido> Get(int idPedido)
         {
@@ -293,7 +293,10 @@ namespace VelmeLia.Services
 
             pedido.Cliente = await _db.GetAsync<Cliente>(pedido.IdCliente);
             pedido.FormaPagamento = await _db.GetAsync<FormaPagamento>(pedido.IdFormaPagamento);
-            pedido.Empresa = await _db.GetAsync<Empresa>(pedido.EmpresaId);
+            if (pedido.EmpresaId == 0)
+                pedido.Empresa = await _db.Table<Empresa>().FirstOrDefaultAsync();
+            else
+                pedido.Empresa = await _db.GetAsync<Empresa>(pedido.EmpresaId);
 
             return pedido;
         }
