@@ -52,11 +52,11 @@ namespace VelmeLia.Controls
         }
 
         /// <summary>
-        /// Runs on every layout change, so BackDropContent is added again on each pass.
+        /// Runs on every layout change; BackDropContent is added once, behind the front frame.
         /// </summary>
         private void BackdropPage1_LayoutChanged(object sender, EventArgs e)
         {
-            if(BackDropContent != null)
+            if(BackDropContent != null && BackDropContent.Parent != _relative)
             {
                 _relative.Children.Add(BackDropContent,
                     xConstraint: null,
@@ -66,6 +66,7 @@ namespace VelmeLia.Controls
                         return parent.Width;
                     }),
                     heightConstraint: null);
+                _relative.LowerChild(BackDropContent);
             }
 
             // Content set from XAML goes into the frame once the page has laid out, not when the

@@ -21,7 +21,18 @@ namespace VelmeLia.Controls
             set { SetValue(ContentLoadingProperty, value); }
         }
 
-        public static readonly BindableProperty ContentCompleteProperty = BindableProperty.Create(nameof(ContentComplete), typeof(View), typeof(LoadingView), null, BindingMode.OneWay);
+        public static readonly BindableProperty ContentCompleteProperty = BindableProperty.Create(nameof(ContentComplete), typeof(View), typeof(LoadingView), null, BindingMode.OneWay, null, ContentCompleteChanged);
+
+        /// <summary>
+        /// Content given while not loading shows at once; while loading it shows when loading ends.
+        /// </summary>
+        private static void ContentCompleteChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            if (!((LoadingView)bindable).IsLoading)
+            {
+                ((LoadingView)bindable).Content = (View)newValue;
+            }
+        }
 
         public View ContentComplete
         {
@@ -64,13 +75,13 @@ namespace VelmeLia.Controls
         public LoadingView()
         {
             // Properties are still at their defaults here, so the view starts empty until
-            // IsLoading changes.
+            // ContentComplete is given or IsLoading changes.
             this.Content = ContentLoading;
         }
 
         /// <summary>
-        /// Resets IsLoading only when the command exists and can execute; otherwise the view stays
-        /// on the loading content.
+        /// Resets IsLoading only when the command exists and can execute, also when it fails;
+        /// otherwise the view stays on the loading content.
         /// </summary>
         protected async Task _onLoading()
         {
@@ -78,21 +89,26 @@ namespace VelmeLia.Controls
             {
                 if (OnLoadCommand.CanExecute(null))
                 {
-                    if (OnLoadCommand is MvvmHelpers.Interfaces.IAsyncCommand asyncCommand)
+                    try
                     {
-                        await asyncCommand.ExecuteAsync();
-                    }
-                    else
-                    {
-                        // A command that is not async is run on a worker thread so the UI keeps
-                        // drawing the loading content.
-                        await Task.Run(() =>
+                        if (OnLoadCommand is MvvmHelpers.Interfaces.IAsyncCommand asyncCommand)
                         {
-                            OnLoadCommand.Execute(null);
-                        });
+                            await asyncCommand.ExecuteAsync();
+                        }
+                        else
+                        {
+                            // A command that is not async is run on a worker thread so the UI
+                            // keeps drawing the loading content.
+                            await Task.Run(() =>
+                            {
+                                OnLoadCommand.Execute(null);
+                            });
+                        }
                     }
-
-                    IsLoading = false;
+                    finally
+                    {
+                        IsLoading = false;
+                    }
                 }
             }            
         }

@@ -45,8 +45,8 @@ namespace VelmeLia.Converters
                         // gives "12.34".
                         while (test != "#")
                         {
-                            // Get character of mask
-                            test = mask.Substring(n, 1);
+                            // Get character of mask; past its end the input character is copied
+                            test = n < mask.Length ? mask.Substring(n, 1) : "#";
                             if (test == "#")
                             {
                                 //Add numbers circled by mask
