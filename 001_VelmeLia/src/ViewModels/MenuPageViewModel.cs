@@ -175,8 +175,8 @@ namespace VelmeLia.ViewModels
             var empresas = _empresaService.Get();
             empresas.Wait();
 
-            // True whenever the list has at least one company, even just one.
-            VariasFiliais = empresas.Result.Count > 0;
+            // True only when there is more than one company to switch between.
+            VariasFiliais = empresas.Result.Count > 1;
         }
 
         private async void NovaComanda()

@@ -19,10 +19,11 @@ namespace VelmeLia.Views
             _timer.Interval = 500;
             _timer.Elapsed += (a, s) =>
             {
-                (this.BindingContext as ConsultaClientePageViewModel)?.OnPesquisar();
-                // AutoReset defaults to true, so disabling here makes each countdown fire once.
+                // AutoReset defaults to true, so disabling here makes each countdown fire once;
+                // it comes before the search, so typing meanwhile starts a new countdown.
                 // This handler runs on a pool thread.
                 _timer.Enabled = false;
+                (this.BindingContext as ConsultaClientePageViewModel)?.OnPesquisar();
             };
         }
 
