@@ -228,6 +228,9 @@ namespace VelmeLia.Tests
             var (pagina, consulta) = await Consultar(await Entrar(), async filtros =>
             {
                 await Marco2025(filtros);
+                // Faulted tasks that earlier steps left behind are finalized before the watch.
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
                 TaskScheduler.UnobservedTaskException += falhou;
                 await AppHost.OnLoop(() => filtros.AbrirPesquisaClientesCommand.Execute(null));
                 await AppHost.Until(() => PopupNavigation.Instance.PopupStack.Count == 1);
