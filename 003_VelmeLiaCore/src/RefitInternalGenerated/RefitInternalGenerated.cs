@@ -48,9 +48,9 @@ namespace VelmeLia.Core.Services
             // Pending orders are those not yet synced, belonging to the logged-in seller and
             // company, with no Comanda. AuthService.Usuario and Empresa must be set before calling
             // this.
-            var condition = _pedidosService.Get(p => !p.IsSync && p.Vendedor.Id == AuthService.Usuario.Id && p.Empresa.Id == AuthService.Empresa.Id && string.IsNullOrEmpty(p.Comanda));
+            var pedidosPendentes = _pedidosService.Get(p => !p.IsSync && p.Vendedor.Id == AuthService.Usuario.Id && p.Empresa.Id == AuthService.Empresa.Id && string.IsNullOrEmpty(p.Comanda));
             // A null result counts as nothing pending.
-            return condition?.Count > 0;
+            return pedidosPendentes?.Count > 0;
         }
 
         public bool IsSincClientesNovos()

@@ -226,11 +226,11 @@ namespace VelmeLia.Core.Services
                 if (pedido.Cliente?.Id != 0)
                 {
                     var clientes = _db.GetCollection<Clientes>();
-                    var c = clientes.FindById(pedido.Cliente?.Id ?? 0);
-                    if (c != null && c.UltimaVenda < pedido.DataLancamento)
+                    var cliente = clientes.FindById(pedido.Cliente?.Id ?? 0);
+                    if (cliente != null && cliente.UltimaVenda < pedido.DataLancamento)
                     {
-                        c.UltimaVenda = pedido.DataLancamento;
-                        clientes.Update(c);
+                        cliente.UltimaVenda = pedido.DataLancamento;
+                        clientes.Update(cliente);
                     }
                 }
 
@@ -553,7 +553,7 @@ namespace VelmeLia.Core.Services
         {
             return await Task.Run(() =>
             {
-                var a = _db.GetCollection<Pedidos>().IncludeAll()
+                var colecao = _db.GetCollection<Pedidos>().IncludeAll()
                     .Include(p => p.Cliente)
                     .Include(p => p.FormaPagamento);
 
@@ -563,7 +563,7 @@ namespace VelmeLia.Core.Services
                 // inside the range, e.g. 01 to 31 becomes 01 00:00 up to the 32nd day's 00:00.
                 if (filtroConsulta != null && filtroConsulta.IsUseDateFilter)
                 {
-                    pedidos = a.Find(
+                    pedidos = colecao.Find(
                         Query.Between("DataLancamento", 
                             filtroConsulta.DataInicial.Date, 
                             filtroConsulta.DataFinal.Date.AddDays(1)
@@ -571,7 +571,7 @@ namespace VelmeLia.Core.Services
                 }
                 else
                 {
-                    pedidos = a.FindAll();
+                    pedidos = colecao.FindAll();
                     
                 }
                 // Each filter passes when it is switched off or its field is empty, and all pass
@@ -611,13 +611,13 @@ namespace VelmeLia.Core.Services
         {
             return await Task.Run(() =>
             {
-                var a = _db.GetCollection<Pedidos>().IncludeAll();
+                var colecao = _db.GetCollection<Pedidos>().IncludeAll();
 
 
                 IEnumerable<Pedidos> pedidos = new List<Pedidos>();
                 if (filtroConsulta != null && filtroConsulta.IsUseDateFilter)
                 {
-                    pedidos = a.Find(
+                    pedidos = colecao.Find(
                         Query.Between("DataLancamento",
                             filtroConsulta.DataInicial.Date,
                             filtroConsulta.DataFinal.Date.AddDays(1)
@@ -625,7 +625,7 @@ namespace VelmeLia.Core.Services
                 }
                 else
                 {
-                    pedidos = a.FindAll();
+                    pedidos = colecao.FindAll();
 
                 }
                 return pedidos
