@@ -37,9 +37,7 @@ namespace VelmeLia.Core.Reports
             data = data.Replace("\r", "\n");
             // Uses UTF-8 only when the printer config supports it, else code page 850; on .NET
             // Standard that code page may need a registered encoding provider.
-            var bytes = Config.IsSupportUtf8 ? Encoding.UTF8.GetBytes(data) : Encoding.GetEncoding(850).GetBytes(data);
-
-            return bytes;
+            return Config.IsSupportUtf8 ? Encoding.UTF8.GetBytes(data) : Encoding.GetEncoding(850).GetBytes(data);
         }
 
         /// <summary>

@@ -145,8 +145,7 @@ namespace VelmeLia.Core.Services
         public ItemService(Itens item)
         {
             _item = item;
-            Precos preco = item.Produto.Precos.Find(i => i.Empresa.Id == AuthService.Empresa.Id);
-            Preco = preco;
+            Preco = item.Produto.Precos.Find(i => i.Empresa.Id == AuthService.Empresa.Id);
             double precoUnitario = 0;
             if (item.ValorUnitario != 0)
             {
@@ -161,8 +160,7 @@ namespace VelmeLia.Core.Services
         }
         public double PrecoItem()
         {
-            var res = PrecoPadrao();                        
-            return res;
+            return PrecoPadrao();
         }
         public double PrecoPadrao()
         {

@@ -384,11 +384,9 @@ namespace VelmeLia.Core.Services
             var ultimoDiaDoMes = new DateTime(today.Year, today.Month, DateTime.DaysInMonth(today.Year, today.Month)).AddDays(1).AddTicks(-1);
 
 
-            var res = _db.GetCollection<Pedidos>()
+            return _db.GetCollection<Pedidos>()
                 .IncludeAll()
                 .Find(p => p.DataLancamento >= primeiroDiaDoMes && p.DataLancamento <= ultimoDiaDoMes, 0, int.MaxValue);
-
-            return res;
         }
 
         public List<Pedidos> Get(System.Linq.Expressions.Expression<Func<Pedidos, bool>> predicate)
