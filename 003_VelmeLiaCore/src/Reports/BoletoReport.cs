@@ -69,11 +69,11 @@ namespace VelmeLia.Core.Reports
             {
                 if (tipo == "desc")
                 {
-                    return $"{pedido.Itens.Sum(item => (item.TipoDesconto == TipoValor.Porcentagem) ? (double)(item.Desconto * item.ValorTotal) / 100 : item.Desconto),7:F}";
+                    return $"{pedido.Itens.Sum(item => (item.TipoDesconto == TipoValor.Porcentagem) ? (item.Desconto * item.ValorTotal) / 100 : item.Desconto),7:F}";
                 }
                 else
                 {
-                    return $"{pedido.Itens.Sum(item => (item.TipoAcrescimo == TipoValor.Porcentagem) ? (double)(item.Acrescimo * item.ValorTotal) / 100 : item.Acrescimo),7:F}";
+                    return $"{pedido.Itens.Sum(item => (item.TipoAcrescimo == TipoValor.Porcentagem) ? (item.Acrescimo * item.ValorTotal) / 100 : item.Acrescimo),7:F}";
                 }
             }
         }
