@@ -200,7 +200,7 @@ namespace VelmeLia.Tests
             service.Pedido.DataLancamento = UltimoDiaDoMes;
             await service.SalvarPedido();
             Assert.True(service.ExistClientePedidosNoMes(3));
-            Assert.Single(service.ExistPedidosNoMes());
+            Assert.Single(service.PedidosNoMes());
             Assert.Single(await service.PedidosAgrupados());
             Assert.Single(await service.PedidosOrderResume());
 

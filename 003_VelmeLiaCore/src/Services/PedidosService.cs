@@ -377,7 +377,7 @@ namespace VelmeLia.Core.Services
 
             return coll.FindOne(p => p.DataLancamento >= primeiroDiaDoMes && p.DataLancamento <= ultimoDiaDoMes && p.Cliente.Id == cliente) != null;
         }
-        public IEnumerable<Pedidos> ExistPedidosNoMes()
+        public IEnumerable<Pedidos> PedidosNoMes()
         {
             var today = DateTime.Today;
             var primeiroDiaDoMes = new DateTime(today.Year, today.Month, 1);
