@@ -172,7 +172,7 @@ namespace VelmeLia.Core.Services
             });
         }
 
-        public IEnumerable<ClientePlp> ListViewAsync(Expression<Func<Clientes, bool>> predicate, int page = 0)
+        public IEnumerable<ClientePlp> ListView(Expression<Func<Clientes, bool>> predicate, int page = 0)
         {
             return _db.Find(predicate).Skip(30 * page).Take(30).Select(p =>
             {
@@ -183,7 +183,7 @@ namespace VelmeLia.Core.Services
             });
         }
 
-        public IEnumerable<ClientePlp> ListViewAsync(Expression<Func<Clientes, bool>> predicate)
+        public IEnumerable<ClientePlp> ListView(Expression<Func<Clientes, bool>> predicate)
         {
             return _db.Find(predicate, 0, int.MaxValue).Select(p =>
             {
@@ -231,7 +231,7 @@ namespace VelmeLia.Core.Services
             }
         }
 
-        public IEnumerable<ClientePlp> ListViewAsync()
+        public IEnumerable<ClientePlp> ListView()
         {
             return _db.FindAll().Select(p =>
             {
