@@ -157,7 +157,7 @@ namespace VelmeLia.Views
             var produtosView = new CollectionView
             {
                 SelectionMode = SelectionMode.Single,
-                ItemTemplate = new DataTemplate(new h { parentValues = new object[] { this } }.LoadDataTemplate)
+                ItemTemplate = new DataTemplate(new ProdutoTemplate { parentValues = new object[] { this } }.LoadDataTemplate)
             };
             Grid.SetRow(produtosView, 2);
             Grid.SetColumnSpan(produtosView, 3);

@@ -4,7 +4,7 @@ using Xamarin.Forms.Internals;
 namespace VelmeLia.Views {
     public partial class AdicionarProdutoPage: ContentPage {
         
-        private sealed partial class h {
+        private sealed partial class ProdutoTemplate {
             
             /// <summary>
             /// Builds one product row in code: a padded container holding a frame whose background

@@ -9,7 +9,7 @@ namespace VelmeLia.Views
             InitializeComponent();
         }
 
-        private sealed partial class h
+        private sealed partial class ProdutoTemplate
         {
             /// <summary>
             /// The elements around the row template, nearest first, where its resources and names
