@@ -210,7 +210,7 @@ namespace VelmeLia.Dialogs
                 {
                     Text = $"{products[i].Quantity}"
                 };
-                Label labelData2 = new Label
+                Label labelDataCompra = new Label
                 {
                     Text = $"{products[i].Date.ToShortDateString()}"
                 };
@@ -218,9 +218,9 @@ namespace VelmeLia.Dialogs
                 Grid.SetColumn(label, 0);
                 gridContainer.Children.Add(label);
 
-                Grid.SetRow(labelData2, i + 1);
-                Grid.SetColumn(labelData2, 1);
-                gridContainer.Children.Add(labelData2);
+                Grid.SetRow(labelDataCompra, i + 1);
+                Grid.SetColumn(labelDataCompra, 1);
+                gridContainer.Children.Add(labelDataCompra);
             }
 
             frame.Content = gridContainer;
@@ -326,9 +326,9 @@ namespace VelmeLia.Dialogs
 
         public View AddPrecoUnitario(double precoUnitario)
         {
-            // The flag makes Entry_TextChanged1 ignore the next TextChanged it receives and then
-            // clear itself. Text is assigned before the handler is attached, so the ignored event
-            // is the first one raised after construction.
+            // The flag makes EntryPrecoUnitario_TextChanged ignore the next TextChanged it
+            // receives and then clear itself. Text is assigned before the handler is attached, so
+            // the ignored event is the first one raised after construction.
             _selectConstruct = true;
             NumberEntry entry = new NumberEntry
             {
@@ -339,11 +339,11 @@ namespace VelmeLia.Dialogs
                 Text = precoUnitario.ToString("C3")
             };
 
-            entry.TextChanged += Entry_TextChanged1;
+            entry.TextChanged += EntryPrecoUnitario_TextChanged;
             return entry;
         }
 
-        private void Entry_TextChanged1(object sender, TextChangedEventArgs e)
+        private void EntryPrecoUnitario_TextChanged(object sender, TextChangedEventArgs e)
         {
             if (!_selectConstruct)
             {
@@ -605,7 +605,7 @@ namespace VelmeLia.Dialogs
                 Margin = new Thickness(0, 0, 0, 25)
             };
 
-            Button buttonN1 = new Button
+            Button buttonPlus = new Button
             {
                 ImageSource = new FontImageSource
                 {
@@ -622,9 +622,9 @@ namespace VelmeLia.Dialogs
                 BorderWidth = 1,
                 BackgroundColor = Color.Transparent
             };
-            buttonN1.Clicked += ButtonPlus_Clicked;
+            buttonPlus.Clicked += ButtonPlus_Clicked;
 
-            Button buttonN2 = new Button
+            Button buttonMinus = new Button
             {
                 ImageSource = new FontImageSource
                 {
@@ -641,8 +641,8 @@ namespace VelmeLia.Dialogs
                 BorderWidth = 1,
                 BackgroundColor = Color.Transparent
             };
-            buttonN2.Clicked += ButtonMinus_Clicked;
-            _btnMinus = buttonN2;
+            buttonMinus.Clicked += ButtonMinus_Clicked;
+            _btnMinus = buttonMinus;
 
             // The telephone keyboard is used for quantity input. Entry_TextChanged validates the
             // text.
@@ -662,9 +662,9 @@ namespace VelmeLia.Dialogs
             entry.Text = initValue == 0 ? "1" : initValue.ToString();
             _entryQtd = entry;
 
-            stackLayout.Children.Add(buttonN2);
+            stackLayout.Children.Add(buttonMinus);
             stackLayout.Children.Add(entry);
-            stackLayout.Children.Add(buttonN1);
+            stackLayout.Children.Add(buttonPlus);
 
             return stackLayout;
         }
