@@ -48,13 +48,13 @@ namespace VelmeLia.Controls
             _frame = frame;
             _relative = relative;
 
-            LayoutChanged += BackdropPage1_LayoutChanged;
+            LayoutChanged += BackdropPage_LayoutChanged;
         }
 
         /// <summary>
         /// Runs on every layout change; BackDropContent is added once, behind the front frame.
         /// </summary>
-        private void BackdropPage1_LayoutChanged(object sender, EventArgs e)
+        private void BackdropPage_LayoutChanged(object sender, EventArgs e)
         {
             if(BackDropContent != null && BackDropContent.Parent != _relative)
             {
