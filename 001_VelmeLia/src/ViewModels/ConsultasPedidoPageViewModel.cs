@@ -276,7 +276,7 @@ namespace VelmeLia.ViewModels
             // First pass makes one row per IdCliente. ProductsIds keeps duplicates so the second
             // pass can dedupe across customers, while QtdProdutos counts distinct ids: orders with
             // products [1,2] and [2,3] give 3.
-            var grupo2 = Pedido
+            var porCliente = Pedido
                 .GroupBy(p => p.IdCliente)
                 .Select(p =>
                 {
@@ -294,10 +294,10 @@ namespace VelmeLia.ViewModels
                     };
                 }).ToList();
             
-            // Every item in grupo2 is created as PedidosPorCliente, so grouping by type yields one
-            // group holding all customers. This folds the per-customer rows into a single grand
-            // total, and QtdClientes becomes the number of distinct IdCliente values.
-            var grupo = grupo2
+            // Every item in porCliente is created as PedidosPorCliente, so grouping by type yields
+            // one group holding all customers. This folds the per-customer rows into a single
+            // grand total, and QtdClientes becomes the number of distinct IdCliente values.
+            var grupo = porCliente
                 .GroupBy(p => p.GetType())
                 .Select(p =>
                 {
