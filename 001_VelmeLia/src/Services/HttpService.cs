@@ -73,8 +73,7 @@ namespace VelmeLia.Services
             {
                 // Reads the body synchronously with .Result, blocking the calling thread until the
                 // content has arrived.
-                var data = JsonConvert.DeserializeObject<T>(response?.Content?.ReadAsStringAsync()?.Result);
-                return data;
+                return JsonConvert.DeserializeObject<T>(response?.Content?.ReadAsStringAsync()?.Result);
             }
             else
             {

@@ -24,8 +24,7 @@ namespace VelmeLia.Utils
         {
             try
             {
-                var imagemFile = await _client.GetByteArrayAsync($"{Config.WebServiceUrl}/imagensapp/{path}");
-                return imagemFile;
+                return await _client.GetByteArrayAsync($"{Config.WebServiceUrl}/imagensapp/{path}");
             }
             catch (Exception)
             {
