@@ -43,7 +43,7 @@ namespace VelmeLia.Views
                         currentIndex++;
                     }
 
-                    (proximoNegativado.Item as Clientes).Index = currentIndex;
+                    proximoNegativado.Item.Index = currentIndex;
                 }
 
                 // Skips one number past the debtor, or past the start value when there is none.
