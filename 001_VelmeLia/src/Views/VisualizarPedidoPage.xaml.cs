@@ -1,185 +1,182 @@
-using Prism.Mvvm;
-using VelmeLia.Converters;
+using VelmeLia.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
 namespace VelmeLia.Views
 {
-	public partial class VisualizarPedidoPage : ContentPage
-	{
-		private StackLayout divider;
-		private StackLayout Context;
+    [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
+    public partial class VisualizarPedidoPage : ContentPage
+    {
+        public VisualizarPedidoPage()
+        {
+            InitializeComponent();
+        }
 
-		/// <summary>
-		/// Builds the page in code; converters must be registered before bindings resolve.
-		/// </summary>
-		private void InitializeComponent()
-		{
-			Resources = new ResourceDictionary
-			{
-				{ "itensValorTipoConverter", new ItensValorTipoConverter() },
-				{ "isNotNullOrEmptyConverter", new IsNotNullOrEmptyConverter() },
-				{ "isNullOrEmptyConverter", new IsNullOrEmptyConverter() },
-				{ "isGreaterThanConverter", new IsGreaterThanConverter() }
-			};
-			Title = "Pedido";
-			ViewModelLocator.SetAutowireViewModel(this, true);
+        private sealed class ItemTemplateLoader
+        {
+            private readonly VisualizarPedidoPage page;
 
-			double largeSize = Device.GetNamedSize(NamedSize.Large, typeof(Label));
-			double mediumSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
-			double smallSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
+            internal ItemTemplateLoader(VisualizarPedidoPage page)
+            {
+                this.page = page;
+            }
 
-			Frame CreateInfoFrame(string title, string path, string stringFormat = null)
-			{
-				var titleLabel = new Label { FontSize = mediumSize, Text = title };
-				var valueLabel = new Label { FontSize = smallSize };
-				valueLabel.SetBinding(Label.TextProperty, path, stringFormat: stringFormat);
-				var content = new StackLayout();
-				content.Children.Add(titleLabel);
-				content.Children.Add(valueLabel);
-				return new Frame { Content = content };
-			}
+            /// <summary>
+            /// This builds a fresh visual tree for one line item on every call, so no control is
+            /// shared between rows. It returns object so it can serve as a DataTemplate factory.
+            /// </summary>
+            internal object LoadDataTemplate()
+            {
+                // The small font size is resolved once and reused by every label in the row.
+                var smallSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
 
-			var relativeLayout = new RelativeLayout();
+                var gridCollection = new Grid
+                {
+                    StyleId = "gridCollection",
+                    Padding = new Thickness(5),
+                    ColumnSpacing = 8,
+                    RowSpacing = 5
+                };
+                // Each item gets its own name scope. That way "gridCollection" can be registered
+                // once per row without clashing with the page's names or other rows.
+                INameScope nameScope = new NameScope();
+                NameScope.SetNameScope(gridCollection, nameScope);
+                nameScope.RegisterName("gridCollection", gridCollection);
 
-			divider = new StackLayout
-			{
-				Padding = new Thickness(15, 15, 15, 0),
-				BackgroundColor = new Color(0.20392157137393951, 0.2862745225429535, 0.3686274588108063, 1.0),
-				HeightRequest = 80,
-				Orientation = StackOrientation.Horizontal,
-				StyleId = "divider"
-			};
-			var totalLabel = new Label
-			{
-				FontSize = largeSize,
-				HorizontalOptions = LayoutOptions.StartAndExpand,
-				TextColor = Color.White
-			};
-			totalLabel.SetBinding(Label.TextProperty, "Total", stringFormat: "Total: {0:C}");
-			divider.Children.Add(totalLabel);
-			relativeLayout.Children.Add(divider,
-				widthConstraint: Constraint.RelativeToParent(parent => parent.Width));
+                var tap = new TapGestureRecognizer();
+                tap.SetBinding(TapGestureRecognizer.CommandProperty,
+                    new Binding("BindingContext.ProdutoItemSelectCommand", source: page.FindByName("Context")));
+                // "." passes the whole tapped line item as the command parameter.
+                tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
+                gridCollection.GestureRecognizers.Add(tap);
 
-			Context = new StackLayout
-			{
-				Padding = new Thickness(15),
-				StyleId = "Context"
-			};
+                gridCollection.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+                gridCollection.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 
-			var nameScope = NameScope.GetNameScope(this) ?? new NameScope();
-			NameScope.SetNameScope(this, nameScope);
-			nameScope.RegisterName("divider", divider);
-			nameScope.RegisterName("Context", Context);
+                // There are six rows, indexed 0 to 5: a 22-unit title row and five 20-unit rows.
+                // Placing a child on row 6 or higher requires adding another definition here
+                // first.
+                gridCollection.RowDefinitions.Add(new RowDefinition { Height = 22 });
+                gridCollection.RowDefinitions.Add(new RowDefinition { Height = 20 });
+                gridCollection.RowDefinitions.Add(new RowDefinition { Height = 20 });
+                gridCollection.RowDefinitions.Add(new RowDefinition { Height = 20 });
+                gridCollection.RowDefinitions.Add(new RowDefinition { Height = 20 });
+                gridCollection.RowDefinitions.Add(new RowDefinition { Height = 20 });
 
-			Context.SetBinding(BindableObject.BindingContextProperty, ".");
+                var nomeLabel = new Label
+                {
+                    FontAttributes = FontAttributes.Bold,
+                    FontSize = smallSize,
+                    HorizontalOptions = LayoutOptions.FillAndExpand,
+                    LineBreakMode = LineBreakMode.TailTruncation,
+                    VerticalOptions = LayoutOptions.StartAndExpand
+                };
+                Grid.SetRow(nomeLabel, 0);
+                // The product name spans both star columns and truncates at the tail instead of
+                // wrapping, which keeps it inside the 22-unit row.
+                Grid.SetColumnSpan(nomeLabel, 2);
+                nomeLabel.SetBinding(Label.TextProperty, new Binding("ProdutoNomeCompleto"));
+                gridCollection.Children.Add(nomeLabel);
 
-			Context.Children.Add(CreateInfoFrame("Pedido sistema", "PedidoSistema"));
-			Context.Children.Add(CreateInfoFrame("Cliente", "Cliente"));
-			Context.Children.Add(CreateInfoFrame("Condição de Pagamento", "CondicaoPagamento"));
+                var quantidadeLabel = new Label { FontSize = smallSize };
+                Grid.SetRow(quantidadeLabel, 1);
+                Grid.SetColumn(quantidadeLabel, 0);
+                quantidadeLabel.SetBinding(Label.TextProperty, new Binding("Quantidade", stringFormat: "Quantidade: {0}"));
+                gridCollection.Children.Add(quantidadeLabel);
 
-			var estabelecimentoFrame = CreateInfoFrame("Estabelecimento", "Estabelecimento");
-			estabelecimentoFrame.SetBinding(VisualElement.IsVisibleProperty, "IsTortaro");
-			Context.Children.Add(estabelecimentoFrame);
+                var descontoLabel = new Label { FontSize = smallSize };
+                Grid.SetRow(descontoLabel, 2);
+                Grid.SetColumn(descontoLabel, 0);
+                // This binds the whole item rather than one property. The converter parameter
+                // ("desconto" or "acrescimo") tells itensValorTipoConverter which value to
+                // produce.
+                descontoLabel.SetBinding(Label.TextProperty, new Binding(".",
+                    converter: (IValueConverter)FindResource("itensValorTipoConverter"),
+                    converterParameter: "desconto",
+                    stringFormat: "Desconto: {0}"));
+                gridCollection.Children.Add(descontoLabel);
 
-			var formaPagamentoFrame = CreateInfoFrame("Forma de Pagamento", "FormaPagamento");
-			formaPagamentoFrame.SetBinding(VisualElement.IsVisibleProperty, "IsTortaro");
-			Context.Children.Add(formaPagamentoFrame);
+                var acrescimoLabel = new Label
+                {
+                    FontSize = smallSize,
+                    HorizontalOptions = LayoutOptions.End
+                };
+                Grid.SetRow(acrescimoLabel, 2);
+                Grid.SetColumn(acrescimoLabel, 1);
+                acrescimoLabel.SetBinding(Label.TextProperty, new Binding(".",
+                    converter: (IValueConverter)FindResource("itensValorTipoConverter"),
+                    converterParameter: "acrescimo",
+                    stringFormat: "Acréscimo: {0}"));
+                gridCollection.Children.Add(acrescimoLabel);
 
-			var opcaoFrame = CreateInfoFrame("Opção", "Opcao");
-			opcaoFrame.SetBinding(VisualElement.IsVisibleProperty, "IsTortaro");
-			Context.Children.Add(opcaoFrame);
+                var descontoPromoLabel = new Label { FontSize = smallSize };
+                Grid.SetRow(descontoPromoLabel, 3);
+                Grid.SetColumn(descontoPromoLabel, 0);
+                // A literal "%" is appended, so DescontoPromo is shown as a plain number. For
+                // example, 10 displays as "Desconto Promoção: 10%".
+                descontoPromoLabel.SetBinding(Label.TextProperty, new Binding("DescontoPromo", stringFormat: "Desconto Promoção: {0}%"));
+                gridCollection.Children.Add(descontoPromoLabel);
 
-			var tipoOrcamentoFrame = CreateInfoFrame("Tipo de Orçamento", "TipoOrcamento");
-			tipoOrcamentoFrame.SetBinding(VisualElement.IsVisibleProperty, "IsTortaro");
-			Context.Children.Add(tipoOrcamentoFrame);
+                var unitarioPromoLabel = new Label
+                {
+                    HorizontalTextAlignment = TextAlignment.End,
+                    FontSize = smallSize
+                };
+                Grid.SetRow(unitarioPromoLabel, 3);
+                Grid.SetColumn(unitarioPromoLabel, 1);
+                // ":C" formats using the current culture's currency symbol and decimals. For
+                // example, 12.5 might render as "R$ 12,50" or "$12.50".
+                unitarioPromoLabel.SetBinding(Label.TextProperty, new Binding("UnitarioPromo", stringFormat: "UN Promoção: {0:C}"));
+                gridCollection.Children.Add(unitarioPromoLabel);
 
-			Context.Children.Add(CreateInfoFrame("Data de entrega", "DataEntrega", "{0:dd/MM/yyyy}"));
-			Context.Children.Add(CreateInfoFrame("Data do faturamento", "DataFaturamento", "{0:dd/MM/yyyy}"));
+                var unitarioLabel = new Label { FontSize = smallSize };
+                Grid.SetRow(unitarioLabel, 4);
+                Grid.SetColumn(unitarioLabel, 0);
+                unitarioLabel.SetBinding(Label.TextProperty, new Binding("ValorUnitario", stringFormat: "UN: {0:C}"));
+                gridCollection.Children.Add(unitarioLabel);
 
-			var descAcrescFrame = CreateInfoFrame("Desconto/Acrescimo", "DescAcresc", "{0:C}");
-			descAcrescFrame.SetBinding(VisualElement.IsVisibleProperty, "IsDescontoGeral");
-			Context.Children.Add(descAcrescFrame);
+                var totalLabel = new Label
+                {
+                    FontSize = smallSize,
+                    HorizontalOptions = LayoutOptions.End
+                };
+                Grid.SetRow(totalLabel, 4);
+                Grid.SetColumn(totalLabel, 1);
+                totalLabel.SetBinding(Label.TextProperty, new Binding("ValorLiquido", stringFormat: "Total: {0:C}"));
+                gridCollection.Children.Add(totalLabel);
 
-			Context.Children.Add(CreateInfoFrame("Nota fiscal gerada?", "IsNfeGeradaMensagem"));
+                var promocaoLabel = new Label
+                {
+                    FontSize = smallSize,
+                    HorizontalOptions = LayoutOptions.End,
+                    TextColor = (Color)FindResource("AcceptColor"),
+                    Text = "Desconto Promocional"
+                };
+                Grid.SetRow(promocaoLabel, 5);
+                Grid.SetColumnSpan(promocaoLabel, 2);
+                // Visibility comes from isGreaterThanConverter applied to IdPromocao with
+                // parameter "0". The label's text is fixed, so only its visibility changes per
+                // item.
+                promocaoLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("IdPromocao",
+                    converter: (IValueConverter)FindResource("isGreaterThanConverter"),
+                    converterParameter: "0"));
+                gridCollection.Children.Add(promocaoLabel);
 
-			Context.Children.Add(new Label { FontSize = mediumSize, Text = "Observação" });
-			var observacaoLabel = new Label
-			{
-				HeightRequest = 80,
-				HorizontalOptions = LayoutOptions.FillAndExpand
-			};
-			observacaoLabel.SetBinding(Label.TextProperty, "Observacao");
-			Context.Children.Add(observacaoLabel);
+                return gridCollection;
+            }
 
-			var opcoesLayout = new StackLayout();
-			opcoesLayout.Children.Add(new Label { FontSize = mediumSize, Text = "Mais opções" });
-
-			var nfeButton = new Button { Style = (Style)Application.Current.Resources["Btn"] };
-			nfeButton.SetBinding(Button.TextProperty, "TextNfeButton");
-			nfeButton.SetBinding(Button.CommandProperty, "ImprimirNfeCoommand");
-			nfeButton.SetBinding(VisualElement.IsVisibleProperty, "IsGeraNfe");
-			opcoesLayout.Children.Add(nfeButton);
-
-			var boletoButton = new Button
-			{
-				Style = (Style)Application.Current.Resources["Btn"],
-				Text = "Imprimir Boleto"
-			};
-			boletoButton.SetBinding(Button.CommandProperty, "ImprimirBoletoCommand");
-			boletoButton.SetBinding(VisualElement.IsVisibleProperty, "IsGeraBoleto");
-			opcoesLayout.Children.Add(boletoButton);
-
-			var opcoesFrame = new Frame
-			{
-				IsVisible = Device.RuntimePlatform == Device.Android,
-				Content = opcoesLayout
-			};
-			Context.Children.Add(opcoesFrame);
-
-			var itensLayout = new StackLayout();
-			itensLayout.SetBinding(BindableLayout.ItemsSourceProperty, "Itens");
-
-			var scrollView = new ScrollView();
-
-			var itensTemplate = new DataTemplate();
-			var itensTemplateLoader = new ItemTemplateLoader(this);
-			((IDataTemplate)itensTemplate).LoadTemplate = itensTemplateLoader.LoadDataTemplate;
-			BindableLayout.SetItemTemplate(itensLayout, itensTemplate);
-			Context.Children.Add(itensLayout);
-
-			scrollView.Content = Context;
-			relativeLayout.Children.Add(scrollView,
-				yConstraint: Constraint.RelativeToView(divider, (parent, view) => view.Height),
-				widthConstraint: Constraint.RelativeToParent(parent => parent.Width),
-				heightConstraint: Constraint.RelativeToParent(parent => parent.Height - 93));
-
-			var shareButton = new Button
-			{
-				BackgroundColor = new Color(0.08627451211214066, 0.6274510025978088, 0.5215686559677124, 1.0),
-				BorderColor = Color.White,
-				BorderWidth = 3,
-				CornerRadius = 30,
-				HeightRequest = 60,
-				HorizontalOptions = LayoutOptions.End,
-				TextColor = Color.White,
-				WidthRequest = 60
-			};
-			shareButton.SetBinding(Button.CommandProperty, "ShareCommand");
-
-			var shareIcon = new FontImageSource
-			{
-				Glyph = "\uEFE5",
-				Size = 28
-			};
-			shareIcon.SetDynamicResource(FontImageSource.FontFamilyProperty, "IcoFont");
-			shareButton.ImageSource = shareIcon;
-
-			relativeLayout.Children.Add(shareButton,
-				xConstraint: Constraint.RelativeToView(divider, (parent, view) => view.Width - 70),
-				yConstraint: Constraint.RelativeToView(divider, (parent, view) => view.Height - 30));
-
-			Content = relativeLayout;
-		}
-	}
+            /// <summary>
+            /// Page resources take precedence over application resources. The application indexer
+            /// throws KeyNotFoundException when the key exists in neither dictionary.
+            /// </summary>
+            private object FindResource(string key)
+            {
+                if (page.Resources != null && page.Resources.TryGetValue(key, out var value))
+                {
+                    return value;
+                }
+                return Application.Current.Resources[key];
+            }
+        }
+    }
 }
