@@ -23,9 +23,7 @@ public class SplashActivity : AppCompatActivity
         {
             base.OnCreate(savedInstanceState);
   
-            // Raw layout resource id; it must match the generated Resource value if layouts
-            // change.
-            SetContentView(2131427495);
+            SetContentView(Resource.Layout.Splash);
             // MainActivity starts after a 500 ms delay; the Handler uses the thread's looper, so
             // OnCreate's UI thread runs it.
             new Handler().PostDelayed(() => {
