@@ -82,17 +82,17 @@ namespace VelmeLia.Droid.Reports
 
         public IElement TextWriter(string text, bool isBold = false)
         {
-            var f = new Font()
+            var font = new Font()
             {
                 Size = 18
             };
             if (isBold)
             {
-                f.SetStyle(Font.BOLD);
+                font.SetStyle(Font.BOLD);
             }
-            var c = new Chunk(text, f);
-            c.SetTextRenderMode(PdfContentByte.TEXT_RENDER_MODE_FILL_STROKE, 0.10f, Color.DarkGray);
-            return new Paragraph(c);
+            var chunk = new Chunk(text, font);
+            chunk.SetTextRenderMode(PdfContentByte.TEXT_RENDER_MODE_FILL_STROKE, 0.10f, Color.DarkGray);
+            return new Paragraph(chunk);
 
         }
 
@@ -102,28 +102,28 @@ namespace VelmeLia.Droid.Reports
         /// </summary>
         public IElement TextWriterLeftRight(string textLeft, string textRight)
         {
-            var f = new Font()
+            var font = new Font()
             {
                 Size = 18
             };
 
-            var c1 = new Chunk(new VerticalPositionMark());
+            var glue = new Chunk(new VerticalPositionMark());
             var p = new Paragraph();
 
             p.SpacingAfter = 2;
 
-            p.Font = f;
-            var p1 = new Paragraph(textLeft);
-            p1.Alignment = Element.ALIGN_LEFT;
-            var p2 = new Paragraph(textRight);
-            p1.Alignment = Element.ALIGN_RIGHT;
-            var t1 = new Chunk(textLeft);
-            var t2 = new Chunk(textRight);
-            t1.SetTextRenderMode(PdfContentByte.TEXT_RENDER_MODE_FILL_STROKE, 0.10f, Color.DarkGray);
-            t2.SetTextRenderMode(PdfContentByte.TEXT_RENDER_MODE_FILL_STROKE, 0.10f, Color.Black);
-            p.Add(t1);
-            p.Add(c1);
-            p.Add(t2);
+            p.Font = font;
+            var paragraphLeft = new Paragraph(textLeft);
+            paragraphLeft.Alignment = Element.ALIGN_LEFT;
+            var paragraphRight = new Paragraph(textRight);
+            paragraphLeft.Alignment = Element.ALIGN_RIGHT;
+            var chunkLeft = new Chunk(textLeft);
+            var chunkRight = new Chunk(textRight);
+            chunkLeft.SetTextRenderMode(PdfContentByte.TEXT_RENDER_MODE_FILL_STROKE, 0.10f, Color.DarkGray);
+            chunkRight.SetTextRenderMode(PdfContentByte.TEXT_RENDER_MODE_FILL_STROKE, 0.10f, Color.Black);
+            p.Add(chunkLeft);
+            p.Add(glue);
+            p.Add(chunkRight);
             return p;
 
         }
@@ -152,29 +152,29 @@ namespace VelmeLia.Droid.Reports
             ct.SetSimpleColumn(440, height, 0, 0);
 
 
-            Font bodyFont = new Font
+            Font titleFont = new Font
             {
                 Size = 22
             };
 
-            bodyFont.SetStyle(Font.BOLD);
-            var p1 = new Paragraph($"Relatório de vendas", bodyFont);
-            p1.SpacingAfter = 9;
-            p1.Alignment = Element.ALIGN_CENTER;
-            ct.AddElement(AddElementCell(p1));
+            titleFont.SetStyle(Font.BOLD);
+            var title = new Paragraph($"Relatório de vendas", titleFont);
+            title.SpacingAfter = 9;
+            title.Alignment = Element.ALIGN_CENTER;
+            ct.AddElement(AddElementCell(title));
 
-            var p2Font = new Font
+            var dateFont = new Font
             {
                 Size = 18
             };
             // "hh" is the 12-hour clock with no AM/PM marker.
-            var p2 = new Paragraph($"Gerado em: {DateTime.Now.ToString("dd/MM/yyyy hh:mm")}", p2Font);
-            p2.Alignment = Element.ALIGN_CENTER;
-            p2.SpacingAfter = 9;
-            ct.AddElement(AddElementCell(p2));
+            var generationDate = new Paragraph($"Gerado em: {DateTime.Now.ToString("dd/MM/yyyy hh:mm")}", dateFont);
+            generationDate.Alignment = Element.ALIGN_CENTER;
+            generationDate.SpacingAfter = 9;
+            ct.AddElement(AddElementCell(generationDate));
 
-            LineSeparator l = new LineSeparator(2, 98, Color.Black, Element.ALIGN_LEFT, 1);
-            ct.AddElement(AddElementCell(l));
+            LineSeparator separator = new LineSeparator(2, 98, Color.Black, Element.ALIGN_LEFT, 1);
+            ct.AddElement(AddElementCell(separator));
 
             //spaces
             ct.AddElement(AddElementCell(TextWriter("\n", false)));
@@ -236,11 +236,11 @@ namespace VelmeLia.Droid.Reports
 
             // Go(true) simulates the layout only, leaving YLine at the bottom of the content.
             ct.Go(true);
-            var height2 = ct.YLine;
+            var lineY = ct.YLine;
             // The page height is the measured content height times quantity: 600 points of content
             // and 3 copies give a 1800-point page. A quantity of 0 or less gives a page with no
             // height.
-            var document = new Document(new Rectangle(440, (height - height2) * quantity), 1, 1, 1, 1);
+            var document = new Document(new Rectangle(440, (height - lineY) * quantity), 1, 1, 1, 1);
 
             var writer = PdfWriter.GetInstance(document, stream);
 
@@ -321,18 +321,18 @@ namespace VelmeLia.Droid.Reports
             }
             cell.VerticalAlignment = Element.ALIGN_MIDDLE;
 
-            var f = new Font()
+            var font = new Font()
             {
                 Size = size
             };
             if (isBold)
             {
-                f.SetStyle(Font.BOLD);
+                font.SetStyle(Font.BOLD);
             }
-            var c = new Chunk(text, f);
-            c.SetTextRenderMode(PdfContentByte.TEXT_RENDER_MODE_FILL_STROKE, 0.10f, Color.DarkGray);
+            var chunk = new Chunk(text, font);
+            chunk.SetTextRenderMode(PdfContentByte.TEXT_RENDER_MODE_FILL_STROKE, 0.10f, Color.DarkGray);
 
-            cell.AddElement(c);
+            cell.AddElement(chunk);
             cell.Border = Rectangle.NO_BORDER;
 
             return cell;
