@@ -115,22 +115,22 @@ namespace VelmeLia.Droid.Reports
             tableRight.DefaultCell.BorderColorRight = Color.White;
             tableRight.DefaultCell.BorderColorLeft = Color.White;
             tableRight.DefaultCell.Padding = 0F;
-            var col1 = AddCellData("", "(-) Desc. Abatimento", 0, 13);
-            col1.BorderWidth = 0;
-            var col2 = AddCellData("", "(-) Outras Deducoes", 0, 13);
-            col2.BorderWidth = 0;
-            var col3 = AddCellData("", "(+) Mora/Multa", 0, 13);
-            col3.BorderWidth = 0;
-            var col4 = AddCellData("", "(+) Outros Acrescimos", 0, 13);
-            col4.BorderWidth = 0;
-            var col5 = AddCellData("", "(=) Valor Cobrado", 0, 13);
-            col5.BorderWidth = 0;
+            var cellAbatimento = AddCellData("", "(-) Desc. Abatimento", 0, 13);
+            cellAbatimento.BorderWidth = 0;
+            var cellOutrasDeducoes = AddCellData("", "(-) Outras Deducoes", 0, 13);
+            cellOutrasDeducoes.BorderWidth = 0;
+            var cellMoraMulta = AddCellData("", "(+) Mora/Multa", 0, 13);
+            cellMoraMulta.BorderWidth = 0;
+            var cellOutrosAcrescimos = AddCellData("", "(+) Outros Acrescimos", 0, 13);
+            cellOutrosAcrescimos.BorderWidth = 0;
+            var cellValorCobrado = AddCellData("", "(=) Valor Cobrado", 0, 13);
+            cellValorCobrado.BorderWidth = 0;
 
-            tableRight.AddCell(col1);
-            tableRight.AddCell(col2);
-            tableRight.AddCell(col3);
-            tableRight.AddCell(col4);
-            tableRight.AddCell(col5);
+            tableRight.AddCell(cellAbatimento);
+            tableRight.AddCell(cellOutrasDeducoes);
+            tableRight.AddCell(cellMoraMulta);
+            tableRight.AddCell(cellOutrosAcrescimos);
+            tableRight.AddCell(cellValorCobrado);
 
             // The nested table is wrapped in a 2-column cell to close the 6 + 2 row.
             table.AddCell(AddCellData(tableRight, 2));
