@@ -24,25 +24,22 @@ namespace VelmeLia.Droid
         public void SaveFile(string filename, byte[] data)
         {
             string internalFolder = FileSystem.AppDataDirectory;
-            string path = filename;
             // Replaces any existing file of that name.
-            System.IO.File.WriteAllBytes(System.IO.Path.Combine(internalFolder, path), data);
+            System.IO.File.WriteAllBytes(System.IO.Path.Combine(internalFolder, filename), data);
         }
 
         public byte[] GetFile(string filename)
         {
             string internalFolder = FileSystem.AppDataDirectory;
-            string path = filename;
             // Throws when the file is missing, so call IsFileExist first.
-            return System.IO.File.ReadAllBytes(System.IO.Path.Combine(internalFolder, path));
+            return System.IO.File.ReadAllBytes(System.IO.Path.Combine(internalFolder, filename));
         }
 
         public void DeleteFile(string filename)
         {
             string internalFolder = FileSystem.AppDataDirectory;
-            string path = filename;
             // File.Delete does nothing when the file does not exist.
-            System.IO.File.Delete(System.IO.Path.Combine(internalFolder, path));
+            System.IO.File.Delete(System.IO.Path.Combine(internalFolder, filename));
         }
 
         public bool IsFileExist(string filename)
@@ -54,8 +51,7 @@ namespace VelmeLia.Droid
             }
 
             string internalFolder = FileSystem.AppDataDirectory;
-            string path = filename;
-            return System.IO.File.Exists(System.IO.Path.Combine(internalFolder, path));
+            return System.IO.File.Exists(System.IO.Path.Combine(internalFolder, filename));
         }
 
         #endregion

@@ -28,8 +28,7 @@ namespace VelmeLia.Droid.Reports
         private bool IsFileExist(string filename)
         {
             var path = Android.OS.Environment.ExternalStorageDirectory.ToString();
-            var file = filename;
-            return System.IO.File.Exists(System.IO.Path.Combine(path, file));           
+            return System.IO.File.Exists(System.IO.Path.Combine(path, filename));           
         }
 
         public iTextSharp.text.Image Logo(string externalCardPath)
@@ -82,9 +81,7 @@ namespace VelmeLia.Droid.Reports
             var chunk = new Chunk(text, font);
             // Fill plus a 0.1-point stroke thickens glyphs so they print darker on thermal paper.
             chunk.SetTextRenderMode(PdfContentByte.TEXT_RENDER_MODE_FILL_STROKE, 0.1f, BaseColor.DarkGray);
-            var format = new Paragraph(chunk);
-
-            return format;
+            return new Paragraph(chunk);
         }
 
 

@@ -33,9 +33,8 @@ namespace VelmeLia.Droid.Reports
     	private bool IsFileExist(string filename)
         {
             var cardPath = Environment.ExternalStorageDirectory.ToString();
-            var fileName = filename;
 
-            return File.Exists(Path.Combine(cardPath, fileName));
+            return File.Exists(Path.Combine(cardPath, filename));
         }
     	public Image Logo(string externalCardPath)
         {

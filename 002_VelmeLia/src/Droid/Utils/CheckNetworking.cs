@@ -15,11 +15,9 @@ namespace VelmeLia.Droid.Utils
             // "connectivity" is the string value of Context.ConnectivityService.
             ConnectivityManager connectivityManager = (ConnectivityManager)Application.Context.GetSystemService("connectivity");
             NetworkInfo activeConnection = connectivityManager.ActiveNetworkInfo;
-            var status = activeConnection != null && activeConnection.IsConnected
+            return activeConnection != null && activeConnection.IsConnected
                         ? NetworkingStatus.Online
                         : NetworkingStatus.Offline;
-             
-            return status;
         }
     }
 }

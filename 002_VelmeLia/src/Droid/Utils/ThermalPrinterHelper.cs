@@ -19,9 +19,7 @@ namespace VelmeLia.Droid.Utils
             };
             font.SetStyle(Font.BOLD);
 
-            var format = new Paragraph($"Orçamento", font);
-
-            return format;
+            return new Paragraph($"Orçamento", font);
         }
     }
 }
