@@ -73,8 +73,8 @@ namespace VelmeLia.Droid.Reports
             table.AddCell(AddCellData("", order.Banco.Nome, 0, 13));
             table.AddCell(AddCellData("", boleto.NumeroBanco.ToString(), 0, 13));
 
-            // Text alignment 2 is right-aligned in iTextSharp, and the font size is 22.
-            var cell = AddRow(boleto.LinhaDigitavel, 6, 0, 2, 22);
+            // Right-aligned, in a 22-point font.
+            var cell = AddRow(boleto.LinhaDigitavel, 6, 0, Element.ALIGN_RIGHT, 22);
             table.AddCell(cell);
 
             table.AddCell(AddCellData("Local Pagamento", boleto.LocalCob, 2, 13));
