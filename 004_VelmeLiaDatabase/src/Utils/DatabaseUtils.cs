@@ -24,9 +24,7 @@ namespace VelmeLia.Database.Utils
             using (StreamReader reader = new StreamReader(assembly.GetManifestResourceStream(jsonFile)))
             {
                 // Deserialize the JSON data into a list of City objects
-                List<Cidades> cidades = JsonConvert.DeserializeObject<List<Cidades>>(reader.ReadToEnd());
-
-                return cidades;
+                return JsonConvert.DeserializeObject<List<Cidades>>(reader.ReadToEnd());
             }
         }
     }
