@@ -34,7 +34,7 @@ namespace VelmeLia.Database.Models
         public ItensRequest(Itens item)
         {
             var total = item.ValorTotal;
-            var percDesconto = 0.0;
+            var valorDesconto = 0.0;
 
 
             if (item.TipoAcrescimo == TipoValor.Porcentagem)
@@ -51,13 +51,13 @@ namespace VelmeLia.Database.Models
 
             if (item.TipoDesconto == TipoValor.Porcentagem)
             {
-                // Despite its name this holds the discount amount: 10 percent of 200 gives 20.
-                percDesconto = (item.Desconto * item.ValorTotal) / 100;
+                // Percent discount as an amount: 10 percent of 200 gives 20.
+                valorDesconto = (item.Desconto * item.ValorTotal) / 100;
             }
             else
             {
                 // se for valor, é um valor fixo
-                percDesconto = item.Desconto;
+                valorDesconto = item.Desconto;
             }
 
             // Produto must be loaded or this throws.
@@ -68,7 +68,7 @@ namespace VelmeLia.Database.Models
             // Percentage is sent only in percent mode, otherwise 0, while VlrDesconto always holds
             // the amount.
             PercDesconto = item.TipoDesconto == TipoValor.Porcentagem ? item.Desconto : 0; // Envia percentual de desconto
-            VlrDesconto =  percDesconto;
+            VlrDesconto =  valorDesconto;
             VlrLiquido = item.ValorLiquido;
             VlrTotal = total;
             VlrProduto = item.ValorOriginal;
