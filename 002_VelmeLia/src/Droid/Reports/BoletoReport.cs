@@ -30,9 +30,8 @@ namespace VelmeLia.Droid.Reports
         private bool IsFileExist(string filename)
         {
             var cardPath = Environment.ExternalStorageDirectory.ToString();
-            var fileName = filename;
 
-            return File.Exists(Path.Combine(cardPath, fileName));
+            return File.Exists(Path.Combine(cardPath, filename));
         }
         public Image Logo(string externalCardPath)
         {
@@ -74,8 +73,8 @@ namespace VelmeLia.Droid.Reports
             table.AddCell(AddCellData("", order.Banco.Nome, 0, 13));
             table.AddCell(AddCellData("", boleto.NumeroBanco.ToString(), 0, 13));
 
-            // Text alignment 2 is right-aligned in iTextSharp, and the font size is 22.
-            var cell = AddRow(boleto.LinhaDigitavel, 6, 0, 2, 22);
+            // Right-aligned, in a 22-point font.
+            var cell = AddRow(boleto.LinhaDigitavel, 6, 0, Element.ALIGN_RIGHT, 22);
             table.AddCell(cell);
 
             table.AddCell(AddCellData("Local Pagamento", boleto.LocalCob, 2, 13));
@@ -115,22 +114,22 @@ namespace VelmeLia.Droid.Reports
             tableRight.DefaultCell.BorderColorRight = Color.White;
             tableRight.DefaultCell.BorderColorLeft = Color.White;
             tableRight.DefaultCell.Padding = 0F;
-            var col1 = AddCellData("", "(-) Desc. Abatimento", 0, 13);
-            col1.BorderWidth = 0;
-            var col2 = AddCellData("", "(-) Outras Deducoes", 0, 13);
-            col2.BorderWidth = 0;
-            var col3 = AddCellData("", "(+) Mora/Multa", 0, 13);
-            col3.BorderWidth = 0;
-            var col4 = AddCellData("", "(+) Outros Acrescimos", 0, 13);
-            col4.BorderWidth = 0;
-            var col5 = AddCellData("", "(=) Valor Cobrado", 0, 13);
-            col5.BorderWidth = 0;
+            var cellAbatimento = AddCellData("", "(-) Desc. Abatimento", 0, 13);
+            cellAbatimento.BorderWidth = 0;
+            var cellOutrasDeducoes = AddCellData("", "(-) Outras Deducoes", 0, 13);
+            cellOutrasDeducoes.BorderWidth = 0;
+            var cellMoraMulta = AddCellData("", "(+) Mora/Multa", 0, 13);
+            cellMoraMulta.BorderWidth = 0;
+            var cellOutrosAcrescimos = AddCellData("", "(+) Outros Acrescimos", 0, 13);
+            cellOutrosAcrescimos.BorderWidth = 0;
+            var cellValorCobrado = AddCellData("", "(=) Valor Cobrado", 0, 13);
+            cellValorCobrado.BorderWidth = 0;
 
-            tableRight.AddCell(col1);
-            tableRight.AddCell(col2);
-            tableRight.AddCell(col3);
-            tableRight.AddCell(col4);
-            tableRight.AddCell(col5);
+            tableRight.AddCell(cellAbatimento);
+            tableRight.AddCell(cellOutrasDeducoes);
+            tableRight.AddCell(cellMoraMulta);
+            tableRight.AddCell(cellOutrosAcrescimos);
+            tableRight.AddCell(cellValorCobrado);
 
             // The nested table is wrapped in a 2-column cell to close the 6 + 2 row.
             table.AddCell(AddCellData(tableRight, 2));
